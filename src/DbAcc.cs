@@ -1,0 +1,3627 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
+using System.Data.Linq;
+using System.Data.SqlClient;
+using System.IO;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Web;
+using Acc4Service.Core.Data;
+using Acc4Service.Core.Domain.AccHolder;
+using Acc4Service.Core.Domain.Common;
+using Acc4Service.Core.Domain.Configuration;
+using Acc4Service.Core.Domain.Customers;
+using Acc4Service.Core.Domain.Directory;
+using Acc4Service.Core.Domain.Localization;
+using Acc4Service.Core.Domain.Logging;
+using Acc4Service.Core.Domain.Media;
+using Acc4Service.Core.Domain.Messages;
+using Acc4Service.Core.Domain.Polls;
+using Acc4Service.Core.Domain.Security;
+using Acc4Service.Core.Domain.Seo;
+using Acc4Service.Core.Domain.Stores;
+using Acc4Service.Core.Domain.Tasks;
+using Acc4Service.Core.Domain.Topics;
+using MD.PersianDateTime;
+
+namespace AccAllService
+{
+	public class DbAcc
+	{
+		private SqlConnection cnn;
+
+		private DataSet ds = new DataSet();
+
+		internal class intResult
+		{
+			private int ResInt;
+		}
+
+		internal virtual string connStr()
+		{
+			DataSettings dataSettings = new DataSettingsManager().LoadSettings();
+			SqlConnectionStringBuilder sqlConnectionStringBuilder = new SqlConnectionStringBuilder(dataSettings.DataConnectionString);
+			sqlConnectionStringBuilder.ConnectTimeout = 600;
+			return sqlConnectionStringBuilder.ToString();
+		}
+
+		private static string SqlTextLiteral(object value)
+		{
+			return Convert.ToString(value).Replace("'", "''");
+		}
+
+		private static SqlParameter TextParameter(string parameterName, object parameterValue)
+		{
+			return new SqlParameter
+			{
+				ParameterName = parameterName,
+				Value = Convert.ToString(parameterValue),
+				DbType = DbType.String
+			};
+		}
+
+		public virtual IQueryable<T> TableList<T>(string sql)
+		{
+			using (DbContext dbContext = new DbContext(this.connStr()))
+			{
+				return dbContext.Database.SqlQuery<T>(sql, new object[0]).AsQueryable<T>();
+			}
+		}
+
+		public IEnumerable<TElement> SqlQuery<TElement>(string sql, params object[] parameters)
+		{
+			IEnumerable<TElement> result;
+			using (DbContext dbContext = new DbContext(this.connStr()))
+			{
+				result = dbContext.Database.SqlQuery<TElement>(sql, parameters);
+			}
+			return result;
+		}
+
+		public int ExecuteSqlCommand(string sql, bool doNotEnsureTransaction = false, int? timeout = null, params object[] parameters)
+		{
+			int result;
+			using (DbContext dbContext = new DbContext(this.connStr()))
+			{
+				DbContext dbContext2 = dbContext;
+				int? num = null;
+				if (timeout != null)
+				{
+					num = ((IObjectContextAdapter)dbContext2).ObjectContext.CommandTimeout;
+					((IObjectContextAdapter)dbContext2).ObjectContext.CommandTimeout = timeout;
+				}
+
+				TransactionalBehavior transactionalBehavior = doNotEnsureTransaction ? TransactionalBehavior.DoNotEnsureTransaction : TransactionalBehavior.EnsureTransaction;
+				int num2 = dbContext2.Database.ExecuteSqlCommand(transactionalBehavior, sql, parameters);
+				if (timeout != null)
+				{
+					((IObjectContextAdapter)dbContext2).ObjectContext.CommandTimeout = num;
+				}
+
+				result = num2;
+			}
+			return result;
+		}
+
+		internal string ExecutStoredProcedure(string commandText, params object[] parameters)
+		{
+			if (parameters != null && parameters.Length > 0)
+			{
+				for (int i = 0; i <= parameters.Length - 1; i++)
+				{
+					SqlParameter sqlParameter = parameters[i] as SqlParameter;
+					if (sqlParameter == null)
+					{
+						throw new Exception("Not support parameter type");
+					}
+
+					commandText += ((i == 0) ? " " : ", ");
+					commandText = commandText + "@" + sqlParameter.ParameterName;
+					if (sqlParameter.Direction == ParameterDirection.Output || sqlParameter.Direction == ParameterDirection.InputOutput)
+					{
+						commandText += " output";
+					}
+				}
+			}
+
+			string result;
+			using (DbContext dbContext = new DbContext(this.connStr()))
+			{
+				dbContext.Database.Connection.Open();
+				result = dbContext.Database.SqlQuery(typeof(int), commandText, parameters).ToString();
+			}
+			return result;
+		}
+
+		internal int IntExecutStoredProcedure(string commandText, params object[] parameters)
+		{
+			int result = 0;
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(commandText, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						sqlCommand.CommandType = CommandType.StoredProcedure;
+						if (parameters != null && parameters.Length > 0)
+						{
+							for (int i = 0; i <= parameters.Length - 1; i++)
+							{
+								SqlParameter sqlParameter = parameters[i] as SqlParameter;
+								if (sqlParameter == null)
+								{
+									throw new Exception("Not support parameter type");
+								}
+
+								sqlParameter.ParameterName = "@" + sqlParameter.ParameterName;
+								sqlCommand.Parameters.Add(sqlParameter);
+							}
+						}
+
+						result = sqlCommand.ExecuteNonQuery();
+						SqlParameter sqlParameter2 = parameters[parameters.Length - 1] as SqlParameter;
+						if (sqlParameter2.Direction == ParameterDirection.Output || sqlParameter2.Direction == ParameterDirection.InputOutput)
+						{
+							result = int.Parse(sqlCommand.Parameters[parameters.Length - 1].Value.ToString());
+						}
+
+						this.cnn.Close();
+					}
+					catch (ReflectionTypeLoadException ex)
+					{
+						string text = string.Empty;
+						foreach (Exception ex2 in ex.LoaderExceptions)
+						{
+							text += ex2.Message;
+							text += Environment.NewLine;
+						}
+
+						this.WriteToFile("ErrorLogLogin.txt", text);
+						if (this.cnn.State == ConnectionState.Open)
+						{
+							this.cnn.Close();
+						}
+					}
+				}
+			}
+			return result;
+		}
+
+		internal DataTable ExecuteSqlCommandString(string _SelectString)
+		{
+			DataTable dataTable = new DataTable();
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlDataAdapter sqlDataAdapter = new SqlDataAdapter(_SelectString, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						sqlDataAdapter.Fill(dataTable);
+						this.cnn.Close();
+					}
+					catch (ReflectionTypeLoadException ex)
+					{
+						string text = string.Empty;
+						foreach (Exception ex2 in ex.LoaderExceptions)
+						{
+							text += ex2.Message;
+							text += Environment.NewLine;
+						}
+
+						this.WriteToFile("ErrorLogLogin.txt", text);
+						if (this.cnn.State == ConnectionState.Open)
+						{
+							this.cnn.Close();
+						}
+						throw;
+					}
+				}
+			}
+			return dataTable;
+		}
+
+		internal DataTable ExecuteReaderSqlStr(string _SelectString, params SqlParameter[] parameters)
+		{
+			DataTable dataTable = new DataTable();
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(_SelectString, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						if (parameters != null)
+						{
+							sqlCommand.Parameters.AddRange(parameters);
+						}
+						using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
+						{
+							if (sqlDataReader.HasRows)
+							{
+								dataTable.Load(sqlDataReader);
+							}
+
+							if (!sqlDataReader.IsClosed)
+							{
+								sqlDataReader.Close();
+							}
+						}
+
+						this.cnn.Close();
+					}
+					catch (ReflectionTypeLoadException ex)
+					{
+						string text = string.Empty;
+						foreach (Exception ex2 in ex.LoaderExceptions)
+						{
+							text += ex2.Message;
+							text += Environment.NewLine;
+						}
+
+						this.WriteToFile("ErrorLogLogin.txt", text);
+						if (this.cnn.State == ConnectionState.Open)
+						{
+							this.cnn.Close();
+						}
+					}
+				}
+			}
+			return dataTable;
+		}
+
+		internal Array RowExecuteReaderSqlStr(string _SelectString)
+		{
+			Array result = null;
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(_SelectString, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
+						{
+							sqlDataReader.FieldCount.ToString();
+							result = (Array)(object)((IEnumerable)sqlDataReader).AsQueryable();
+							sqlDataReader.Close();
+						}
+
+						this.cnn.Close();
+					}
+					catch (ReflectionTypeLoadException ex)
+					{
+						string text = string.Empty;
+						foreach (Exception ex2 in ex.LoaderExceptions)
+						{
+							text += ex2.Message;
+							text += Environment.NewLine;
+						}
+
+						this.WriteToFile("ErrorLogLogin.txt", text);
+						if (this.cnn.State == ConnectionState.Open)
+						{
+							this.cnn.Close();
+						}
+						throw;
+					}
+				}
+			}
+			return result;
+		}
+
+		internal string ExecQueryOneResult(string _SelectString, params SqlParameter[] parameters)
+		{
+			string text = string.Empty;
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(_SelectString, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						if (parameters != null)
+						{
+							sqlCommand.Parameters.AddRange(parameters);
+						}
+						text = (string)sqlCommand.ExecuteScalar();
+						this.cnn.Close();
+					}
+					catch (ReflectionTypeLoadException ex)
+					{
+						string text2 = string.Empty;
+						foreach (Exception ex2 in ex.LoaderExceptions)
+						{
+							text2 += ex2.Message;
+							text2 += Environment.NewLine;
+						}
+
+						this.WriteToFile("ErrorLogLogin.txt", text2);
+						if (this.cnn.State == ConnectionState.Open)
+						{
+							this.cnn.Close();
+						}
+						throw;
+					}
+				}
+			}
+			return text;
+		}
+
+		internal int AlterValue(string _SQlString, params SqlParameter[] parameters)
+		{
+			int result = 0;
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand execCommand = new SqlCommand(_SQlString, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						execCommand.CommandTimeout = execCommand.Connection.ConnectionTimeout;
+						execCommand.CommandType = CommandType.Text;
+						if (parameters != null)
+						{
+							execCommand.Parameters.AddRange(parameters);
+						}
+						result = execCommand.ExecuteNonQuery();
+						this.cnn.Close();
+					}
+					catch (ReflectionTypeLoadException ex)
+					{
+						string text = string.Empty;
+						foreach (Exception ex2 in ex.LoaderExceptions)
+						{
+							text += ex2.Message;
+							text += Environment.NewLine;
+						}
+						this.WriteToFile("ErrorLogLogin.txt", text);
+						if (this.cnn.State == ConnectionState.Open)
+						{
+							this.cnn.Close();
+						}
+						result = -2;
+					}
+				}
+			}
+			return result;
+		}
+
+		internal int ExecuteSqlUsingTransaction(string _mainSQLString, string[] _SQlString = null)
+		{
+			int result = 0;
+			using (SqlConnection sqlConnection = new SqlConnection(this.connStr()))
+			{
+				sqlConnection.Open();
+				using (SqlTransaction sqlTransaction = sqlConnection.BeginTransaction(IsolationLevel.ReadUncommitted))
+				{
+					using (SqlCommand sqlCommand = new SqlCommand(_mainSQLString, sqlConnection, sqlTransaction))
+					{
+						try
+						{
+							sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+							result = sqlCommand.ExecuteNonQuery();
+							if (_SQlString != null)
+							{
+								int num = 0;
+								string[] array = _SQlString;
+								for (int i = 0; i < array.Length; i++)
+								{
+									string commandText = array[i];
+									sqlCommand.CommandText = commandText;
+									sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+									num = sqlCommand.ExecuteNonQuery();
+									result += num;
+								}
+							}
+
+							sqlTransaction.Commit();
+						}
+						catch (Exception ex)
+						{
+							Console.WriteLine("Commit Exception Type: {0}", ex.GetType());
+							Console.WriteLine("  Message: {0}", ex.Message);
+
+							try
+							{
+								sqlTransaction.Rollback();
+								int result2 = -20;
+								return result2;
+							}
+							catch (Exception ex2)
+							{
+								Console.WriteLine("Rollback Exception Type: {0}", ex2.GetType());
+								Console.WriteLine("  Message: {0}", ex2.Message);
+								int result3 = -30;
+								return result3;
+							}
+						}
+					}
+				}
+			}
+			return result;
+		}
+
+		internal int CountRecordSelectedStr(string _SQlString, params SqlParameter[] parameters)
+		{
+			int result = 0;
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(_SQlString, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						if (parameters != null)
+						{
+							sqlCommand.Parameters.AddRange(parameters);
+						}
+						result = Convert.ToInt32(sqlCommand.ExecuteScalar());
+						this.cnn.Close();
+					}
+					catch (ReflectionTypeLoadException ex)
+					{
+						string text = string.Empty;
+						foreach (Exception ex2 in ex.LoaderExceptions)
+						{
+							text += ex2.Message;
+							text += Environment.NewLine;
+						}
+
+						this.WriteToFile("ErrorLogLogin.txt", text);
+						if (this.cnn.State == ConnectionState.Open)
+						{
+							this.cnn.Close();
+						}
+						result = -1;
+					}
+				}
+			}
+			return result;
+		}
+
+		internal bool SaveLoginInfo(LoginDataNeeds mLogInf, string HolderIdNumber)
+		{
+			new PersianDateTime(DateTime.Now);
+			string text = "INSERT INTO [dbo].[AccLogLogin] ";
+			text += " ([U_Code],[U_MacAddress],[C_Code],[DateOfLogin],[TimeOfLogin],[SesionCode],[IsActiveSesion], [ID_Holder],[ID_User],[U_IpAddress],";
+			text += " [U_Browser],[UserLocationLatitude],[UserLocationLongitude],[UserDeviceName])";
+			text += " VALUES ";
+			text = text + " (@CurrentUserCode";
+			text = text + " ,@UserDeviceMacAddress";
+			text += " ,N'-1'";
+			text = text + " ,N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToShortDateString()) + "'";
+			text = text + " ,N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToLongTimeString()) + "'";
+			text = text + " ,@SesionString";
+			text += " , 0 ";
+			text = text + " , @HolderIdNumber ";
+			text += " , 0 ";
+			text = text + " ,@UserIpAddress";
+			text = text + " ,@UserBrowserUsed";
+			text = text + " ,@UserLocationLatitude";
+			text = text + " ,@UserLocationLongitude";
+			text = text + " ,@UserDeviceName)";
+			return this.AlterValue(text,
+				TextParameter("@CurrentUserCode", mLogInf.CurrentUserCode),
+				TextParameter("@UserDeviceMacAddress", mLogInf.UserDeviceMacAddress),
+				TextParameter("@SesionString", mLogInf.SesionString),
+				TextParameter("@HolderIdNumber", HolderIdNumber),
+				TextParameter("@UserIpAddress", mLogInf.UserIpAddress),
+				TextParameter("@UserBrowserUsed", mLogInf.UserBrowserUsed),
+				TextParameter("@UserLocationLatitude", mLogInf.UserLocationLatitude),
+				TextParameter("@UserLocationLongitude", mLogInf.UserLocationLongitude),
+				TextParameter("@UserDeviceName", mLogInf.UserDeviceName)) == 1;
+		}
+
+		internal long IsUserAuthorized(string CurrentSessionStr, string CurrenthttpSessionStr, string browserName)
+		{
+			long result = 0L;
+			SqlParameter value = new SqlParameter
+			{
+				ParameterName = "@BR_SESSION",
+				Value = CurrentSessionStr,
+				DbType = DbType.String
+			};
+			SqlParameter value2 = new SqlParameter
+			{
+				ParameterName = "@BR_FINANCE",
+				Value = CurrenthttpSessionStr,
+				DbType = DbType.String
+			};
+			SqlParameter value3 = new SqlParameter
+			{
+				ParameterName = "@BR_P1",
+				Value = browserName,
+				DbType = DbType.String
+			};
+			SqlParameter value4 = new SqlParameter
+			{
+				ParameterName = "@BR_P2",
+				Value = "Acc4Client",
+				DbType = DbType.String
+			};
+			SqlParameter value5 = new SqlParameter
+			{
+				ParameterName = "@retResultValue",
+				Direction = ParameterDirection.Output,
+				DbType = DbType.Int64
+			};
+			string text = "dbo.IsUserAuthorizedAcc";
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(text, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						sqlCommand.CommandType = CommandType.StoredProcedure;
+						sqlCommand.Parameters.Add(value);
+						sqlCommand.Parameters.Add(value2);
+						sqlCommand.Parameters.Add(value3);
+						sqlCommand.Parameters.Add(value4);
+						sqlCommand.Parameters.Add(value5);
+						result = (long)sqlCommand.ExecuteNonQuery();
+						result = long.Parse(sqlCommand.Parameters["@retResultValue"].Value.ToString());
+					}
+					catch (Exception ex)
+					{
+						Console.WriteLine("Lock Exception Type: {0}", ex.GetType());
+						Console.WriteLine("Lock  Message: {0}", ex.Message);
+					}
+				}
+			}
+			return result;
+		}
+
+		internal bool SaveAuthorizeLogin(string msesionstr, string companyselected)
+		{
+			string text = "Update [dbo].[AccLogLogin] SET IsActiveSesion=1,C_Code=@CompanySelected where (SesionCode=@SesionCode)";
+			return this.AlterValue(text, TextParameter("@CompanySelected", companyselected), TextParameter("@SesionCode", msesionstr)) == 1;
+		}
+
+		internal bool SaveAuthorizedLogout(string msesionstr)
+		{
+			new PersianDateTime(DateTime.Now);
+			string text = "Update [dbo].[AccLogLogin] SET IsActiveSesion=0,DateOfLogout=N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToShortDateString()) + "',TimeOfLogout=N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToLongTimeString()) + "' where (SesionCode=@SesionCode)";
+			return this.AlterValue(text, TextParameter("@SesionCode", msesionstr)) == 1;
+		}
+
+		internal string GetUserIpAddress()
+		{
+			return "192.168.1.1";
+		}
+
+		internal string GetUserBrowserName()
+		{
+			return "Chrome";
+		}
+
+		internal decimal GetUserLocationLatitudeLongitude(int i)
+		{
+			return 2m;
+		}
+
+		internal string GetUserMacAddress()
+		{
+			return "00-00-5E-00-53-01";
+		}
+
+		internal string GetUserDeviceName()
+		{
+			return "Mobile";
+		}
+
+		internal int CheckRequest(string HolderId, string CompanyId, string SesionStr, out string IdOfUser)
+		{
+			string text = " ";
+			text += " SELECT HolderInfo.ID_Holder, AccLogLogin.U_Code";
+			text += " FROM  HolderInfo INNER JOIN  AccLogLogin ON HolderInfo.ID_Holder = AccLogLogin.ID_Holder INNER JOIN Company ON AccLogLogin.ID_Holder = Company.ID_Holder AND AccLogLogin.C_Code COLLATE SQL_Latin1_General_CP1_CI_AS = Company.C_Code";
+			text = text + " WHERE(HolderInfo.HO_Email = @HolderId) AND(Company.C_Code = @CompanyId) AND(AccLogLogin.SesionCode = @SesionStr) AND(AccLogLogin.IsActiveSesion = 1)";
+			DataTable dataTable = this.ExecuteReaderSqlStr(text, TextParameter("@HolderId", HolderId), TextParameter("@CompanyId", CompanyId), TextParameter("@SesionStr", SesionStr));
+			if (dataTable == null)
+			{
+				dataTable.Dispose();
+				IdOfUser = "";
+				return -1;
+			}
+
+			if (dataTable.Rows.Count <= 0)
+			{
+				dataTable.Dispose();
+				IdOfUser = "";
+				return -1;
+			}
+
+			int result = (int)dataTable.Rows[0]["ID_Holder"];
+			IdOfUser = dataTable.Rows[0]["U_Code"].ToString();
+			dataTable.Dispose();
+			return result;
+		}
+
+		internal string ChkFarsiDateRequest(string mDateR)
+		{
+			mDateR = mDateR.Trim();
+			if (mDateR.Length != 10 && mDateR.Length != 8 && mDateR.Length != 6 && mDateR.Length != 5 && mDateR.Length != 4)
+			{
+				return "f,f";
+			}
+
+			new PersianDateTime(DateTime.Now);
+			string text = MyExtensions.PersianToEnglish(PersianDateTime.Now.ToShortDateString()).Substring(0, 2);
+			string text2 = "";
+			string text3 = "";
+			string text4 = "";
+			if (mDateR.Length == 10)
+			{
+				text = mDateR.Substring(0, 2).Trim();
+				text2 = mDateR.Substring(2, 2).Trim();
+				text3 = mDateR.Substring(5, 2).Trim();
+				text4 = mDateR.Substring(8, 2).Trim();
+			}
+			else if (mDateR.Length == 8)
+			{
+				text2 = mDateR.Substring(0, 2).Trim();
+				text3 = mDateR.Substring(3, 2).Trim();
+				text4 = mDateR.Substring(6, 2).Trim();
+			}
+			else if (mDateR.Length == 6)
+			{
+				text2 = mDateR.Substring(0, 2).Trim();
+				text3 = mDateR.Substring(2, 2).Trim();
+				text4 = mDateR.Substring(4, 2).Trim();
+			}
+			else if (mDateR.Length == 5)
+			{
+				text2 = mDateR.Substring(0, 2).Trim();
+				text3 = mDateR.Substring(2, 2).Trim();
+				if (int.Parse(text3) > 12)
+				{
+					text3 = mDateR.Substring(2, 1).Trim();
+					text4 = mDateR.Substring(3, 2).Trim();
+				}
+				else
+				{
+					text4 = mDateR.Substring(4, 1).Trim();
+				}
+			}
+			else if (mDateR.Length == 4)
+			{
+				text2 = mDateR.Substring(0, 2).Trim();
+				text3 = mDateR.Substring(2, 1).Trim();
+				text4 = mDateR.Substring(3, 1).Trim();
+			}
+			else
+			{
+				return "f,f";
+			}
+
+			text2 = ((int.Parse(text2) < 10) ? ("0" + int.Parse(text2)) : text2);
+			text3 = ((int.Parse(text3) < 10) ? ("0" + int.Parse(text3)) : text3);
+			text4 = ((int.Parse(text4) < 10) ? ("0" + int.Parse(text4)) : text4);
+			string text5 = MyExtensions.PersianToEnglish(PersianDateTime.Parse(text + text2 + "/" + text3 + "/" + text4, "/").ToShortDateString().ToString());
+			if (text5.Length == 10)
+			{
+				return "t," + text5;
+			}
+			return "f,f";
+		}
+
+		internal bool IsStrNumber(string mNumber)
+		{
+			string value = "0123456789";
+			string text = "";
+			for (int i = 0; i < mNumber.Length; i++)
+			{
+				text = mNumber.Substring(i, 1);
+				if (!value.Contains(text))
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		internal int Compare2PersionDateString(string mDate1, string mDate2, int compstate2Date)
+		{
+			if (mDate1.Length != 10 || mDate2.Length != 10)
+			{
+				return -1;
+			}
+
+			int result = 0;
+			PersianDateTime persianDateTime = new PersianDateTime(int.Parse(mDate1.Substring(0, 4)), int.Parse(mDate1.Substring(5, 2)), int.Parse(mDate1.Substring(8, 2)));
+			PersianDateTime persianDateTime2 = new PersianDateTime(int.Parse(mDate2.Substring(0, 4)), int.Parse(mDate2.Substring(5, 2)), int.Parse(mDate2.Substring(8, 2)));
+			if (persianDateTime > persianDateTime2)
+			{
+				result = 1;
+			}
+			else if (persianDateTime < persianDateTime2)
+			{
+				result = 2;
+			}
+			else if (persianDateTime == persianDateTime2)
+			{
+				if (compstate2Date == 1)
+				{
+					result = 1;
+				}
+				else if (compstate2Date == 2)
+				{
+					result = 2;
+				}
+				else
+				{
+					result = 3;
+				}
+			}
+			return result;
+		}
+
+		internal string IsDocNoAndDateValid(int IdOfHolder, string CompanyId, string FinanceYearCode, string DocumentNumber, string DocumentDate, int MustHaveNewDate = 0)
+		{
+			string text = " ";
+			string text2 = "";
+			if (DocumentNumber.Trim() == "")
+			{
+				return "-4,NaN,NaN,NaN,NaN";
+			}
+
+			if (DocumentDate.Trim() == "" && MustHaveNewDate != 0)
+			{
+				return "-5,NaN,NaN,NaN,NaN";
+			}
+
+			if (!this.IsStrNumber(DocumentNumber))
+			{
+				return "-4,NaN,NaN,NaN,NaN";
+			}
+
+			if (int.Parse(DocumentNumber) <= 0)
+			{
+				return "-4,NaN,NaN,NaN,NaN";
+			}
+
+			if (DocumentNumber.Length > 5)
+			{
+				return "-4,NaN,NaN,NaN,NaN";
+			}
+
+			if (DocumentNumber.Length < 5)
+			{
+				DocumentNumber = "0000".Substring(0, 5 - DocumentNumber.Length) + DocumentNumber;
+			}
+
+			if (DocumentDate.Trim() != "")
+			{
+				string text3 = this.ChkFarsiDateRequest(DocumentDate).Split(new char[] { ',' })[1];
+				if (text3.Length != 10)
+				{
+					return "-5,NaN,NaN,NaN,NaN";
+				}
+
+				DocumentDate = text3;
+			}
+			text += " SELECT AccDocument.D_No, AccDocument.D_Date ";
+			text += "     FROM  Company INNER JOIN ";
+			text += "              HolderInfo ON Company.ID_Holder = HolderInfo.ID_Holder INNER JOIN ";
+			text += "              AccDocument ON Company.C_Code = AccDocument.FK_Company ";
+			text += "     Group By AccDocument.D_No, AccDocument.D_Date,AccDocument.FK_Company,AccDocument.FK_FinanceYear,HolderInfo.ID_Holder ";
+			text = text + "     Having (AccDocument.FK_Company = @CompanyId) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
+			text += "            And  ((AccDocument.D_No In( ";
+			text += "                                      SELECT TOP(1) AccDocument.D_No ";
+			text += "                                             FROM Company INNER JOIN ";
+			text += "                                                  HolderInfo ON Company.ID_Holder = HolderInfo.ID_Holder INNER JOIN ";
+			text += "                                                  AccDocument ON Company.C_Code = AccDocument.FK_Company ";
+			text += "                                             Group By AccDocument.D_No, AccDocument.D_Date, AccDocument.FK_Company, AccDocument.FK_FinanceYear, HolderInfo.ID_Holder ";
+			text = text + "                                             Having (AccDocument.FK_Company = @CompanyId) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(AccDocument.D_No < N'" + DocumentNumber + "') AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
+			text += "                                             ORDER BY AccDocument.D_No DESC)) ";
+			text += "            OR (AccDocument.D_No In ( ";
+			text += "                                      SELECT TOP(1) AccDocument.D_No ";
+			text += "                                             FROM Company INNER JOIN ";
+			text += "                                                  HolderInfo ON Company.ID_Holder = HolderInfo.ID_Holder INNER JOIN ";
+			text += "                                                  AccDocument ON Company.C_Code = AccDocument.FK_Company ";
+			text += "                                             Group By AccDocument.D_No, AccDocument.D_Date, AccDocument.FK_Company, AccDocument.FK_FinanceYear, HolderInfo.ID_Holder ";
+			text = text + "                                             Having (AccDocument.FK_Company = @CompanyId) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(AccDocument.D_No > N'" + DocumentNumber + "') AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
+			text += "                                             ORDER BY AccDocument.D_No ";
+			text += "                                     ))) ";
+			text += "     ORDER BY AccDocument.D_No ";
+			DataTable dataTable = this.ExecuteReaderSqlStr(text, TextParameter("@CompanyId", CompanyId), TextParameter("@FinanceYearCode", FinanceYearCode));
+			if (dataTable == null)
+			{
+				dataTable.Dispose();
+				return "-1,NaN,NaN,NaN,NaN";
+			}
+
+			if (dataTable.Rows.Count == 0)
+			{
+				string commandText = " ";
+				commandText = "SELECT COUNT(*) AS CtCount  ";
+				commandText += "    FROM HolderInfo INNER JOIN Company ON HolderInfo.ID_Holder = Company.ID_Holder INNER JOIN AccDocument ON Company.C_Code = AccDocument.FK_Company INNER JOIN  ";
+				commandText += "         FinanceYear ON AccDocument.FK_Company = FinanceYear.FK_Company AND AccDocument.FK_FinanceYear = FinanceYear.FY_Code AND Company.C_Code = FinanceYear.FK_Company ";
+				commandText += "    GROUP BY HolderInfo.ID_Holder, AccDocument.FK_Company, AccDocument.FK_FinanceYear ";
+				commandText += "    HAVING  (HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") AND (AccDocument.FK_Company = @CompanyId) AND (AccDocument.FK_FinanceYear = @FinanceYearCode)";
+				if (this.CountRecordSelectedStr(commandText, TextParameter("@CompanyId", CompanyId), TextParameter("@FinanceYearCode", FinanceYearCode)) > 0)
+				{
+					text2 = "-2,NaN,NaN,NaN,NaN";
+				}
+			}
+            else if (dataTable.Rows.Count > 2)
+            {
+                text2 = "-3,NaN,NaN,NaN,NaN";
+            }
+            else if (dataTable.Rows.Count <= 2)
+            {
+                if (dataTable.Rows.Count == 2)
+                {
+                    if (DocumentDate != "")
+                    {
+                        if ((int.Parse(DocumentNumber) > int.Parse(dataTable.Rows[0]["D_No"].ToString()) && this.Compare2PersionDateString(DocumentDate, dataTable.Rows[0]["D_Date"].ToString(), 1) == 1) && (int.Parse(DocumentNumber) < int.Parse(dataTable.Rows[1]["D_No"].ToString()) && this.Compare2PersionDateString(DocumentDate, dataTable.Rows[1]["D_Date"].ToString(), 2) == 2))
+                        {
+                            text2 = string.Concat(new object[]
+		                    {
+		                        "1,",
+		                        dataTable.Rows[0]["D_No"].ToString(),
+		                        ",",
+		                        dataTable.Rows[0]["D_Date"].ToString(),
+		                        ",",
+		                        dataTable.Rows[1]["D_No"].ToString(),
+		                        ",",
+		                        dataTable.Rows[1]["D_Date"].ToString()
+		                    });
+                        }
+                        else
+                        {
+                            text2 = "-7,NaN,NaN,NaN,NaN";
+                        }
+                    }
+                    else if ((int.Parse(DocumentNumber) > int.Parse(dataTable.Rows[0]["D_No"].ToString()) && int.Parse(DocumentNumber) < int.Parse(dataTable.Rows[1]["D_No"].ToString())))
+                    {
+                        text2 = string.Concat(new object[]
+                        {
+                            "1,",
+                            dataTable.Rows[0]["D_No"].ToString(),
+                            ",",
+                            dataTable.Rows[0]["D_Date"].ToString(),
+                            ",",
+                            dataTable.Rows[1]["D_No"].ToString(),
+                            ",",
+                            dataTable.Rows[1]["D_Date"].ToString()
+                        });
+                    }
+                    else
+                    {
+                        text2 = "-7,NaN,NaN,NaN,NaN";
+                    }
+                }
+                else if (int.Parse(DocumentNumber) > int.Parse(dataTable.Rows[0]["D_No"].ToString()))
+                {
+                    if (DocumentDate != "")
+                    {
+                        if (int.Parse(DocumentNumber) > int.Parse(dataTable.Rows[0]["D_No"].ToString()) && this.Compare2PersionDateString(DocumentDate, dataTable.Rows[0]["D_Date"].ToString(), 1) == 1)
+                        {
+                            text2 = string.Concat(new object[]
+		                    {
+		                        "2,",
+		                        dataTable.Rows[0]["D_No"].ToString(),
+		                        ",",
+		                        dataTable.Rows[0]["D_Date"].ToString(),
+		                        ",NaN,Nan"
+		                    });
+                        }
+                        else
+                        {
+                             text2 = "-7,NaN,NaN,NaN,NaN";
+                        }
+                    }
+                    else
+                    {
+                        text2 = string.Concat(new object[]
+		                {
+		                    "2,",
+		                    dataTable.Rows[0]["D_No"].ToString(),
+		                    ",",
+		                    dataTable.Rows[0]["D_Date"].ToString(),
+		                    ",NaN,Nan"
+		                });
+                    }
+                }
+                else if (int.Parse(DocumentNumber) < int.Parse(dataTable.Rows[0]["D_No"].ToString()))
+                {
+                    if (DocumentDate != "")
+                    {
+                        if (int.Parse(DocumentNumber) < int.Parse(dataTable.Rows[0]["D_No"].ToString()) && this.Compare2PersionDateString(DocumentDate, dataTable.Rows[0]["D_Date"].ToString(), 2) == 2)
+                        {
+                            text2 = string.Concat(new object[]
+		                    {
+		                        "3,NaN,Nan,",
+		                        dataTable.Rows[0]["D_No"].ToString(),
+		                        ",",
+		                        dataTable.Rows[0]["D_Date"].ToString()
+		                    });
+                        }
+                        else
+                        {
+                            text2 = "-7,NaN,NaN,NaN,NaN";
+                        }
+                    }
+                    else
+                    {
+                        text2 = string.Concat(new object[]
+		                {
+		                    "3,NaN,Nan,",
+		                    dataTable.Rows[0]["D_No"].ToString(),
+		                    ",",
+		                    dataTable.Rows[0]["D_Date"].ToString()
+		                });
+                    }
+                }
+                else
+                {
+                    text2 = "-7,NaN,NaN,NaN,NaN";
+                }
+            }
+            else
+            {
+                text2 = "-6,NaN,NaN,NaN,NaN";
+            }
+			dataTable.Dispose();
+			return text2;
+		}
+
+		internal bool IsDocumentFinalDocument(int IdOfHolder, string CompanyId, string FinanceYearCode, string DocumentNumber)
+		{
+			string text = " ";
+			text += "  SELECT AccDocument.D_No, Convert(int, AccDocument.D_Finalized) As D_Finalized ";
+			text += "      FROM HolderInfo INNER JOIN ";
+			text += "                               Company ON HolderInfo.ID_Holder = Company.ID_Holder INNER JOIN ";
+			text += "                               AccDocument INNER JOIN ";
+			text += "                               FinanceYear ON AccDocument.FK_Company = FinanceYear.FK_Company AND AccDocument.FK_FinanceYear = FinanceYear.FY_Code ON Company.C_Code = AccDocument.FK_Company CROSS JOIN ";
+			text += "                               AccDocumentDetail ";
+			text += "      GROUP BY AccDocument.D_No, Company.C_Code, FinanceYear.FY_Code, HolderInfo.ID_Holder, AccDocument.D_Finalized ";
+			text = text + "      HAVING(AccDocument.D_No = @DocumentNumber) AND(Company.C_Code = @CompanyId) AND(FinanceYear.FY_Code = @FinanceYearCode) AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
+			DataTable dataTable = this.ExecuteReaderSqlStr(text, TextParameter("@DocumentNumber", DocumentNumber), TextParameter("@CompanyId", CompanyId), TextParameter("@FinanceYearCode", FinanceYearCode));
+			int num;
+			if (dataTable == null)
+			{
+				dataTable.Dispose();
+				return false;
+			}
+
+			if (dataTable.Rows.Count == 0)
+			{
+				num = -2;
+			}
+			else if (dataTable.Rows.Count > 1)
+			{
+				num = -3;
+			}
+			else
+			{
+				num = (int)dataTable.Rows[0]["D_Finalized"];
+			}
+			dataTable.Dispose();
+			return num >= 0 && num == 1;
+		}
+
+		internal int IsDocNumberValid(int IdOfHolder, string CompanyId, string FinanceYearCode, string DocumentNumber, out string DocDateString)
+		{
+			string text = " ";
+			DocDateString = string.Empty;
+			text += " SELECT AccDocument.D_No, AccDocument.D_Date ,Convert(int,D_Finalized) As D_Finalized, COUNT(AccDocumentDetail.FK_Document) AS documentrowcount ";
+			text += " FROM AccDocumentDetail RIGHT OUTER JOIN ";
+			text += "               AccDocument INNER JOIN ";
+			text += "                          HolderInfo INNER JOIN ";
+			text += "                          Company ON HolderInfo.ID_Holder = Company.ID_Holder ON AccDocument.FK_Company = Company.C_Code ON AccDocumentDetail.FK_Document = AccDocument.D_No AND ";
+			text += "                          AccDocumentDetail.FK_FinanceYear = AccDocument.FK_FinanceYear AND AccDocumentDetail.FK_Company = AccDocument.FK_Company ";
+			text = text + " WHERE(AccDocument.D_No = @DocumentNumber) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(AccDocument.FK_Company = @CompanyId) AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
+			text += " GROUP BY AccDocument.D_No, AccDocument.D_Date,D_Finalized ";
+			DataTable dataTable = this.ExecuteReaderSqlStr(text, TextParameter("@DocumentNumber", DocumentNumber), TextParameter("@FinanceYearCode", FinanceYearCode), TextParameter("@CompanyId", CompanyId));
+			int result;
+			if (dataTable == null)
+			{
+				dataTable.Dispose();
+				result = -1;
+			}
+			else if (dataTable.Rows.Count == 0)
+			{
+				result = -2;
+			}
+			else if (dataTable.Rows.Count > 1)
+			{
+				result = -3;
+			}
+			else
+			{
+				if ((int)dataTable.Rows[0]["D_Finalized"] == 1)
+				{
+					result = -100000000 + (int)dataTable.Rows[0]["documentrowcount"];
+				}
+				else
+				{
+					result = (int)dataTable.Rows[0]["documentrowcount"];
+				}
+				DocDateString = dataTable.Rows[0]["D_Date"].ToString();
+			}
+			dataTable.Dispose();
+			return result;
+		}
+
+		internal int IsRowOfDocumentValid(int IdOfHolder, string CompanyId, string FinanceYearCode, string DocumentNumber, string rowNumberOfDocument)
+		{
+			int result = 0;
+			string text = "";
+			text += " SELECT AccDocument.D_No, AccDocument.D_Date, AccDocumentDetail.DD_RowNo ";
+			text += "  FROM   AccDocumentDetail INNER JOIN ";
+			text += "         AccDocument INNER JOIN ";
+			text += "         HolderInfo INNER JOIN ";
+			text += "         Company ON HolderInfo.ID_Holder = Company.ID_Holder ON AccDocument.FK_Company = Company.C_Code ON AccDocumentDetail.FK_Document = AccDocument.D_No AND ";
+			text += "         AccDocumentDetail.FK_FinanceYear = AccDocument.FK_FinanceYear AND AccDocumentDetail.FK_Company = AccDocument.FK_Company ";
+			text = text + " WHERE(AccDocument.D_No = @DocumentNumber) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(AccDocument.FK_Company = @CompanyId) AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") AND(AccDocumentDetail.DD_RowNo = @RowNumberOfDocument) ";
+			DataTable dataTable = this.ExecuteReaderSqlStr(text, TextParameter("@DocumentNumber", DocumentNumber), TextParameter("@FinanceYearCode", FinanceYearCode), TextParameter("@CompanyId", CompanyId), TextParameter("@RowNumberOfDocument", rowNumberOfDocument));
+			if (dataTable == null)
+			{
+				dataTable.Dispose();
+				result = -1;
+			}
+			else if (dataTable.Rows.Count == 0)
+			{
+				result = -2;
+			}
+			else if (dataTable.Rows.Count > 1)
+			{
+				result = -3;
+			}
+			else
+			{
+				result = int.Parse(dataTable.Rows[0]["DD_RowNo"].ToString());
+			}
+			dataTable.Dispose();
+			return result;
+		}
+
+		internal string IsUserNameExist(string userName)
+		{
+			return "OK";
+		}
+
+		internal string IsUserNameValid(string userName)
+		{
+			return "OK";
+		}
+
+		internal string IsEmailValid(string EmailAddress)
+		{
+			return "OK";
+		}
+
+		internal string IsEmailExist(string EmailAddress)
+		{
+			return "OK";
+		}
+
+		internal string IsHolderExist(string HolderIdentity)
+		{
+			string variable = this.ExecQueryOneResult("Select Convert(nvarchar(20), [ID_Holder]) As ID_Holder from HolderInfo Where (HO_Email=@HolderIdentity) ", TextParameter("@HolderIdentity", HolderIdentity));
+			if (string.IsNullOrEmpty(variable))
+			{
+				return "None";
+			}
+			return "شناسه وارد شده تکراری است از عبارت دیگری استفاده کنید";
+		}
+
+		internal long CreateInstanceOfCookie(string CurrentSessionStr, string CurrenthttpSessionStr, string browserName)
+		{
+			long result = 0L;
+			SqlParameter value = new SqlParameter
+			{
+				ParameterName = "@BR_SESION",
+				Value = CurrentSessionStr,
+				DbType = DbType.String
+			};
+			SqlParameter value2 = new SqlParameter
+			{
+				ParameterName = "@BR_COMPANY",
+				Value = "Acc4Client",
+				DbType = DbType.String
+			};
+			SqlParameter value3 = new SqlParameter
+			{
+				ParameterName = "@BR_FINANCE",
+				Value = CurrenthttpSessionStr,
+				DbType = DbType.String
+			};
+			SqlParameter value4 = new SqlParameter
+			{
+				ParameterName = "@BR_P1",
+				Value = browserName,
+				DbType = DbType.String
+			};
+			SqlParameter value5 = new SqlParameter
+			{
+				ParameterName = "@BR_P2",
+				Value = "Acc4Client",
+				DbType = DbType.String
+			};
+			SqlParameter value6 = new SqlParameter
+			{
+				ParameterName = "@BR_P3",
+				Value = browserName,
+				DbType = DbType.String
+			};
+			SqlParameter value7 = new SqlParameter
+			{
+				ParameterName = "@retIdOfInstance",
+				Direction = ParameterDirection.Output,
+				DbType = DbType.Int64
+			};
+			string text = "dbo.CreateInstanceCookieManager";
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(text, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						sqlCommand.CommandType = CommandType.StoredProcedure;
+						sqlCommand.Parameters.Add(value);
+						sqlCommand.Parameters.Add(value2);
+						sqlCommand.Parameters.Add(value3);
+						sqlCommand.Parameters.Add(value4);
+						sqlCommand.Parameters.Add(value5);
+						sqlCommand.Parameters.Add(value6);
+						sqlCommand.Parameters.Add(value7);
+						result = (long)sqlCommand.ExecuteNonQuery();
+						result = long.Parse(sqlCommand.Parameters["@retIdOfInstance"].Value.ToString());
+					}
+					catch (Exception ex)
+					{
+						Console.WriteLine("Lock Exception Type: {0}", ex.GetType());
+						Console.WriteLine("Lock  Message: {0}", ex.Message);
+					}
+				}
+			}
+			return result;
+		}
+
+		internal int CreateCustomerInDb(string CurrentSessionStr, string P1, int P2, string P3, string E1, int E2, string E3)
+		{
+			int result = 0;
+			SqlParameter value = new SqlParameter
+			{
+				ParameterName = "@BR_SESION",
+				Value = CurrentSessionStr,
+				DbType = DbType.String
+			};
+			SqlParameter value2 = new SqlParameter
+			{
+				ParameterName = "@BR_P1",
+				Value = P1,
+				DbType = DbType.String
+			};
+			SqlParameter value3 = new SqlParameter
+			{
+				ParameterName = "@BR_P2",
+				Value = P2,
+				DbType = DbType.Int32
+			};
+			SqlParameter value4 = new SqlParameter
+			{
+				ParameterName = "@BR_P3",
+				Value = P3,
+				DbType = DbType.String
+			};
+			SqlParameter value5 = new SqlParameter
+			{
+				ParameterName = "@BR_E1",
+				Value = E1,
+				DbType = DbType.String
+			};
+			SqlParameter value6 = new SqlParameter
+			{
+				ParameterName = "@BR_E2",
+				Value = E2,
+				DbType = DbType.Int32
+			};
+			SqlParameter value7 = new SqlParameter
+			{
+				ParameterName = "@BR_E3",
+				Value = E3,
+				DbType = DbType.String
+			};
+			SqlParameter value8 = new SqlParameter
+			{
+				ParameterName = "@retCalcObject",
+				Direction = ParameterDirection.Output,
+				DbType = DbType.Int32
+			};
+			string text = "dbo.CreateCustomerInDb";
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(text, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						sqlCommand.CommandType = CommandType.StoredProcedure;
+						sqlCommand.Parameters.Add(value);
+						sqlCommand.Parameters.Add(value2);
+						sqlCommand.Parameters.Add(value3);
+						sqlCommand.Parameters.Add(value4);
+						sqlCommand.Parameters.Add(value5);
+						sqlCommand.Parameters.Add(value6);
+						sqlCommand.Parameters.Add(value7);
+						sqlCommand.Parameters.Add(value8);
+						result = sqlCommand.ExecuteNonQuery();
+						result = int.Parse(sqlCommand.Parameters["@retCalcObject"].Value.ToString());
+					}
+					catch (Exception ex)
+					{
+						Console.WriteLine("Lock Exception Type: {0}", ex.GetType());
+						Console.WriteLine("Lock  Message: {0}", ex.Message);
+					}
+				}
+			}
+			return result;
+		}
+
+		internal string CreateOrChangeCompanyInDb(string CurrentSessionStr, string CompanyId, int IdHolder, string P1, string P2, string P3, string E1, string E2, string E3, string T1, string T2, string T3, string D1, int NewOrEdit, int company_will_active)
+		{
+			string text = "";
+			SqlParameter value = new SqlParameter
+			{
+				ParameterName = "@BR_SESION",
+				Value = CurrentSessionStr,
+				DbType = DbType.String
+			};
+			SqlParameter value2 = new SqlParameter
+			{
+				ParameterName = "@BR_CO",
+				Value = CompanyId,
+				DbType = DbType.String
+			};
+			SqlParameter value3 = new SqlParameter
+			{
+				ParameterName = "@BR_HO",
+				Value = IdHolder,
+				DbType = DbType.Int32
+			};
+			SqlParameter value4 = new SqlParameter
+			{
+				ParameterName = "@BR_P1",
+				Value = P1,
+				DbType = DbType.String
+			};
+			SqlParameter value5 = new SqlParameter
+			{
+				ParameterName = "@BR_P2",
+				Value = P2,
+				DbType = DbType.String
+			};
+			SqlParameter value6 = new SqlParameter
+			{
+				ParameterName = "@BR_P3",
+				Value = P3,
+				DbType = DbType.String
+			};
+			SqlParameter value7 = new SqlParameter
+			{
+				ParameterName = "@BR_E1",
+				Value = E1,
+				DbType = DbType.String
+			};
+			SqlParameter value8 = new SqlParameter
+			{
+				ParameterName = "@BR_E2",
+				Value = E2,
+				DbType = DbType.String
+			};
+			SqlParameter value9 = new SqlParameter
+			{
+				ParameterName = "@BR_E3",
+				Value = E3,
+				DbType = DbType.String
+			};
+			SqlParameter value10 = new SqlParameter
+			{
+				ParameterName = "@BR_T1",
+				Value = T1,
+				DbType = DbType.String
+			};
+			SqlParameter value11 = new SqlParameter
+			{
+				ParameterName = "@BR_T2",
+				Value = T2,
+				DbType = DbType.String
+			};
+			SqlParameter value12 = new SqlParameter
+			{
+				ParameterName = "@BR_T3",
+				Value = T3,
+				DbType = DbType.String
+			};
+			SqlParameter value13 = new SqlParameter
+			{
+				ParameterName = "@BR_D1",
+				Value = D1,
+				DbType = DbType.String
+			};
+			SqlParameter value14 = new SqlParameter
+			{
+				ParameterName = "@BR_D2",
+				Value = NewOrEdit,
+				DbType = DbType.Int32
+			};
+			SqlParameter value15 = new SqlParameter
+			{
+				ParameterName = "@BR_D3",
+				Value = company_will_active,
+				DbType = DbType.Int32
+			};
+			SqlParameter value16 = new SqlParameter
+			{
+				ParameterName = "@retCalcObject",
+				Direction = ParameterDirection.Output,
+				DbType = DbType.String,
+				Size = 100
+			};
+			string text2 = "dbo.CompanyCommandInDb";
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(text2, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						sqlCommand.CommandType = CommandType.StoredProcedure;
+						sqlCommand.Parameters.Add(value);
+						sqlCommand.Parameters.Add(value2);
+						sqlCommand.Parameters.Add(value3);
+						sqlCommand.Parameters.Add(value4);
+						sqlCommand.Parameters.Add(value5);
+						sqlCommand.Parameters.Add(value6);
+						sqlCommand.Parameters.Add(value7);
+						sqlCommand.Parameters.Add(value8);
+						sqlCommand.Parameters.Add(value9);
+						sqlCommand.Parameters.Add(value10);
+						sqlCommand.Parameters.Add(value11);
+						sqlCommand.Parameters.Add(value12);
+						sqlCommand.Parameters.Add(value13);
+						sqlCommand.Parameters.Add(value14);
+						sqlCommand.Parameters.Add(value15);
+						sqlCommand.Parameters.Add(value16);
+						sqlCommand.ExecuteNonQuery();
+						text = sqlCommand.Parameters["@retCalcObject"].Value.ToString();
+					}
+					catch (Exception ex)
+					{
+						Console.WriteLine("Lock Exception Type: {0}", ex.GetType());
+						Console.WriteLine("Lock  Message: {0}", ex.Message);
+					}
+				}
+			}
+			return text;
+		}
+
+		internal int InternalSetLockedOrFreeObject(int LockedOrFreeObject, string CurrentSessionStr, string CurrentDocumentNo, string CurrentRowNo, string UserId, string CurrentCompanyId, string CurrentFinanceYear, string TableNameStr, string FieldValue1, string FieldValue2, string FieldValue3)
+		{
+			int result = 0;
+			if (string.IsNullOrEmpty(CurrentRowNo))
+			{
+				CurrentRowNo = "-1";
+			}
+			else if (int.Parse(CurrentRowNo) == 0)
+			{
+				CurrentRowNo = "-1";
+			}
+			SqlParameter value = new SqlParameter
+			{
+				ParameterName = "@BR_HAVETOLOCKORUNLOCL",
+				Value = LockedOrFreeObject,
+				DbType = DbType.Int32
+			};
+			SqlParameter value2 = new SqlParameter
+			{
+				ParameterName = "@BR_UCODE",
+				Value = UserId,
+				DbType = DbType.String
+			};
+			SqlParameter value3 = new SqlParameter
+			{
+				ParameterName = "@BR_COMPANY",
+				Value = CurrentCompanyId,
+				DbType = DbType.String
+			};
+			SqlParameter value4 = new SqlParameter
+			{
+				ParameterName = "@BR_FINANCE",
+				Value = CurrentFinanceYear,
+				DbType = DbType.String
+			};
+			SqlParameter value5 = new SqlParameter
+			{
+				ParameterName = "@retCalcObject",
+				Direction = ParameterDirection.Output,
+				DbType = DbType.Int32
+			};
+			string text;
+			if (!string.IsNullOrEmpty(CurrentSessionStr))
+			{
+				text = "dbo.SetLockedDocObjectDb";
+			}
+			else
+			{
+				text = "dbo.SetLockedObjectDbRecord";
+			}
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(text, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						sqlCommand.CommandType = CommandType.StoredProcedure;
+						if (!string.IsNullOrEmpty(CurrentSessionStr))
+						{
+							SqlParameter value6 = new SqlParameter
+							{
+								ParameterName = "@BR_DOCNO",
+								Value = CurrentDocumentNo,
+								DbType = DbType.String
+							};
+							SqlParameter value7 = new SqlParameter
+							{
+								ParameterName = "@BR_DDROWNO",
+								Value = int.Parse(CurrentRowNo),
+								DbType = DbType.Int32
+							};
+							SqlParameter value8 = new SqlParameter
+							{
+								ParameterName = "@BR_SESION",
+								Value = CurrentSessionStr,
+								DbType = DbType.String
+							};
+							sqlCommand.Parameters.Add(value);
+							sqlCommand.Parameters.Add(value8);
+							sqlCommand.Parameters.Add(value3);
+							sqlCommand.Parameters.Add(value4);
+							sqlCommand.Parameters.Add(value6);
+							sqlCommand.Parameters.Add(value7);
+							sqlCommand.Parameters.Add(value2);
+							sqlCommand.Parameters.Add(value5);
+						}
+						else
+						{
+							SqlParameter value9 = new SqlParameter
+							{
+								ParameterName = "@TABLENAMEStr",
+								Value = TableNameStr,
+								DbType = DbType.String
+							};
+							SqlParameter value10 = new SqlParameter
+							{
+								ParameterName = "@InIdFieldNameStr",
+								Value = FieldValue1,
+								DbType = DbType.String
+							};
+							SqlParameter value11 = new SqlParameter
+							{
+								ParameterName = "@InIdFieldNameStr1",
+								Value = FieldValue2,
+								DbType = DbType.String
+							};
+							SqlParameter value12 = new SqlParameter
+							{
+								ParameterName = "@InIdFieldNameStr2",
+								Value = FieldValue3,
+								DbType = DbType.String
+							};
+							sqlCommand.Parameters.Add(value);
+							sqlCommand.Parameters.Add(value3);
+							sqlCommand.Parameters.Add(value4);
+							sqlCommand.Parameters.Add(value2);
+							sqlCommand.Parameters.Add(value9);
+							sqlCommand.Parameters.Add(value10);
+							sqlCommand.Parameters.Add(value11);
+							sqlCommand.Parameters.Add(value12);
+							sqlCommand.Parameters.Add(value5);
+						}
+						result = sqlCommand.ExecuteNonQuery();
+						result = int.Parse(sqlCommand.Parameters["@retCalcObject"].Value.ToString());
+					}
+					catch (Exception ex)
+					{
+						Console.WriteLine("Lock Exception Type: {0}", ex.GetType());
+						Console.WriteLine("Lock  Message: {0}", ex.Message);
+					}
+				}
+			}
+			return result;
+		}
+
+		internal int InternalIsLockedObjectOrNot(string CurrentSessionStr, string CurrentDocumentNo, string CurrentRowNo, string UserId, string CurrentCompanyId, string CurrentFinanceYear, string TableNameStr, string FieldValue1, string FieldValue2, string FieldValue3)
+		{
+			string text = "0";
+			if (string.IsNullOrEmpty(CurrentRowNo))
+			{
+				CurrentRowNo = "-1";
+			}
+			else if (int.Parse(CurrentRowNo) == 0)
+			{
+				CurrentRowNo = "-1";
+			}
+			SqlParameter value = new SqlParameter
+			{
+				ParameterName = "@BR_UCODE",
+				Value = UserId,
+				DbType = DbType.String
+			};
+			SqlParameter value2 = new SqlParameter
+			{
+				ParameterName = "@BR_COMPANY",
+				Value = CurrentCompanyId,
+				DbType = DbType.String
+			};
+			SqlParameter value3 = new SqlParameter
+			{
+				ParameterName = "@BR_FINANCE",
+				Value = CurrentFinanceYear,
+				DbType = DbType.String
+			};
+			string commandText;
+			if (!string.IsNullOrEmpty(CurrentSessionStr))
+			{
+				commandText = "Select dbo.getStatusOfLockDocObjectDB(@BR_SESIONID,@BR_COMPANY,@BR_FINANCE,@BR_DOCNO,@BR_DDROWNO,@BR_UCODE)  As IsRowOrDocLocked ";
+			}
+			else
+			{
+				commandText = "Select dbo.getStatusOfLockObject(@BR_COMPANY,@BR_FINANCE,@BR_UCODE,@TABLENAMEStr,@InIdFieldNameStr,@InIdFieldNameStr1,@InIdFieldNameStr2)  As IsRowOrDocLocked ";
+			}
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(commandText, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						sqlCommand.CommandType = CommandType.Text;
+						if (!string.IsNullOrEmpty(CurrentSessionStr))
+						{
+							SqlParameter value4 = new SqlParameter
+							{
+								ParameterName = "@BR_DOCNO",
+								Value = CurrentDocumentNo,
+								DbType = DbType.String
+							};
+							SqlParameter value5 = new SqlParameter
+							{
+								ParameterName = "@BR_DDROWNO",
+								Value = int.Parse(CurrentRowNo),
+								DbType = DbType.Int32
+							};
+							SqlParameter value6 = new SqlParameter
+							{
+								ParameterName = "@BR_SESIONID",
+								Value = CurrentSessionStr,
+								DbType = DbType.String
+							};
+							sqlCommand.Parameters.Add(value6);
+							sqlCommand.Parameters.Add(value2);
+							sqlCommand.Parameters.Add(value3);
+							sqlCommand.Parameters.Add(value4);
+							sqlCommand.Parameters.Add(value5);
+							sqlCommand.Parameters.Add(value);
+						}
+						else
+						{
+							SqlParameter value7 = new SqlParameter
+							{
+								ParameterName = "@TABLENAMEStr",
+								Value = TableNameStr,
+								DbType = DbType.String
+							};
+							SqlParameter value8 = new SqlParameter
+							{
+								ParameterName = "@InIdFieldNameStr",
+								Value = FieldValue1,
+								DbType = DbType.String
+							};
+							SqlParameter value9 = new SqlParameter
+							{
+								ParameterName = "@InIdFieldNameStr1",
+								Value = FieldValue2,
+								DbType = DbType.String
+							};
+							SqlParameter value10 = new SqlParameter
+							{
+								ParameterName = "@InIdFieldNameStr2",
+								Value = FieldValue3,
+								DbType = DbType.String
+							};
+							sqlCommand.Parameters.Add(value2);
+							sqlCommand.Parameters.Add(value3);
+							sqlCommand.Parameters.Add(value);
+							sqlCommand.Parameters.Add(value7);
+							sqlCommand.Parameters.Add(value8);
+							sqlCommand.Parameters.Add(value9);
+							sqlCommand.Parameters.Add(value10);
+						}
+						text = (string)sqlCommand.ExecuteScalar();
+					}
+					catch
+					{
+					}
+				}
+			}
+			return int.Parse(text);
+		}
+
+		internal string GetLastActiveSession(string CurrenthttpSession)
+		{
+			string result = "";
+			SqlParameter value = new SqlParameter
+			{
+				ParameterName = "@BR_SESSION",
+				Value = CurrenthttpSession,
+				DbType = DbType.String
+			};
+			SqlParameter value2 = new SqlParameter
+			{
+				ParameterName = "@retResultValue",
+				Direction = ParameterDirection.Output,
+				DbType = DbType.String
+			};
+			SqlParameter value3 = new SqlParameter
+			{
+				ParameterName = "@retIntResultValue",
+				Direction = ParameterDirection.Output,
+				DbType = DbType.Int32
+			};
+			string cmdText = "dbo.IsUserAuthenticatedAcc";
+			using (SqlConnection sqlConnection = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(cmdText, sqlConnection))
+				{
+					try
+					{
+						sqlConnection.Open();
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						sqlCommand.CommandType = CommandType.StoredProcedure;
+						sqlCommand.Parameters.Add(value);
+						sqlCommand.Parameters.Add(value2);
+						sqlCommand.Parameters.Add(value3);
+						sqlCommand.ExecuteNonQuery();
+						if (int.Parse(sqlCommand.Parameters["@retIntResultValue"].Value.ToString()) == 1)
+						{
+							result = sqlCommand.Parameters["@retResultValue"].Value.ToString();
+						}
+						sqlConnection.Close();
+					}
+					catch (Exception ex)
+					{
+						Console.WriteLine("Lock Exception Type: {0}", ex.GetType());
+						Console.WriteLine("Lock  Message: {0}", ex.Message);
+						return "";
+					}
+				}
+			}
+			return result;
+		}
+
+		internal string ExecuteAccSPWithParametersAndReturnString(string commandText, params string[] parameters)
+		{
+			long num = 0L;
+			string text = string.Empty;
+			string text2 = string.Empty;
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(commandText, this.cnn))
+				{
+					try
+					{
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						sqlCommand.CommandType = CommandType.StoredProcedure;
+						if (parameters != null && parameters.Length > 0)
+						{
+							for (int i = 0; i <= parameters.Length - 1; i += 4)
+							{
+								SqlParameter sqlParameter = new SqlParameter
+								{
+									ParameterName = "@" + parameters[i],
+									DbType = (DbType)int.Parse(parameters[i + 1])
+								};
+								if (parameters[i + 2] == "OUT")
+								{
+									sqlParameter.Direction = ParameterDirection.Output;
+									text2 = "@" + parameters[i];
+									if (parameters[i + 1] == "16")
+									{
+										sqlParameter.Size = int.Parse(parameters[i + 3]);
+									}
+								}
+								else if (parameters[i + 3] == null || parameters[i + 3].ToLower() == "null")
+								{
+									sqlParameter.Value = DBNull.Value;
+								}
+								else
+								{
+									switch (sqlParameter.DbType)
+									{
+									case DbType.String:
+										sqlParameter.Value = parameters[i + 3];
+										break;
+									case DbType.Int32:
+										sqlParameter.Value = int.Parse(parameters[i + 3]);
+										break;
+									case DbType.Int64:
+										sqlParameter.Value = long.Parse(parameters[i + 3]);
+										break;
+									case DbType.Boolean:
+										sqlParameter.Value = bool.Parse(parameters[i + 3]);
+										break;
+									case DbType.Byte:
+										sqlParameter.Value = byte.Parse(parameters[i + 3]);
+										break;
+									case DbType.Date:
+										sqlParameter.Value = DateTime.Parse(parameters[i + 3]);
+										break;
+									case DbType.DateTime2:
+										sqlParameter.Value = DateTime.Parse(parameters[i + 3]);
+										break;
+									case DbType.Guid:
+										sqlParameter.Value = Guid.Parse(parameters[i + 3]);
+										break;
+									}
+								}
+								if (sqlParameter == null)
+								{
+									throw new Exception("Not support parameter type");
+								}
+								sqlCommand.Parameters.Add(sqlParameter);
+							}
+						}
+						try
+						{
+							this.cnn.Open();
+							sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+							sqlCommand.CommandType = CommandType.StoredProcedure;
+
+							num = sqlCommand.ExecuteNonQuery();
+							if (!string.IsNullOrEmpty(text2))
+							{
+								text = sqlCommand.Parameters[text2].Value.ToString();
+							}
+							else
+							{
+								text = num.ToString();
+							}
+						}
+						catch (Exception ex)
+						{
+							Console.WriteLine("Lock Exception Type: {0}", ex.GetType());
+							Console.WriteLine("Lock  Message: {0}", ex.Message);
+						}
+					}
+					catch (Exception ex2)
+					{
+						Console.WriteLine("Lock Exception Type: {0}", ex2.GetType());
+						Console.WriteLine("Lock  Message: {0}", ex2.Message);
+					}
+				}
+			}
+			return text;
+		}
+
+		internal DataTable ExecuteAccStoredProcedureWithStringParameters(string commandText, params string[] parameters)
+		{
+			DataTable dataTable = new DataTable();
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(commandText, this.cnn))
+				{
+					try
+					{
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						sqlCommand.CommandType = CommandType.StoredProcedure;
+						if (parameters != null && parameters.Length > 0)
+						{
+							for (int i = 0; i <= parameters.Length - 1; i += 4)
+							{
+								SqlParameter sqlParameter = new SqlParameter
+								{
+									ParameterName = "@" + parameters[i],
+									DbType = (DbType)int.Parse(parameters[i + 1])
+								};
+								if (parameters[i + 2] == "OUT")
+								{
+									sqlParameter.Direction = ParameterDirection.Output;
+									if (parameters[i + 1] == "16")
+									{
+										sqlParameter.Size = int.Parse(parameters[i + 3]);
+									}
+								}
+								else if (parameters[i + 3] == null || parameters[i + 3].ToLower() == "null")
+								{
+									sqlParameter.Value = DBNull.Value;
+								}
+								else
+								{
+									switch (sqlParameter.DbType)
+									{
+									case DbType.String:
+										sqlParameter.Value = parameters[i + 3];
+										break;
+									case DbType.Int32:
+										sqlParameter.Value = int.Parse(parameters[i + 3]);
+										break;
+									case DbType.Int64:
+										sqlParameter.Value = long.Parse(parameters[i + 3]);
+										break;
+									case DbType.Boolean:
+										sqlParameter.Value = bool.Parse(parameters[i + 3]);
+										break;
+									case DbType.Byte:
+										sqlParameter.Value = byte.Parse(parameters[i + 3]);
+										break;
+									case DbType.Date:
+										sqlParameter.Value = DateTime.Parse(parameters[i + 3]);
+										break;
+									case DbType.DateTime2:
+										sqlParameter.Value = DateTime.Parse(parameters[i + 3]);
+										break;
+									case DbType.Guid:
+										sqlParameter.Value = Guid.Parse(parameters[i + 3]);
+										break;
+									}
+								}
+								if (sqlParameter == null)
+								{
+									throw new Exception("Not support parameter type");
+								}
+								sqlCommand.Parameters.Add(sqlParameter);
+							}
+						}
+						this.cnn.Open();
+						using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
+						{
+							if (sqlDataReader.HasRows)
+							{
+								dataTable.Load(sqlDataReader);
+							}
+
+							if (!sqlDataReader.IsClosed)
+							{
+								sqlDataReader.Close();
+							}
+						}
+						this.cnn.Close();
+					}
+					catch (Exception ex)
+					{
+						Console.WriteLine("Lock Exception Type: {0}", ex.GetType());
+						Console.WriteLine("Lock  Message: {0}", ex.Message);
+					}
+				}
+			}
+			return dataTable;
+		}
+
+		internal DataTable ExecuteAccStoredProcedureList(string commandText, params object[] parameters)
+		{
+			DataTable dataTable = new DataTable();
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(commandText, this.cnn))
+				{
+					try
+					{
+						this.cnn.Open();
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						sqlCommand.CommandType = CommandType.StoredProcedure;
+						if (parameters != null && parameters.Length > 0)
+						{
+							for (int i = 0; i <= parameters.Length - 1; i++)
+							{
+								SqlParameter sqlParameter = parameters[i] as SqlParameter;
+								if (sqlParameter == null)
+								{
+									throw new Exception("Not support parameter type");
+								}
+								sqlCommand.Parameters.Add(sqlParameter);
+							}
+						}
+
+						using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
+						{
+							if (sqlDataReader.HasRows)
+							{
+								dataTable.Load(sqlDataReader);
+							}
+
+							if (!sqlDataReader.IsClosed)
+							{
+								sqlDataReader.Close();
+							}
+						}
+						this.cnn.Close();
+					}
+					catch (Exception ex)
+					{
+						Console.WriteLine("Lock Exception Type: {0}", ex.GetType());
+						Console.WriteLine("Lock  Message: {0}", ex.Message);
+					}
+				}
+			}
+			return dataTable;
+		}
+
+        internal int InsertUpdateDeleteMappingItems(string StringParameters, string objName)
+        {
+            int retResulte = 1;
+
+            using (DataContext dc = new DataContext(connStr()))
+            {
+                try
+                {
+                    string IUDDoing = StringParameters.Split(new string[] { "::BR::" }, StringSplitOptions.None)[0];
+                    string customerOrPermissionIdOrGuid = StringParameters.Split(new string[] { "::BR::" }, StringSplitOptions.None)[1];
+                    string CustomerGuidOrId = StringParameters.Split(new string[] { "::BR::" }, StringSplitOptions.None)[2];
+                    string idForRoleMapping = StringParameters.Split(new string[] { "::BR::" }, StringSplitOptions.None)[3];
+                    string newidForRoleMapping = StringParameters.Split(new string[] { "::BR::" }, StringSplitOptions.None)[4];
+                    string newidForCustomerMapping = StringParameters.Split(new string[] { "::BR::" }, StringSplitOptions.None)[5];
+
+                    if (objName == "Customer_CustomerRole_Mapping" || objName == "CustomerRole")
+                    {
+                        Customer uCustomer = new Customer();
+                        if (customerOrPermissionIdOrGuid == "Number")
+                        {
+                            uCustomer = dc.Customers.Single(u => u.Id == int.Parse(CustomerGuidOrId));
+                        }
+                        else if (customerOrPermissionIdOrGuid == "NeddToFind")
+                        {
+                            uCustomer = dc.Customers.Single(u => u.CustomerGuid == Guid.Parse(CustomerGuidOrId));
+                        }
+
+                        CustomerRole uCustomerRole = new CustomerRole();
+                        uCustomerRole = dc.CustomerRoles.Single(u => u.Id == int.Parse(idForRoleMapping));
+
+                        if (uCustomer != null && uCustomerRole != null && uCustomer.Id > 0 && uCustomerRole.Id > 0)
+                        {
+                            Customer_CustomerRole_Mapping cuCustomer_CustomerRole_Mapping = new Customer_CustomerRole_Mapping();
+                            if (IUDDoing.ToLower() == "insert")
+                            {                                
+                                cuCustomer_CustomerRole_Mapping.Customer_Id = uCustomer.Id;
+                                cuCustomer_CustomerRole_Mapping.CustomerRole_Id = uCustomerRole.Id;
+                                dc.Customer_CustomerRole_Mappings.InsertOnSubmit(cuCustomer_CustomerRole_Mapping);
+                            }
+                            else if (IUDDoing.ToLower() == "delete")
+                            {
+                                cuCustomer_CustomerRole_Mapping = dc.Customer_CustomerRole_Mappings.Single(u => u.CustomerRole_Id == uCustomerRole.Id && u.Customer_Id == uCustomer.Id);
+                                dc.Customer_CustomerRole_Mappings.DeleteOnSubmit(cuCustomer_CustomerRole_Mapping);
+                            }
+                            else if (IUDDoing.ToLower() == "update")
+                            {
+                                Customer niewuCustomer = new Customer();
+                                niewuCustomer = dc.Customers.Single(u => u.Id == int.Parse(newidForCustomerMapping));
+
+                                if (niewuCustomer != null && niewuCustomer.Id > 0)
+                                {
+                                    CustomerRole niewuCustomerRole = new CustomerRole();
+                                    niewuCustomerRole = dc.CustomerRoles.Single(u => u.Id == int.Parse(newidForRoleMapping)); ;
+
+                                    if (niewuCustomerRole != null && niewuCustomerRole.Id > 0)
+                                    {
+                                        string deletingOne = "Delete::BR::Number::BR::" + uCustomer.Id + "::BR::" + uCustomerRole.Id + "::BR::0::BR::0";
+                                        string insertingOne = "Insert::BR::Number::BR::" + niewuCustomer.Id + "::BR::" + niewuCustomerRole.Id + "::BR::0::BR::0";
+
+                                        InsertUpdateDeleteMappingItems(deletingOne, objName);
+                                        InsertUpdateDeleteMappingItems(insertingOne, objName);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    else if (objName == "PermissionRecord_Role_Mapping" || objName == "PermissionRecord")
+                    {
+                        PermissionRecord pPermissionRecord = new PermissionRecord();
+                        if (customerOrPermissionIdOrGuid == "Number")
+                        {
+                            pPermissionRecord = dc.PermissionRecords.Single(u => u.Id == int.Parse(CustomerGuidOrId));
+                        }
+
+                        CustomerRole pCustomerRole = new CustomerRole();
+                        pCustomerRole = dc.CustomerRoles.Single(u => u.Id == int.Parse(idForRoleMapping));
+
+                        if (pPermissionRecord != null && pCustomerRole != null && pPermissionRecord.Id > 0 && pCustomerRole.Id > 0)
+                        {
+                            PermissionRecord_Role_Mapping cPermissionRecord_Role_Mapping = new PermissionRecord_Role_Mapping();
+                            if (IUDDoing.ToLower() == "insert")
+                            {
+                                cPermissionRecord_Role_Mapping.PermissionRecord_Id = pPermissionRecord.Id;
+                                cPermissionRecord_Role_Mapping.CustomerRole_Id = pCustomerRole.Id;
+                                dc.PermissionRecord_Role_Mappings.InsertOnSubmit(cPermissionRecord_Role_Mapping);
+                            }
+                            else if (IUDDoing.ToLower() == "delete")
+                            {
+                                cPermissionRecord_Role_Mapping = dc.PermissionRecord_Role_Mappings.Single(u => u.CustomerRole_Id == pCustomerRole.Id && u.PermissionRecord_Id == pPermissionRecord.Id);
+                                dc.PermissionRecord_Role_Mappings.DeleteOnSubmit(cPermissionRecord_Role_Mapping);
+                            }
+                            else if (IUDDoing.ToLower() == "update")
+                            {
+                                PermissionRecord niewpPermissionRecord = new PermissionRecord();
+                                niewpPermissionRecord = dc.PermissionRecords.Single(u => u.Id == int.Parse(newidForCustomerMapping));
+
+                                if (niewpPermissionRecord != null && niewpPermissionRecord.Id > 0)
+                                {
+                                    CustomerRole niewpCustomerRole = new CustomerRole();
+                                    niewpCustomerRole = dc.CustomerRoles.Single(u => u.Id == int.Parse(newidForRoleMapping));
+
+                                    if (niewpCustomerRole != null && niewpCustomerRole.Id > 0)
+                                    {
+                                        string deletingOne = "Delete::BR::Number::BR::" + pPermissionRecord.Id + "::BR::" + pCustomerRole.Id + "::BR::0::BR::0";
+                                        string insertingOne = "Insert::BR::Number::BR::" + niewpPermissionRecord.Id + "::BR::" + niewpCustomerRole.Id + "::BR::0::BR::0";
+
+                                        InsertUpdateDeleteMappingItems(deletingOne, objName);
+                                        InsertUpdateDeleteMappingItems(insertingOne, objName);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    else
+                    {
+                        retResulte = -1;
+                    }
+
+                    if (retResulte == 1)
+                    {
+                        dc.SubmitChanges();
+                    }
+                }
+                catch
+                {
+                    retResulte = -1;
+                }
+            }
+
+            return retResulte;
+        }
+
+		internal int InsertIntoTableByLinQ(string itemRow, string objName)
+		{
+			int result = 1;
+			using (DataContext dataContext = new DataContext(this.connStr()))
+			{
+				try
+				{
+					switch (objName)
+					{
+					case "ScheduleTask":
+						{
+							ScheduleTask scheduleTask = new ScheduleTask();
+							scheduleTask = ToListLinq.StringToClassWithJSONNet<ScheduleTask>(itemRow);
+							dataContext.ScheduleTasks.InsertOnSubmit(scheduleTask);
+							break;
+						}
+					case "Address":
+						{
+							Address address = new Address();
+							address = ToListLinq.StringToClassWithJSONNet<Address>(itemRow);
+							dataContext.Addresses.InsertOnSubmit(address);
+							break;
+						}
+					case "AclRecord":
+						{
+							AclRecord aclRecord = new AclRecord();
+							aclRecord = ToListLinq.StringToClassWithJSONNet<AclRecord>(itemRow);
+							dataContext.AclRecords.InsertOnSubmit(aclRecord);
+							break;
+						}
+					case "ActivityLog":
+						{
+							ActivityLog activityLog = new ActivityLog();
+							activityLog = ToListLinq.StringToClassWithJSONNet<ActivityLog>(itemRow);
+							dataContext.ActivityLogs.InsertOnSubmit(activityLog);
+							break;
+						}
+					case "ActivityLogType":
+						{
+							ActivityLogType activityLogType = new ActivityLogType();
+							activityLogType = ToListLinq.StringToClassWithJSONNet<ActivityLogType>(itemRow);
+							dataContext.ActivityLogTypes.InsertOnSubmit(activityLogType);
+							break;
+						}
+					case "AddressAttribute":
+						{
+							AddressAttribute addressAttribute = new AddressAttribute();
+							addressAttribute = ToListLinq.StringToClassWithJSONNet<AddressAttribute>(itemRow);
+							dataContext.AddressAttributes.InsertOnSubmit(addressAttribute);
+							break;
+						}
+					case "AddressAttributeValue":
+						{
+							AddressAttributeValue addressAttributeValue = new AddressAttributeValue();
+							addressAttributeValue = ToListLinq.StringToClassWithJSONNet<AddressAttributeValue>(itemRow);
+							dataContext.AddressAttributeValues.InsertOnSubmit(addressAttributeValue);
+							break;
+						}
+					case "Country":
+						{
+							Country country = new Country();
+							country = ToListLinq.StringToClassWithJSONNet<Country>(itemRow);
+							dataContext.Countries.InsertOnSubmit(country);
+							break;
+						}
+					case "City":
+						{
+							City city = new City();
+							city = ToListLinq.StringToClassWithJSONNet<City>(itemRow);
+							dataContext.Cities.InsertOnSubmit(city);
+							break;
+						}
+					case "CustomerAttribute":
+						{
+							CustomerAttribute customerAttribute = new CustomerAttribute();
+							customerAttribute = ToListLinq.StringToClassWithJSONNet<CustomerAttribute>(itemRow);
+							dataContext.CustomerAttributes.InsertOnSubmit(customerAttribute);
+							break;
+						}
+					case "CustomerAttributeValue":
+						{
+							CustomerAttributeValue customerAttributeValue = new CustomerAttributeValue();
+							customerAttributeValue = ToListLinq.StringToClassWithJSONNet<CustomerAttributeValue>(itemRow);
+							dataContext.CustomerAttributeValues.InsertOnSubmit(customerAttributeValue);
+							break;
+						}
+					case "CustomerInfo":
+						{
+							CustomerInfo customerInfo = new CustomerInfo();
+							customerInfo = ToListLinq.StringToClassWithJSONNet<CustomerInfo>(itemRow);
+							dataContext.CustomerInfos.InsertOnSubmit(customerInfo);
+							break;
+						}
+					case "CustomerRole":
+						{
+							CustomerRole customerRole = new CustomerRole();
+							customerRole = ToListLinq.StringToClassWithJSONNet<CustomerRole>(itemRow);
+							dataContext.CustomerRoles.InsertOnSubmit(customerRole);
+							break;
+						}
+					case "Customer":
+						{
+							Customer customer = new Customer();
+							customer = ToListLinq.StringToClassWithJSONNet<Customer>(itemRow);
+							dataContext.Customers.InsertOnSubmit(customer);
+							break;
+						}
+					case "EmailAccount":
+						{
+							EmailAccount emailAccount = new EmailAccount();
+							emailAccount = ToListLinq.StringToClassWithJSONNet<EmailAccount>(itemRow);
+							dataContext.EmailAccounts.InsertOnSubmit(emailAccount);
+							break;
+						}
+					case "ExternalAuthenticationRecord":
+						{
+							ExternalAuthenticationRecord externalAuthenticationRecord = new ExternalAuthenticationRecord();
+							externalAuthenticationRecord = ToListLinq.StringToClassWithJSONNet<ExternalAuthenticationRecord>(itemRow);
+							dataContext.ExternalAuthenticationRecords.InsertOnSubmit(externalAuthenticationRecord);
+							break;
+						}
+					case "GenericAttribute":
+						{
+							GenericAttribute genericAttribute = new GenericAttribute();
+							genericAttribute = ToListLinq.StringToClassWithJSONNet<GenericAttribute>(itemRow);
+							dataContext.GenericAttributes.InsertOnSubmit(genericAttribute);
+							break;
+						}
+					case "Language":
+						{
+							Language language = new Language();
+							language = ToListLinq.StringToClassWithJSONNet<Language>(itemRow);
+							dataContext.Languages.InsertOnSubmit(language);
+							break;
+						}
+					case "LocaleStringResource":
+						{
+							LocaleStringResource localeStringResource = new LocaleStringResource();
+							localeStringResource = ToListLinq.StringToClassWithJSONNet<LocaleStringResource>(itemRow);
+							dataContext.LocaleStringResources.InsertOnSubmit(localeStringResource);
+							break;
+						}
+					case "LocalizedProperty":
+						{
+							LocalizedProperty localizedProperty = new LocalizedProperty();
+							localizedProperty = ToListLinq.StringToClassWithJSONNet<LocalizedProperty>(itemRow);
+							dataContext.LocalizedProperties.InsertOnSubmit(localizedProperty);
+							break;
+						}
+					case "Log":
+						{
+							Log log = new Log();
+							log = ToListLinq.StringToClassWithJSONNet<Log>(itemRow);
+							dataContext.Logs.InsertOnSubmit(log);
+							break;
+						}
+					case "MeasureDimension":
+						{
+							MeasureDimension measureDimension = new MeasureDimension();
+							measureDimension = ToListLinq.StringToClassWithJSONNet<MeasureDimension>(itemRow);
+							dataContext.MeasureDimensions.InsertOnSubmit(measureDimension);
+							break;
+						}
+					case "MeasureWeight":
+						{
+							MeasureWeight measureWeight = new MeasureWeight();
+							measureWeight = ToListLinq.StringToClassWithJSONNet<MeasureWeight>(itemRow);
+							dataContext.MeasureWeights.InsertOnSubmit(measureWeight);
+							break;
+						}
+					case "MessageTemplate":
+						{
+							MessageTemplate messageTemplate = new MessageTemplate();
+							messageTemplate = ToListLinq.StringToClassWithJSONNet<MessageTemplate>(itemRow);
+							dataContext.MessageTemplates.InsertOnSubmit(messageTemplate);
+							break;
+						}
+					case "PermissionRecord":
+						{
+							PermissionRecord permissionRecord = new PermissionRecord();
+							permissionRecord = ToListLinq.StringToClassWithJSONNet<PermissionRecord>(itemRow);
+							dataContext.PermissionRecords.InsertOnSubmit(permissionRecord);
+							break;
+						}
+					case "Picture":
+						{
+							Picture picture = new Picture();
+							picture = ToListLinq.StringToClassWithJSONNet<Picture>(itemRow);
+							dataContext.Pictures.InsertOnSubmit(picture);
+							break;
+						}
+					case "PollAnswer":
+						{
+							PollAnswer pollAnswer = new PollAnswer();
+							pollAnswer = ToListLinq.StringToClassWithJSONNet<PollAnswer>(itemRow);
+							dataContext.PollAnswers.InsertOnSubmit(pollAnswer);
+							break;
+						}
+					case "Poll":
+						{
+							Poll poll = new Poll();
+							poll = ToListLinq.StringToClassWithJSONNet<Poll>(itemRow);
+							dataContext.Polls.InsertOnSubmit(poll);
+							break;
+						}
+					case "PollVotingRecord":
+						{
+							PollVotingRecord pollVotingRecord = new PollVotingRecord();
+							pollVotingRecord = ToListLinq.StringToClassWithJSONNet<PollVotingRecord>(itemRow);
+							dataContext.PollVotingRecords.InsertOnSubmit(pollVotingRecord);
+							break;
+						}
+					case "QueuedEmail":
+						{
+							QueuedEmail queuedEmail = new QueuedEmail();
+							queuedEmail = ToListLinq.StringToClassWithJSONNet<QueuedEmail>(itemRow);
+							dataContext.QueuedEmails.InsertOnSubmit(queuedEmail);
+							break;
+						}
+					case "SearchTerm":
+						{
+							SearchTerm searchTerm = new SearchTerm();
+							searchTerm = ToListLinq.StringToClassWithJSONNet<SearchTerm>(itemRow);
+							dataContext.SearchTerms.InsertOnSubmit(searchTerm);
+							break;
+						}
+					case "Setting":
+						{
+							Setting setting = new Setting();
+							setting = ToListLinq.StringToClassWithJSONNet<Setting>(itemRow);
+							dataContext.Settings.InsertOnSubmit(setting);
+							break;
+						}
+					case "StateProvince":
+						{
+							StateProvince stateProvince = new StateProvince();
+							stateProvince = ToListLinq.StringToClassWithJSONNet<StateProvince>(itemRow);
+							dataContext.StateProvinces.InsertOnSubmit(stateProvince);
+							break;
+						}
+					case "StoreMapping":
+						{
+							StoreMapping storeMapping = new StoreMapping();
+							storeMapping = ToListLinq.StringToClassWithJSONNet<StoreMapping>(itemRow);
+							dataContext.StoreMappings.InsertOnSubmit(storeMapping);
+							break;
+						}
+					case "Store":
+						{
+							Store store = new Store();
+							store = ToListLinq.StringToClassWithJSONNet<Store>(itemRow);
+							dataContext.Stores.InsertOnSubmit(store);
+							break;
+						}
+					case "Topic":
+						{
+							Topic topic = new Topic();
+							topic = ToListLinq.StringToClassWithJSONNet<Topic>(itemRow);
+							dataContext.Topics.InsertOnSubmit(topic);
+							break;
+						}
+					case "TopicTemplate":
+						{
+							TopicTemplate topicTemplate = new TopicTemplate();
+							topicTemplate = ToListLinq.StringToClassWithJSONNet<TopicTemplate>(itemRow);
+							dataContext.TopicTemplates.InsertOnSubmit(topicTemplate);
+							break;
+						}
+					case "UrlRecord":
+						{
+							UrlRecord urlRecord = new UrlRecord();
+							urlRecord = ToListLinq.StringToClassWithJSONNet<UrlRecord>(itemRow);
+							dataContext.UrlRecords.InsertOnSubmit(urlRecord);
+							break;
+						}
+					default:
+						result = 0;
+						break;
+					}
+					if (result == 1)
+					{
+						dataContext.SubmitChanges();
+					}
+				}
+				catch (Exception)
+				{
+					result = -1;
+				}
+			}
+			return result;
+		}
+
+		internal SqlParameter ConvertStringToSqlParameter(string spstr)
+		{
+			SqlParameter sqlParameter = new SqlParameter();
+			try
+			{
+				string text = spstr.Split(new string[]
+				{
+					":BR:"
+				}, StringSplitOptions.None)[0];
+				string text2 = spstr.Split(new string[]
+				{
+					":BR:"
+				}, StringSplitOptions.None)[1];
+				string text3 = spstr.Split(new string[]
+				{
+					":BR:"
+				}, StringSplitOptions.None)[2];
+				string text4 = spstr.Split(new string[]
+				{
+					":BR:"
+				}, StringSplitOptions.None)[3];
+				string dbTypeStr = spstr.Split(new string[]
+				{
+					":BR:"
+				}, StringSplitOptions.None)[4];
+				sqlParameter.ParameterName = text;
+				sqlParameter.DbType = this.ConvertStringToDbType(dbTypeStr);
+				if (text4.ToLower() == "output")
+				{
+					sqlParameter.Direction = ParameterDirection.Output;
+				}
+				else if (text3.ToLower() == "null")
+				{
+					sqlParameter.Value = DBNull.Value;
+				}
+				else
+				{
+					switch (sqlParameter.DbType)
+					{
+					case DbType.String:
+						sqlParameter.Value = text3;
+						break;
+					case DbType.Int32:
+						sqlParameter.Value = int.Parse(text3);
+						break;
+					case DbType.Int64:
+						sqlParameter.Value = long.Parse(text3);
+						break;
+					case DbType.Decimal:
+						sqlParameter.Value = decimal.Parse(text3);
+						break;
+					case DbType.Double:
+						sqlParameter.Value = double.Parse(text3);
+						break;
+					case DbType.Single:
+						sqlParameter.Value = float.Parse(text3);
+						break;
+					case DbType.UInt16:
+						sqlParameter.Value = ushort.Parse(text3);
+						break;
+					case DbType.UInt32:
+						sqlParameter.Value = uint.Parse(text3);
+						break;
+					case DbType.UInt64:
+						sqlParameter.Value = ulong.Parse(text3);
+						break;
+					case DbType.Boolean:
+						sqlParameter.Value = bool.Parse(text3);
+						break;
+					case DbType.Byte:
+						sqlParameter.Value = byte.Parse(text3);
+						break;
+					case DbType.Date:
+						if (text2.ToLower() == "object")
+						{
+							DateTime? dateTime = new DateTime?(DateTime.Parse(text3));
+							sqlParameter.Value = dateTime.Value;
+						}
+						else
+						{
+							sqlParameter.Value = DateTime.Parse(text3);
+						}
+						break;
+					case DbType.DateTime:
+						if (text2.ToLower() == "object")
+						{
+							DateTime? dateTime2 = new DateTime?(DateTime.Parse(text3));
+							sqlParameter.Value = dateTime2.Value;
+						}
+						else
+						{
+							sqlParameter.Value = DateTime.Parse(text3);
+						}
+						break;
+					case DbType.DateTime2:
+						if (text2.ToLower() == "object")
+						{
+							DateTime? dateTime3 = new DateTime?(DateTime.Parse(text3));
+							sqlParameter.Value = dateTime3.Value;
+						}
+						else
+						{
+							sqlParameter.Value = DateTime.Parse(text3);
+						}
+						break;
+					case DbType.Guid:
+						sqlParameter.Value = Guid.Parse(text3);
+						break;
+					case DbType.Int16:
+						sqlParameter.Value = short.Parse(text3);
+						break;
+					}
+				}
+			}
+			catch
+			{
+				return null;
+			}
+			return sqlParameter;
+		}
+
+		private protected DbType ConvertStringToDbType(string dbTypeStr)
+		{
+			DbType result = DbType.AnsiString;
+			string text = dbTypeStr;
+			switch (text)
+			{
+			case "DbType.String":
+				result = DbType.String;
+				break;
+			case "DbType.Int32":
+				result = DbType.Int32;
+				break;
+			case "DbType.Int64":
+				result = DbType.Int64;
+				break;
+			case "DbType.Boolean":
+				result = DbType.Boolean;
+				break;
+			case "DbType.Byte":
+				result = DbType.Byte;
+				break;
+			case "DbType.Date":
+				result = DbType.Date;
+				break;
+			case "DbType.DateTime2":
+				result = DbType.DateTime2;
+				break;
+			case "DbType.Guid":
+				result = DbType.Guid;
+				break;
+			case "DbType.DateTime":
+				result = DbType.DateTime;
+				break;
+			case "DbType.Decimal":
+				result = DbType.Decimal;
+				break;
+			case "DbType.Double":
+				result = DbType.Double;
+				break;
+			case "DbType.Int16":
+				result = DbType.Int16;
+				break;
+			case "DbType.Object":
+				result = DbType.Object;
+				break;
+			case "DbType.Single":
+				result = DbType.Single;
+				break;
+			case "DbType.SByte":
+				result = DbType.SByte;
+				break;
+			case "DbType.Time":
+				result = DbType.Time;
+				break;
+			case "DbType.Xml":
+				result = DbType.Xml;
+				break;
+			case "DbType.Binary":
+				result = DbType.Binary;
+				break;
+			case "DbType.UInt16":
+				result = DbType.UInt16;
+				break;
+			case "DbType.UInt32":
+				result = DbType.UInt32;
+				break;
+			case "DbType.UInt64":
+				result = DbType.UInt64;
+				break;
+			case "DbType.VarNumeric":
+				result = DbType.VarNumeric;
+				break;
+			case "DbType.Currency":
+				result = DbType.Currency;
+				break;
+			case "DbType.AnsiString":
+				result = DbType.AnsiString;
+				break;
+			}
+			return result;
+		}
+
+		internal int InsertUpdateDeleteTablesByLinQ(string IUDDoing, string itemRow, string objName)
+		{
+			int num = 1;
+			string commandText;
+			if (IUDDoing.ToLower() == "update")
+			{
+				commandText = "dbo.ACCUpdateDataTableValueRow";
+			}
+			else if (IUDDoing.ToLower() == "delete")
+			{
+				commandText = "dbo.ACCDELETEDataTableValueRow";
+			}
+			else
+			{
+				if (!(IUDDoing.ToLower() == "insert"))
+				{
+					return -1;
+				}
+
+				commandText = "dbo.ACCINSERTTODataTableValueRow";
+			}
+			SqlParameter item = new SqlParameter
+			{
+				ParameterName = "@BR_SESION",
+				DbType = DbType.String,
+				Value = "<SESSION_KEY>"
+			};
+			SqlParameter item2 = new SqlParameter
+			{
+				ParameterName = "@BR_HSESION",
+				DbType = DbType.String,
+				Value = "<HSESSION_KEY>"
+			};
+			SqlParameter item3 = new SqlParameter
+			{
+				ParameterName = "@BR_COMPANY",
+				DbType = DbType.String,
+				Value = "<COMPANY_KEY>"
+			};
+			SqlParameter item4 = new SqlParameter
+			{
+				ParameterName = "@BR_FINANCE",
+				DbType = DbType.String,
+				Value = "<FINANCE_KEY>"
+			};
+			SqlParameter item5 = new SqlParameter
+			{
+				ParameterName = "@BR_ENTITY",
+				DbType = DbType.String,
+				Value = objName
+			};
+			SqlParameter item6 = new SqlParameter
+			{
+				ParameterName = "@BR_ENTITYSTR",
+				DbType = DbType.String
+			};
+			if (IUDDoing.ToLower() == "delete")
+			{
+				item6.Value = "DelRowFromTable";
+			}
+			SqlParameter item7 = new SqlParameter
+			{
+				ParameterName = "@BR_ENTITYWV",
+				DbType = DbType.String
+			};
+			SqlParameter item8 = new SqlParameter
+			{
+				ParameterName = "@BRROWSEFFECTED",
+				Direction = ParameterDirection.Output,
+				DbType = DbType.Int32
+			};
+			int idFromItemRow = 0;
+			using (DataContext dataContext = new DataContext(this.connStr()))
+			{
+				try
+				{
+					switch (objName)
+					{
+					case "ScheduleTask":
+						{
+							Acc4Service.Core.Domain.Tasks.ScheduleTask scheduleTask = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Tasks.ScheduleTask>(itemRow);
+							if (IUDDoing.ToLower() == "update" || IUDDoing.ToLower() == "delete")
+							{
+								item7.Value = scheduleTask.Id.ToString();
+								if (IUDDoing.ToLower() == "update")
+								{
+									string value = string.Format("  [Name]=N'{0}',[Seconds]={1},[Type]=N'{2}',[Enabled]={3},[StopOnError]={4},[LeasedByMachineName]=N'{5}',[LeasedUntilUtc]={6},[LastStartUtc]={7},[LastEndUtc]={8},[LastSuccessUtc]={9}  Where Id={10}", new object[]
+									{
+										SqlTextLiteral(scheduleTask.Name),
+										scheduleTask.Seconds,
+										SqlTextLiteral(scheduleTask.Type),
+										ToListLinq.EDStr(scheduleTask.Enabled, 0),
+										ToListLinq.EDStr(scheduleTask.StopOnError, 0),
+										SqlTextLiteral(scheduleTask.LeasedByMachineName),
+										ToListLinq.DateTimeInSQl(scheduleTask.LeasedUntilUtc),
+										ToListLinq.DateTimeInSQl(scheduleTask.LastStartUtc),
+										ToListLinq.DateTimeInSQl(scheduleTask.LastEndUtc),
+										ToListLinq.DateTimeInSQl(scheduleTask.LastSuccessUtc),
+										scheduleTask.Id
+									});
+									item6.Value = value;
+								}
+							}
+							else if (IUDDoing.ToLower() == "insert")
+							{
+								string value = string.Format("  [Name],[Seconds],[Type],[Enabled],[StopOnError],[LeasedByMachineName],[LeasedUntilUtc],[LastStartUtc],[LastEndUtc],[LastSuccessUtc]", new object[0]);
+								string value2 = string.Format("  N'{0}',{1},N'{2}',{3},{4},N'{5}',{6},{7},{8},{9}", new object[]
+								{
+									SqlTextLiteral(scheduleTask.Name),
+									scheduleTask.Seconds,
+									SqlTextLiteral(scheduleTask.Type),
+									ToListLinq.EDStr(scheduleTask.Enabled, 0),
+									ToListLinq.EDStr(scheduleTask.StopOnError, 0),
+									SqlTextLiteral(scheduleTask.LeasedByMachineName),
+									ToListLinq.DateTimeInSQl(scheduleTask.LeasedUntilUtc),
+									ToListLinq.DateTimeInSQl(scheduleTask.LastStartUtc),
+									ToListLinq.DateTimeInSQl(scheduleTask.LastEndUtc),
+									ToListLinq.DateTimeInSQl(scheduleTask.LastSuccessUtc)
+								});
+								item6.Value = value;
+								item7.Value = value2;
+							}
+							num = this.IntExecutStoredProcedure(commandText, new object[]
+							{
+								item,
+								item2,
+								item3,
+								item4,
+								item5,
+								item6,
+								item7,
+								item8
+							});
+							break;
+						}
+					case "Address":
+						{
+							Address address = ToListLinq.StringToClassWithJSONNet<Address>(itemRow);
+							idFromItemRow = address.Id;
+							dataContext.Addresses.Single((Address u) => u.Id == idFromItemRow);
+							break;
+						}
+					case "AclRecord":
+						break;
+					case "ActivityLog":
+						break;
+					case "ActivityLogType":
+						break;
+					case "AddressAttribute":
+						break;
+					case "AddressAttributeValue":
+						break;
+					case "City":
+						break;
+					case "CustomerAttribute":
+						break;
+					case "CustomerAttributeValue":
+						break;
+					case "CustomerInfo":
+						break;
+					case "CustomerRole":
+						break;
+					case "Customer":
+						break;
+					case "Description":
+						break;
+					case "EmailAccount":
+						break;
+					case "ExternalAuthenticationRecord":
+						break;
+					case "GenericAttribute":
+						break;
+					case "Language":
+						break;
+					case "ListOfLockedObject":
+						break;
+					case "LocaleStringResource":
+						break;
+					case "LocalizedProperty":
+						break;
+					case "Log":
+						break;
+					case "MeasureDimension":
+						break;
+					case "MeasureWeight":
+						break;
+					case "MessageTemplate":
+						break;
+					case "PermissionRecord":
+						break;
+					case "Picture":
+						break;
+					case "PollAnswer":
+						break;
+					case "Poll":
+						break;
+					case "PollVotingRecord":
+						break;
+					case "QueuedEmail":
+						break;
+					case "SearchTerm":
+						break;
+					case "Setting":
+						break;
+					case "StateProvince":
+						break;
+					case "StoreMapping":
+						break;
+					case "Store":
+						break;
+					case "UrlRecord":
+						break;
+					default:
+						num = 0;
+						break;
+					}
+				}
+				catch (Exception)
+				{
+				}
+			}
+			return num;
+		}
+
+		internal int UpdateTablesByLinQ(string itemRow, string objName, int idFieldValue)
+		{
+			int result = 1;
+			using (DataContext dataContext = new DataContext(this.connStr()))
+			{
+				try
+				{
+					switch (objName)
+					{
+					case "ScheduleTask":
+						{
+							ScheduleTask scheduleTask = dataContext.ScheduleTasks.Single((ScheduleTask u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<ScheduleTask>(itemRow, ref scheduleTask, "Id");
+							break;
+						}
+					case "Address":
+						{
+							Address address = dataContext.Addresses.Single((Address u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<Address>(itemRow, ref address, "Id");
+							break;
+						}
+					case "AclRecord":
+						{
+							AclRecord aclRecord = dataContext.AclRecords.Single((AclRecord u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<AclRecord>(itemRow, ref aclRecord, "Id");
+							break;
+						}
+					case "ActivityLog":
+						{
+							ActivityLog activityLog = dataContext.ActivityLogs.Single((ActivityLog u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<ActivityLog>(itemRow, ref activityLog, "Id");
+							break;
+						}
+					case "ActivityLogType":
+						{
+							ActivityLogType activityLogType = dataContext.ActivityLogTypes.Single((ActivityLogType u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<ActivityLogType>(itemRow, ref activityLogType, "Id");
+							break;
+						}
+					case "AddressAttribute":
+						{
+							AddressAttribute addressAttribute = dataContext.AddressAttributes.Single((AddressAttribute u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<AddressAttribute>(itemRow, ref addressAttribute, "Id");
+							break;
+						}
+					case "AddressAttributeValue":
+						{
+							AddressAttributeValue addressAttributeValue = dataContext.AddressAttributeValues.Single((AddressAttributeValue u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<AddressAttributeValue>(itemRow, ref addressAttributeValue, "Id");
+							break;
+						}
+					case "Country":
+						{
+							Country country = dataContext.Countries.Single((Country u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<Country>(itemRow, ref country, "Id");
+							break;
+						}
+					case "City":
+						{
+							City city = dataContext.Cities.Single((City u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<City>(itemRow, ref city, "Id");
+							break;
+						}
+					case "CustomerAttribute":
+						{
+							CustomerAttribute customerAttribute = dataContext.CustomerAttributes.Single((CustomerAttribute u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<CustomerAttribute>(itemRow, ref customerAttribute, "Id");
+							break;
+						}
+					case "CustomerAttributeValue":
+						{
+							CustomerAttributeValue customerAttributeValue = dataContext.CustomerAttributeValues.Single((CustomerAttributeValue u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<CustomerAttributeValue>(itemRow, ref customerAttributeValue, "Id");
+							break;
+						}
+					case "CustomerInfo":
+						{
+							CustomerInfo customerInfo = dataContext.CustomerInfos.Single((CustomerInfo u) => u.id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<CustomerInfo>(itemRow, ref customerInfo, "Id");
+							break;
+						}
+					case "CustomerRole":
+						{
+							CustomerRole customerRole = dataContext.CustomerRoles.Single((CustomerRole u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<CustomerRole>(itemRow, ref customerRole, "Id");
+							break;
+						}
+					case "Customer":
+						{
+							Customer customer = dataContext.Customers.Single((Customer u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<Customer>(itemRow, ref customer, "Id");
+							break;
+						}
+					case "Description":
+						{
+							Description description = dataContext.Descriptions.Single((Description u) => u.ID_Desc == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<Description>(itemRow, ref description, "ID_Desc");
+							break;
+						}
+					case "EmailAccount":
+						{
+							EmailAccount emailAccount = dataContext.EmailAccounts.Single((EmailAccount u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<EmailAccount>(itemRow, ref emailAccount, "Id");
+							break;
+						}
+					case "ExternalAuthenticationRecord":
+						{
+							ExternalAuthenticationRecord externalAuthenticationRecord = dataContext.ExternalAuthenticationRecords.Single((ExternalAuthenticationRecord u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<ExternalAuthenticationRecord>(itemRow, ref externalAuthenticationRecord, "Id");
+							break;
+						}
+					case "GenericAttribute":
+						{
+							GenericAttribute genericAttribute = dataContext.GenericAttributes.Single((GenericAttribute u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<GenericAttribute>(itemRow, ref genericAttribute, "Id");
+							break;
+						}
+					case "Language":
+						{
+							Language language = dataContext.Languages.Single((Language u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<Language>(itemRow, ref language, "Id");
+							break;
+						}
+					case "LocaleStringResource":
+						{
+							LocaleStringResource localeStringResource = dataContext.LocaleStringResources.Single((LocaleStringResource u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<LocaleStringResource>(itemRow, ref localeStringResource, "Id");
+							break;
+						}
+					case "LocalizedProperty":
+						{
+							LocalizedProperty localizedProperty = dataContext.LocalizedProperties.Single((LocalizedProperty u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<LocalizedProperty>(itemRow, ref localizedProperty, "Id");
+							break;
+						}
+					case "Log":
+						{
+							Log log = dataContext.Logs.Single((Log u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<Log>(itemRow, ref log, "Id");
+							break;
+						}
+					case "MeasureDimension":
+						{
+							MeasureDimension measureDimension = dataContext.MeasureDimensions.Single((MeasureDimension u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<MeasureDimension>(itemRow, ref measureDimension, "Id");
+							break;
+						}
+					case "MeasureWeight":
+						{
+							MeasureWeight measureWeight = dataContext.MeasureWeights.Single((MeasureWeight u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<MeasureWeight>(itemRow, ref measureWeight, "Id");
+							break;
+						}
+					case "MessageTemplate":
+						{
+							MessageTemplate messageTemplate = dataContext.MessageTemplates.Single((MessageTemplate u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<MessageTemplate>(itemRow, ref messageTemplate, "Id");
+							break;
+						}
+					case "PermissionRecord":
+						{
+							PermissionRecord permissionRecord = dataContext.PermissionRecords.Single((PermissionRecord u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<PermissionRecord>(itemRow, ref permissionRecord, "Id");
+							break;
+						}
+					case "Picture":
+						{
+							Picture picture = dataContext.Pictures.Single((Picture u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<Picture>(itemRow, ref picture, "Id");
+							break;
+						}
+					case "PollAnswer":
+						{
+							PollAnswer pollAnswer = dataContext.PollAnswers.Single((PollAnswer u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<PollAnswer>(itemRow, ref pollAnswer, "Id");
+							break;
+						}
+					case "Poll":
+						{
+							Poll poll = dataContext.Polls.Single((Poll u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<Poll>(itemRow, ref poll, "Id");
+							break;
+						}
+					case "PollVotingRecord":
+						{
+							PollVotingRecord pollVotingRecord = dataContext.PollVotingRecords.Single((PollVotingRecord u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<PollVotingRecord>(itemRow, ref pollVotingRecord, "Id");
+							break;
+						}
+					case "QueuedEmail":
+						{
+							QueuedEmail queuedEmail = dataContext.QueuedEmails.Single((QueuedEmail u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<QueuedEmail>(itemRow, ref queuedEmail, "Id");
+							break;
+						}
+					case "SearchTerm":
+						{
+							SearchTerm searchTerm = dataContext.SearchTerms.Single((SearchTerm u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<SearchTerm>(itemRow, ref searchTerm, "Id");
+							break;
+						}
+					case "Setting":
+						{
+							Setting setting = dataContext.Settings.Single((Setting u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<Setting>(itemRow, ref setting, "Id");
+							break;
+						}
+					case "StateProvince":
+						{
+							StateProvince stateProvince = dataContext.StateProvinces.Single((StateProvince u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<StateProvince>(itemRow, ref stateProvince, "Id");
+							break;
+						}
+					case "StoreMapping":
+						{
+							StoreMapping storeMapping = dataContext.StoreMappings.Single((StoreMapping u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<StoreMapping>(itemRow, ref storeMapping, "Id");
+							break;
+						}
+					case "Store":
+						{
+							Store store = dataContext.Stores.Single((Store u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<Store>(itemRow, ref store, "Id");
+							break;
+						}
+					case "Topic":
+						{
+							Topic topic = dataContext.Topics.Single((Topic u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<Topic>(itemRow, ref topic, "Id");
+							break;
+						}
+					case "TopicTemplate":
+						{
+							TopicTemplate topicTemplate = dataContext.TopicTemplates.Single((TopicTemplate u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<TopicTemplate>(itemRow, ref topicTemplate, "Id");
+							break;
+						}
+					case "UrlRecord":
+						{
+							UrlRecord urlRecord = dataContext.UrlRecords.Single((UrlRecord u) => u.Id == idFieldValue);
+							ToListLinq.ConvertStringToClassByJSONNet<UrlRecord>(itemRow, ref urlRecord, "Id");
+							break;
+						}
+					default:
+						result = 0;
+						break;
+					}
+					if (result == 1)
+					{
+						dataContext.SubmitChanges();
+					}
+				}
+				catch (Exception)
+				{
+					result = -1;
+				}
+			}
+			return result;
+		}
+
+		internal int DeleteFromTableByLinQ(string itemRow, string objName)
+		{
+			int result = 1;
+			using (DataContext dataContext = new DataContext(this.connStr()))
+			{
+				try
+				{
+					switch (objName)
+					{
+					case "ScheduleTask":
+						{
+							Acc4Service.Core.Domain.Tasks.ScheduleTask scheduleTask = new Acc4Service.Core.Domain.Tasks.ScheduleTask();
+						    scheduleTask = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Tasks.ScheduleTask>(itemRow);
+							ScheduleTask entity = dataContext.ScheduleTasks.Single((ScheduleTask u) => u.Id == scheduleTask.Id);
+							dataContext.ScheduleTasks.DeleteOnSubmit(entity);
+							break;
+						}
+					case "Address":
+						{
+							Acc4Service.Core.Domain.Common.Address address = new Acc4Service.Core.Domain.Common.Address();
+						    address = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Common.Address>(itemRow);
+							Address entity2 = dataContext.Addresses.Single((Address u) => u.Id == address.Id);
+							dataContext.Addresses.DeleteOnSubmit(entity2);
+							break;
+						}
+					case "AclRecord":
+						{
+							Acc4Service.Core.Domain.Security.AclRecord aclRecord = new Acc4Service.Core.Domain.Security.AclRecord();
+						    aclRecord = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Security.AclRecord>(itemRow);
+							AclRecord entity3 = dataContext.AclRecords.Single((AclRecord u) => u.Id == aclRecord.Id);
+							dataContext.AclRecords.DeleteOnSubmit(entity3);
+							break;
+						}
+					case "ActivityLog":
+						{
+							Acc4Service.Core.Domain.Logging.ActivityLog activityLog = new Acc4Service.Core.Domain.Logging.ActivityLog();
+						    activityLog = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Logging.ActivityLog>(itemRow);
+							ActivityLog entity4 = dataContext.ActivityLogs.Single((ActivityLog u) => u.Id == activityLog.Id);
+							dataContext.ActivityLogs.DeleteOnSubmit(entity4);
+							break;
+						}
+					case "ActivityLogType":
+						{
+							Acc4Service.Core.Domain.Logging.ActivityLogType activityLogType = new Acc4Service.Core.Domain.Logging.ActivityLogType();
+						    activityLogType = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Logging.ActivityLogType>(itemRow);
+							ActivityLogType entity5 = dataContext.ActivityLogTypes.Single((ActivityLogType u) => u.Id == activityLogType.Id);
+							dataContext.ActivityLogTypes.DeleteOnSubmit(entity5);
+							break;
+						}
+					case "AddressAttribute":
+						{
+							Acc4Service.Core.Domain.Common.AddressAttribute addressAttribute = new Acc4Service.Core.Domain.Common.AddressAttribute();
+						    addressAttribute = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Common.AddressAttribute>(itemRow);
+							AddressAttribute entity6 = dataContext.AddressAttributes.Single((AddressAttribute u) => u.Id == addressAttribute.Id);
+							dataContext.AddressAttributes.DeleteOnSubmit(entity6);
+							break;
+						}
+					case "AddressAttributeValue":
+						{
+							Acc4Service.Core.Domain.Common.AddressAttributeValue addressAttributeValue = new Acc4Service.Core.Domain.Common.AddressAttributeValue();
+						    addressAttributeValue = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Common.AddressAttributeValue>(itemRow);
+							AddressAttributeValue entity7 = dataContext.AddressAttributeValues.Single((AddressAttributeValue u) => u.Id == addressAttributeValue.Id);
+							dataContext.AddressAttributeValues.DeleteOnSubmit(entity7);
+							break;
+						}
+					case "Country":
+						{
+							Acc4Service.Core.Domain.Directory.Country country = new Acc4Service.Core.Domain.Directory.Country();
+						    country = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Directory.Country>(itemRow);
+							Country entity8 = dataContext.Countries.Single((Country u) => u.Id == country.Id);
+							dataContext.Countries.DeleteOnSubmit(entity8);
+							break;
+						}
+					case "City":
+						{
+							Acc4Service.Core.Domain.Directory.City city = new Acc4Service.Core.Domain.Directory.City();
+						    city = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Directory.City>(itemRow);
+							City entity9 = dataContext.Cities.Single((City u) => u.Id == city.Id);
+							dataContext.Cities.DeleteOnSubmit(entity9);
+							break;
+						}
+					case "CustomerAttribute":
+						{
+							Acc4Service.Core.Domain.Customers.CustomerAttribute customerAttribute = new Acc4Service.Core.Domain.Customers.CustomerAttribute();
+						    customerAttribute = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Customers.CustomerAttribute>(itemRow);
+							CustomerAttribute entity10 = dataContext.CustomerAttributes.Single((CustomerAttribute u) => u.Id == customerAttribute.Id);
+							dataContext.CustomerAttributes.DeleteOnSubmit(entity10);
+							break;
+						}
+					case "CustomerAttributeValue":
+						{
+							Acc4Service.Core.Domain.Customers.CustomerAttributeValue customerAttributeValue = new Acc4Service.Core.Domain.Customers.CustomerAttributeValue();
+						    customerAttributeValue = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Customers.CustomerAttributeValue>(itemRow);
+							CustomerAttributeValue entity11 = dataContext.CustomerAttributeValues.Single((CustomerAttributeValue u) => u.Id == customerAttributeValue.Id);
+							dataContext.CustomerAttributeValues.DeleteOnSubmit(entity11);
+							break;
+						}
+					case "CustomerInfo":
+						{
+							Acc4Service.Core.Domain.Customers.CustomerInfo customerInfo = new Acc4Service.Core.Domain.Customers.CustomerInfo();
+						    customerInfo = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Customers.CustomerInfo>(itemRow);
+							CustomerInfo entity12 = dataContext.CustomerInfos.Single((CustomerInfo u) => u.id == customerInfo.Id);
+							dataContext.CustomerInfos.DeleteOnSubmit(entity12);
+							break;
+						}
+					case "CustomerRole":
+						{
+							Acc4Service.Core.Domain.Customers.CustomerRole customerRole = new Acc4Service.Core.Domain.Customers.CustomerRole();
+						    customerRole = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Customers.CustomerRole>(itemRow);
+							CustomerRole entity13 = dataContext.CustomerRoles.Single((CustomerRole u) => u.Id == customerRole.Id);
+							dataContext.CustomerRoles.DeleteOnSubmit(entity13);
+							break;
+						}
+					case "Customer":
+						{
+							Acc4Service.Core.Domain.Customers.Customer customer = new Acc4Service.Core.Domain.Customers.Customer();
+						    customer = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Customers.Customer>(itemRow);
+							Customer entity14 = dataContext.Customers.Single((Customer u) => u.Id == customer.Id);
+							dataContext.Customers.DeleteOnSubmit(entity14);
+							break;
+						}
+					case "Description":
+						{
+							Acc4Service.Core.Domain.AccHolder.Descriptions description = new Acc4Service.Core.Domain.AccHolder.Descriptions();
+						    description = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.AccHolder.Descriptions>(itemRow);
+							Description entity15 = dataContext.Descriptions.Single((Description u) => u.ID_Desc == description.ID_Desc);
+							dataContext.Descriptions.DeleteOnSubmit(entity15);
+							break;
+						}
+					case "EmailAccount":
+						{
+							Acc4Service.Core.Domain.Messages.EmailAccount emailAccount = new Acc4Service.Core.Domain.Messages.EmailAccount();
+						    emailAccount = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Messages.EmailAccount>(itemRow);
+							EmailAccount entity16 = dataContext.EmailAccounts.Single((EmailAccount u) => u.Id == emailAccount.Id);
+							dataContext.EmailAccounts.DeleteOnSubmit(entity16);
+							break;
+						}
+					case "ExternalAuthenticationRecord":
+						{
+							Acc4Service.Core.Domain.Customers.ExternalAuthenticationRecord externalAuthenticationRecord = new Acc4Service.Core.Domain.Customers.ExternalAuthenticationRecord();
+						    externalAuthenticationRecord = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Customers.ExternalAuthenticationRecord>(itemRow);
+							ExternalAuthenticationRecord entity17 = dataContext.ExternalAuthenticationRecords.Single((ExternalAuthenticationRecord u) => u.Id == externalAuthenticationRecord.Id);
+							dataContext.ExternalAuthenticationRecords.DeleteOnSubmit(entity17);
+							break;
+						}
+					case "GenericAttribute":
+						{
+							Acc4Service.Core.Domain.Common.GenericAttribute genericAttribute = new Acc4Service.Core.Domain.Common.GenericAttribute();
+						    genericAttribute = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Common.GenericAttribute>(itemRow);
+							GenericAttribute entity18 = dataContext.GenericAttributes.Single((GenericAttribute u) => u.Id == genericAttribute.Id);
+							dataContext.GenericAttributes.DeleteOnSubmit(entity18);
+							break;
+						}
+					case "Language":
+						{
+							Acc4Service.Core.Domain.Localization.Language language = new Acc4Service.Core.Domain.Localization.Language();
+						    language = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Localization.Language>(itemRow);
+							Language entity19 = dataContext.Languages.Single((Language u) => u.Id == language.Id);
+							dataContext.Languages.DeleteOnSubmit(entity19);
+							break;
+						}
+					case "LocaleStringResource":
+						{
+							Acc4Service.Core.Domain.Localization.LocaleStringResource localeStringResource = new Acc4Service.Core.Domain.Localization.LocaleStringResource();
+						    localeStringResource = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Localization.LocaleStringResource>(itemRow);
+							LocaleStringResource entity20 = dataContext.LocaleStringResources.Single((LocaleStringResource u) => u.Id == localeStringResource.Id);
+							dataContext.LocaleStringResources.DeleteOnSubmit(entity20);
+							break;
+						}
+					case "LocalizedProperty":
+						{
+							Acc4Service.Core.Domain.Localization.LocalizedProperty localizedProperty = new Acc4Service.Core.Domain.Localization.LocalizedProperty();
+						    localizedProperty = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Localization.LocalizedProperty>(itemRow);
+							LocalizedProperty entity21 = dataContext.LocalizedProperties.Single((LocalizedProperty u) => u.Id == localizedProperty.Id);
+							dataContext.LocalizedProperties.DeleteOnSubmit(entity21);
+							break;
+						}
+					case "Log":
+						{
+							Acc4Service.Core.Domain.Logging.Log log = new Acc4Service.Core.Domain.Logging.Log();
+						    log = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Logging.Log>(itemRow);
+							Log entity22 = dataContext.Logs.Single((Log u) => u.Id == log.Id);
+							dataContext.Logs.DeleteOnSubmit(entity22);
+							break;
+						}
+					case "MeasureDimension":
+						{
+							Acc4Service.Core.Domain.Directory.MeasureDimension measureDimension = new Acc4Service.Core.Domain.Directory.MeasureDimension();
+						    measureDimension = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Directory.MeasureDimension>(itemRow);
+							MeasureDimension entity23 = dataContext.MeasureDimensions.Single((MeasureDimension u) => u.Id == measureDimension.Id);
+							dataContext.MeasureDimensions.DeleteOnSubmit(entity23);
+							break;
+						}
+					case "MeasureWeight":
+						{
+							Acc4Service.Core.Domain.Directory.MeasureWeight measureWeight = new Acc4Service.Core.Domain.Directory.MeasureWeight();
+						    measureWeight = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Directory.MeasureWeight>(itemRow);
+							MeasureWeight entity24 = dataContext.MeasureWeights.Single((MeasureWeight u) => u.Id == measureWeight.Id);
+							dataContext.MeasureWeights.DeleteOnSubmit(entity24);
+							break;
+						}
+					case "MessageTemplate":
+						{
+							Acc4Service.Core.Domain.Messages.MessageTemplate messageTemplate = new Acc4Service.Core.Domain.Messages.MessageTemplate();
+						    messageTemplate = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Messages.MessageTemplate>(itemRow);
+							MessageTemplate entity25 = dataContext.MessageTemplates.Single((MessageTemplate u) => u.Id == messageTemplate.Id);
+							dataContext.MessageTemplates.DeleteOnSubmit(entity25);
+							break;
+						}
+					case "PermissionRecord":
+						{
+							Acc4Service.Core.Domain.Security.PermissionRecord permissionRecord = new Acc4Service.Core.Domain.Security.PermissionRecord();
+						    permissionRecord = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Security.PermissionRecord>(itemRow);
+							PermissionRecord entity26 = dataContext.PermissionRecords.Single((PermissionRecord u) => u.Id == permissionRecord.Id);
+							dataContext.PermissionRecords.DeleteOnSubmit(entity26);
+							break;
+						}
+					case "Picture":
+						{
+							Acc4Service.Core.Domain.Media.Picture picture = new Acc4Service.Core.Domain.Media.Picture();
+						    picture = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Media.Picture>(itemRow);
+							Picture entity27 = dataContext.Pictures.Single((Picture u) => u.Id == picture.Id);
+							dataContext.Pictures.DeleteOnSubmit(entity27);
+							break;
+						}
+					case "PollAnswer":
+						{
+							Acc4Service.Core.Domain.Polls.PollAnswer pollAnswer = new Acc4Service.Core.Domain.Polls.PollAnswer();
+						    pollAnswer = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Polls.PollAnswer>(itemRow);
+							PollAnswer entity28 = dataContext.PollAnswers.Single((PollAnswer u) => u.Id == pollAnswer.Id);
+							dataContext.PollAnswers.DeleteOnSubmit(entity28);
+							break;
+						}
+					case "Poll":
+						{
+							Acc4Service.Core.Domain.Polls.Poll poll = new Acc4Service.Core.Domain.Polls.Poll();
+						    poll = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Polls.Poll>(itemRow);
+							Poll entity29 = dataContext.Polls.Single((Poll u) => u.Id == poll.Id);
+							dataContext.Polls.DeleteOnSubmit(entity29);
+							break;
+						}
+					case "PollVotingRecord":
+						{
+							Acc4Service.Core.Domain.Polls.PollVotingRecord pollVotingRecord = new Acc4Service.Core.Domain.Polls.PollVotingRecord();
+						    pollVotingRecord = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Polls.PollVotingRecord>(itemRow);
+							PollVotingRecord entity30 = dataContext.PollVotingRecords.Single((PollVotingRecord u) => u.Id == pollVotingRecord.Id);
+							dataContext.PollVotingRecords.DeleteOnSubmit(entity30);
+							break;
+						}
+					case "QueuedEmail":
+						{
+							Acc4Service.Core.Domain.Messages.QueuedEmail queuedEmail = new Acc4Service.Core.Domain.Messages.QueuedEmail();
+						    queuedEmail = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Messages.QueuedEmail>(itemRow);
+							QueuedEmail entity31 = dataContext.QueuedEmails.Single((QueuedEmail u) => u.Id == queuedEmail.Id);
+							dataContext.QueuedEmails.DeleteOnSubmit(entity31);
+							break;
+						}
+					case "SearchTerm":
+						{
+							Acc4Service.Core.Domain.Common.SearchTerm searchTerm = new Acc4Service.Core.Domain.Common.SearchTerm();
+						    searchTerm = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Common.SearchTerm>(itemRow);
+							SearchTerm entity32 = dataContext.SearchTerms.Single((SearchTerm u) => u.Id == searchTerm.Id);
+							dataContext.SearchTerms.DeleteOnSubmit(entity32);
+							break;
+						}
+					case "Setting":
+						{
+							Acc4Service.Core.Domain.Configuration.Setting setting = new Acc4Service.Core.Domain.Configuration.Setting();
+						    setting = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Configuration.Setting>(itemRow);
+							Setting entity33 = dataContext.Settings.Single((Setting u) => u.Id == setting.Id);
+							dataContext.Settings.DeleteOnSubmit(entity33);
+							break;
+						}
+					case "StateProvince":
+						{
+							Acc4Service.Core.Domain.Directory.StateProvince stateProvince = new Acc4Service.Core.Domain.Directory.StateProvince();
+						    stateProvince = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Directory.StateProvince>(itemRow);
+							StateProvince entity34 = dataContext.StateProvinces.Single((StateProvince u) => u.Id == stateProvince.Id);
+							dataContext.StateProvinces.DeleteOnSubmit(entity34);
+							break;
+						}
+					case "StoreMapping":
+						{
+							Acc4Service.Core.Domain.Stores.StoreMapping storeMapping = new Acc4Service.Core.Domain.Stores.StoreMapping();
+						    storeMapping = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Stores.StoreMapping>(itemRow);
+							StoreMapping entity35 = dataContext.StoreMappings.Single((StoreMapping u) => u.Id == storeMapping.Id);
+							dataContext.StoreMappings.DeleteOnSubmit(entity35);
+							break;
+						}
+					case "Store":
+						{
+							Acc4Service.Core.Domain.Stores.Store store = new Acc4Service.Core.Domain.Stores.Store();
+						    store = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Stores.Store>(itemRow);
+							Store entity36 = dataContext.Stores.Single((Store u) => u.Id == store.Id);
+							dataContext.Stores.DeleteOnSubmit(entity36);
+							break;
+						}
+					case "Topic":
+						{
+							Acc4Service.Core.Domain.Topics.Topic topic = new Acc4Service.Core.Domain.Topics.Topic();
+						    topic = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Topics.Topic>(itemRow);
+							Topic entity37 = dataContext.Topics.Single((Topic u) => u.Id == topic.Id);
+							dataContext.Topics.DeleteOnSubmit(entity37);
+							break;
+						}
+					case "TopicTemplate":
+						{
+							Acc4Service.Core.Domain.Topics.TopicTemplate topicTemplate = new Acc4Service.Core.Domain.Topics.TopicTemplate();
+						    topicTemplate = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Topics.TopicTemplate>(itemRow);
+							TopicTemplate entity38 = dataContext.TopicTemplates.Single((TopicTemplate u) => u.Id == topicTemplate.Id);
+							dataContext.TopicTemplates.DeleteOnSubmit(entity38);
+							break;
+						}
+					case "UrlRecord":
+						{
+							Acc4Service.Core.Domain.Seo.UrlRecord urlRecord = new Acc4Service.Core.Domain.Seo.UrlRecord();
+						    urlRecord = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Seo.UrlRecord>(itemRow);
+							UrlRecord entity39 = dataContext.UrlRecords.Single((UrlRecord u) => u.Id == urlRecord.Id);
+							dataContext.UrlRecords.DeleteOnSubmit(entity39);
+							break;
+						}
+					default:
+						result = 0;
+						break;
+					}
+					if (result == 1)
+					{
+						dataContext.SubmitChanges();
+					}
+				}
+				catch (Exception)
+				{
+					result = -1;
+				}
+			}
+			return result;
+		}
+
+		internal DataTable ExecuteAccStoredProcedureGetDataTableValue(string queryStr, out int mrowsEffect, params string[] parameters)
+		{
+			DataTable dataTable = new DataTable();
+			mrowsEffect = 0;
+			string text = "dbo.GetDataTableValueROWs";
+			string value = "<SESSION_KEY>";
+			using (this.cnn = new SqlConnection(this.connStr()))
+			{
+				using (SqlCommand sqlCommand = new SqlCommand(text, this.cnn))
+				{
+					try
+					{
+						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
+						sqlCommand.CommandType = CommandType.StoredProcedure;
+						SqlParameter value2 = new SqlParameter
+						{
+							ParameterName = "@BR_SESION",
+							DbType = DbType.String
+						};
+						SqlParameter value3 = new SqlParameter
+						{
+							ParameterName = "@BR_COMPANY",
+							DbType = DbType.String
+						};
+						SqlParameter value4 = new SqlParameter
+						{
+							ParameterName = "@BRQueryString0",
+							DbType = DbType.String
+						};
+						SqlParameter value5 = new SqlParameter
+						{
+							ParameterName = "@BRQueryString1",
+							DbType = DbType.String
+						};
+						SqlParameter value6 = new SqlParameter
+						{
+							ParameterName = "@BRTName",
+							DbType = DbType.String
+						};
+						SqlParameter value7 = new SqlParameter
+						{
+							ParameterName = "@BRIFINAME",
+							DbType = DbType.String
+						};
+						SqlParameter value8 = new SqlParameter
+						{
+							ParameterName = "@BRIFIINAME",
+							DbType = DbType.String
+						};
+						SqlParameter value9 = new SqlParameter
+						{
+							ParameterName = "@BRIFIIINAME",
+							DbType = DbType.String
+						};
+						SqlParameter value10 = new SqlParameter
+						{
+							ParameterName = "@BRIFIVALUE",
+							DbType = DbType.String
+						};
+						SqlParameter value11 = new SqlParameter
+						{
+							ParameterName = "@BRIFIIVALUE",
+							DbType = DbType.String
+						};
+						SqlParameter value12 = new SqlParameter
+						{
+							ParameterName = "@BRIFIIIVALUE",
+							DbType = DbType.String
+						};
+						SqlParameter value13 = new SqlParameter
+						{
+							ParameterName = "@BRNVALUE",
+							DbType = DbType.Int32
+						};
+						SqlParameter value14 = new SqlParameter
+						{
+							ParameterName = "@BRROWSEFFECTED",
+							Direction = ParameterDirection.Output,
+							DbType = DbType.Int32
+						};
+						if (parameters != null && parameters.Length > 0)
+						{
+							if (parameters.Length >= 2 && parameters.Length <= 4)
+							{
+								if (parameters.Length == 2 || parameters.Length == 3)
+								{
+									value2.Value = parameters[0];
+									value3.Value = parameters[1];
+									value4.Value = queryStr;
+									value5.Value = "";
+									value6.Value = "";
+								}
+								else if (parameters.Length == 4)
+								{
+									value2.Value = parameters[2];
+									value3.Value = parameters[3];
+									value4.Value = parameters[0];
+									value5.Value = parameters[1];
+									value6.Value = queryStr;
+								}
+								value7.Value = "";
+								value8.Value = "";
+								value9.Value = "";
+								value10.Value = "";
+								value11.Value = "";
+								value12.Value = "";
+								value13.Value = -1;
+							}
+							else
+							{
+								value2.Value = parameters[0];
+								value3.Value = parameters[1];
+								value4.Value = parameters[2];
+								value5.Value = parameters[3];
+								value6.Value = parameters[4];
+								value7.Value = parameters[5];
+								value8.Value = parameters[6];
+								value9.Value = parameters[7];
+								value10.Value = parameters[8];
+								value11.Value = parameters[9];
+								value12.Value = parameters[10];
+								value13.Value = int.Parse(parameters[11]);
+							}
+						}
+						else
+						{
+							value2.Value = value;
+							value3.Value = "";
+							value4.Value = queryStr;
+							value5.Value = "";
+							value6.Value = "";
+							value7.Value = "";
+							value8.Value = "";
+							value9.Value = "";
+							value10.Value = "";
+							value11.Value = "";
+							value12.Value = "";
+							value13.Value = -2;
+						}
+						sqlCommand.Parameters.Add(value2);
+						sqlCommand.Parameters.Add(value3);
+						sqlCommand.Parameters.Add(value4);
+						sqlCommand.Parameters.Add(value5);
+						sqlCommand.Parameters.Add(value6);
+						sqlCommand.Parameters.Add(value7);
+						sqlCommand.Parameters.Add(value8);
+						sqlCommand.Parameters.Add(value9);
+						sqlCommand.Parameters.Add(value10);
+						sqlCommand.Parameters.Add(value11);
+						sqlCommand.Parameters.Add(value12);
+						sqlCommand.Parameters.Add(value13);
+						sqlCommand.Parameters.Add(value14);
+						this.cnn.Open();
+						using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
+						{
+							if (sqlDataReader.HasRows)
+							{
+								dataTable.Load(sqlDataReader);
+							}
+
+							if (!sqlDataReader.IsClosed)
+							{
+								sqlDataReader.Close();
+							}
+						}
+						this.cnn.Close();
+						if (!string.IsNullOrEmpty(sqlCommand.Parameters["@BRROWSEFFECTED"].Value.ToString()))
+						{
+							mrowsEffect = int.Parse(sqlCommand.Parameters["@BRROWSEFFECTED"].Value.ToString());
+						}
+					}
+					catch (Exception ex)
+					{
+						Console.WriteLine("Lock Exception Type: {0}", ex.GetType());
+						Console.WriteLine("Lock  Message: {0}", ex.Message);
+					}
+				}
+			}
+			return dataTable;
+		}
+
+		internal void WriteToFile(string fileName, string txtWriteContentText)
+		{
+			using (StreamWriter streamWriter = new StreamWriter(Path.Combine(HttpContext.Current.Server.MapPath("~/TestFolder"), fileName)))
+			{
+				streamWriter.WriteLine(txtWriteContentText);
+			}
+		}
+
+		internal string ReadFromFile(string fileName)
+		{
+			string result = string.Empty;
+			string text = Path.Combine(HttpContext.Current.Server.MapPath("~/TestFolder"), fileName);
+			if (File.Exists(text))
+			{
+				using (StreamReader streamReader = new StreamReader(text))
+				{
+					result = streamReader.ReadToEnd();
+				}
+			}
+			return result;
+		}
+	}
+}
