@@ -11,11 +11,7 @@ using System.Xml.Serialization;
 using Kendo.Mvc.UI;
 using MD.PersianDateTime;
 using AccAllService.Models;
-using AccAllService.Models.AccBaseInfo;
 using AccAllService.Models.AccDocument;
-using AccAllService.Models.AccBaseInfo.AdditionBaseInfo;
-using AccAllService.Models.ReportCenter;
-using AccAllService.Models.HamkaranSystem;
 using System.ServiceModel.Activation;
 
 namespace AccAllService

@@ -10,11 +10,6 @@ namespace AccAllService
 {
     public partial class AccCoding : IAccCoding
     {
-        private static string SqlText(object value)
-        {
-            return value == null ? "" : value.ToString().Replace("'", "''");
-        }
-
         public string setUdateOrInsertRowOfDocument(CurrentCustomerActivityModel bCCAM)
         {
             int typeOperat = (int)bCCAM.actParameter - 1;

@@ -478,17 +478,6 @@ namespace AccAllService
         }
         #endregion
 
-        #region SqlText
-        /// <summary>
-        /// Doubles every single quote so a value can sit inside an N'...' or '...' SQL literal
-        /// without ending it. For example, O'Brien becomes O''Brien. A null value gives null, and
-        /// string concatenation then adds nothing, so the literal comes out empty.
-        /// </summary>
-        private static string SqlText(object value)
-        {
-            return value == null ? null : value.ToString().Replace("'", "''");
-        }
-        #endregion
 
     }
 }

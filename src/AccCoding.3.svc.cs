@@ -547,11 +547,6 @@ namespace AccAllService
             }
             return lastDDRow;
         }
-
-        private static string SqlText(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
     }
 
     [DataContract]

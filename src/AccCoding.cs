@@ -20,6 +20,8 @@ namespace AccAllService
 {
     public partial class AccCoding : IAccCoding
     {
+        protected DbAcc c2db = new DbAcc();
+
         #region AccGroup
 
         public bool AccGroupCreate(CurrentCustomerActivityModel bCCAM)
@@ -114,11 +116,6 @@ namespace AccAllService
         private protected bool IsCompanyValid(string CodeOfCompany, string strsesion, String _tableName, Int32 _activity)
         {
             return true;
-        }
-
-        private static string SqlText(object value)
-        {
-            return value == null ? "" : value.ToString().Replace("'", "''");
         }
 
         #endregion

@@ -1,15 +1,12 @@
 using System;
 using System.Data;
 using System.Linq;
-using AccAllService.log4net;
 using System.Security.Cryptography;
 using Acc4Service.Core;
 using System.Collections.Generic;
 using AccAllService.Models.Coding;
 using Acc4Service.Core.Domain.Customers;
-using AccAllService.Models.Stores;
 using AccAllService.Models.Setting;
-using AccAllService.Models.Coding.Ser;
 using AccAllService.Models.Finance;
 using AccAllService.Models.Company;
 using System.Threading.Tasks;

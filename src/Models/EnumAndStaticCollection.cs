@@ -1,4 +1,3 @@
-using Enterprise.Infrasructure;
 using System;
 using System.Runtime.Serialization;
 
