@@ -50,7 +50,8 @@ namespace AccAllService
             {
                 ParameterName = "@retValue",
                 Direction = ParameterDirection.Output,
-                DbType = DbType.String
+                DbType = DbType.String,
+                Size = -1
             };
             SqlParameter param4 = new SqlParameter
             {
@@ -128,7 +129,8 @@ namespace AccAllService
             {
                 ParameterName = "@retValue",
                 Direction = ParameterDirection.Output,
-                DbType = DbType.String
+                DbType = DbType.String,
+                Size = -1
             };
             SqlParameter param4 = new SqlParameter
             {

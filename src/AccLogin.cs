@@ -202,7 +202,7 @@ namespace AccAllService
                     string PhonesNumbers = "";
                     string mobileNumbers = "";
                     if (!string.IsNullOrEmpty(bCCAM.DateConditionParameterItem.ToEndTime) 
-                        && bCCAM.DateConditionParameterItem.ToEndTime.Contains(','))
+                        && bCCAM.DateConditionParameterItem.ToEndTime.Contains('|'))
                     {
                         string[] AdditionalAddressXml = bCCAM.DateConditionParameterItem.ToEndTime.Split('|');
                         mobileNumbers = AdditionalAddressXml[0];

@@ -70,7 +70,7 @@ namespace AccAllService
 		{
 			using (DbContext dbContext = new DbContext(this.connStr()))
 			{
-				return dbContext.Database.SqlQuery<T>(sql, new object[0]).AsQueryable<T>();
+				return dbContext.Database.SqlQuery<T>(sql, new object[0]).ToList().AsQueryable<T>();
 			}
 		}
 
@@ -79,7 +79,7 @@ namespace AccAllService
 			IEnumerable<TElement> result;
 			using (DbContext dbContext = new DbContext(this.connStr()))
 			{
-				result = dbContext.Database.SqlQuery<TElement>(sql, parameters);
+				result = dbContext.Database.SqlQuery<TElement>(sql, parameters).ToList();
 			}
 			return result;
 		}
