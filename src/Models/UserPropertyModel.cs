@@ -14,11 +14,15 @@ namespace AccAllService.Models
         [DataMember]
         public string U_Code { get; set; }
         [DataMember]
-        public string Username { get; set; }
+        public string U_UserName { get; set; }
         [DataMember]
         public string FK_Company { get; set; }
         [DataMember]
         public string FK_FinanceYear { get; set; }
+        [DataMember]
+        public int CustomerId { get; set; }
+        [DataMember]
+        public int CustomerInfoId { get; set; }
         [DataMember]
         public string Email { get; set; }
         [DataMember]
@@ -54,6 +58,8 @@ namespace AccAllService.Models
         [DataMember]
         public string Fax { get; set; }
         [DataMember]
-        public bool Active { get; set; }
+        public string ContactEmail { get; set; }
+        [DataMember]
+        public string ContactPhones { get; set; }
     }
 }
