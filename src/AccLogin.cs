@@ -1545,7 +1545,9 @@ namespace AccAllService
             SQlCommand += "               FinanceYear ON Company.C_Code = FinanceYear.FK_Company ";
             SQlCommand += "   WHERE(HolderInfo.ID_Holder = " + idHolder.ToString() + ") AND(Company.CompanyActive = 1) ";
             SQlCommand += "   ORDER BY Company.C_Code, FinanceYear.FY_FromDate ";
-            return c2db.ExecuteReaderSqlStr(SQlCommand);
+            DataTable result = c2db.ExecuteReaderSqlStr(SQlCommand);
+            result.TableName = "CompanyAndFinanceYear";
+            return result;
         }
 
         /*important and just part of settings*/

@@ -1,0 +1,81 @@
+using System;
+using Xunit;
+
+namespace AccAllService.Tests
+{
+    /// <summary>
+    /// DbAcc's session and document rules against the stand-in, on rows inserted with SQL.
+    /// </summary>
+    [Collection("services")]
+    public class DbAccTests
+    {
+        private readonly ServiceFixture fixture;
+        private readonly DbAcc db = new DbAcc();
+        private readonly string company = "T" + Guid.NewGuid().ToString("N").Substring(0, 6);
+        private readonly int holder;
+
+        public DbAccTests(ServiceFixture fixture)
+        {
+            this.fixture = fixture;
+            string email = company + "@holder";
+            fixture.Execute("INSERT INTO HolderInfo (HO_Email, HO_Name, HO_Family) VALUES (@p0, N'Ali', N'Rezaei')", email);
+            holder = (int)fixture.Query("SELECT ID_Holder FROM HolderInfo WHERE HO_Email = @p0", email).Rows[0]["ID_Holder"];
+            fixture.Execute("INSERT INTO Company (C_Code, C_Name, ID_Holder) VALUES (@p0, N'Co', @p1)", company, holder);
+        }
+
+        private void Document(string number, string date, bool finalized, int rows)
+        {
+            fixture.Execute("INSERT INTO AccDocument (D_No, D_Date, D_Finalized, FK_FinanceYear, FK_Company) VALUES (@p0, @p1, @p2, N'0304', @p3)", number, date, finalized, company);
+            for (int row = 1; row <= rows; row++)
+                fixture.Execute("INSERT INTO AccDocumentDetail (FK_Document, DD_RowNo, DD_Debit, FK_FinanceYear, FK_Company) VALUES (@p0, @p1, 10, N'0304', @p2)", number, row, company);
+        }
+
+        [Fact]
+        public void CheckRequest_AcceptsOnlyAnActiveSessionOfTheCompany()
+        {
+            string sql = "INSERT INTO AccLogLogin (SesionCode, U_Code, C_Code, IsActiveSesion, ID_Holder) VALUES (@p0, N'001', @p1, @p2, @p3)";
+            fixture.Execute(sql, company + "-on", company, true, holder);
+            fixture.Execute(sql, company + "-off", company, false, holder);
+            string user;
+
+            Assert.Equal(holder, db.CheckRequest(company + "@holder", company, company + "-on", out user));
+            Assert.Equal("001", user);
+            Assert.Equal(-1, db.CheckRequest(company + "@holder", company, company + "-off", out user));
+            Assert.Equal(-1, db.CheckRequest(company + "@holder", "other", company + "-on", out user));
+        }
+
+        [Fact]
+        public void IsDocNumberValid_CountsRowsAndMarksFinalizedDocuments()
+        {
+            Document("00001", "1403/01/05", false, 2);
+            Document("00002", "1403/01/06", true, 1);
+            string date;
+
+            Assert.Equal(-2, db.IsDocNumberValid(holder, company, "0304", "00009", out date));
+            Assert.Equal(2, db.IsDocNumberValid(holder, company, "0304", "00001", out date));
+            Assert.Equal("1403/01/05", date);
+            Assert.Equal(-100000000 + 1, db.IsDocNumberValid(holder, company, "0304", "00002", out date));
+        }
+
+        [Fact]
+        public void IsDocNoAndDateValid_PlacesANumberBetweenItsNeighboursInDateOrder()
+        {
+            Document("00002", "1403/01/10", false, 1);
+            Document("00005", "1403/01/20", false, 1);
+
+            Assert.Equal("1,00002,1403/01/10,00005,1403/01/20", db.IsDocNoAndDateValid(holder, company, "0304", "3", "1403/01/15"));
+            Assert.Equal("-7,NaN,NaN,NaN,NaN", db.IsDocNoAndDateValid(holder, company, "0304", "3", "1403/01/25"));
+            Assert.Equal("-4,NaN,NaN,NaN,NaN", db.IsDocNoAndDateValid(holder, company, "0304", "3a", "1403/01/15"));
+        }
+
+        [Fact]
+        public void ExecuteSqlUsingTransaction_RollsBackWhenALaterStatementFails()
+        {
+            string insert = "INSERT INTO AccDocument (D_No, D_Date, FK_FinanceYear, FK_Company) VALUES (N'00007', N'1403/02/01', N'0304', N'" + company + "')";
+
+            Assert.Equal(-20, db.ExecuteSqlUsingTransaction(insert, new[] { "UPDATE NoSuchTable SET X = 1" }));
+            Assert.Equal(0, fixture.Query("SELECT D_No FROM AccDocument WHERE FK_Company = @p0", company).Rows.Count);
+            Assert.Equal(2, db.ExecuteSqlUsingTransaction(insert, new[] { "UPDATE AccDocument SET D_Description = N'x' WHERE FK_Company = N'" + company + "'" }));
+        }
+    }
+}
