@@ -219,19 +219,28 @@ sealed class Tds : ISink
                 if (type == 0) break;
                 if ((status & 0x08) != 0) Reset();
                 var r = new BinaryReader(new MemoryStream(data), Encoding.Unicode);
-                switch (type)
+                try
                 {
-                    case 18: Prelogin(); break;
-                    case 16: Login(r); break;
-                    case 1:
-                        Headers(r);
-                        string sql = Encoding.Unicode.GetString(data, (int)r.BaseStream.Position, data.Length - (int)r.BaseStream.Position);
-                        if (Request(false, () => ses.Batch(sql))) Done(0xFD, 0, 0, null);
-                        break;
-                    case 3: Headers(r); Rpc(r); break;
-                    case 14: Headers(r); Transaction(r); break;
-                    case 6: Done(0xFD, 0x20, 0, null); break;
-                    default: Error(new SqlError(50000, $"Unsupported request type {type}.")); Done(0xFD, 2, 0, null); break;
+                    switch (type)
+                    {
+                        case 18: Prelogin(); break;
+                        case 16: Login(r); break;
+                        case 1:
+                            Headers(r);
+                            string sql = Encoding.Unicode.GetString(data, (int)r.BaseStream.Position, data.Length - (int)r.BaseStream.Position);
+                            if (Request(false, () => ses.Batch(sql))) Done(0xFD, 0, 0, null);
+                            break;
+                        case 3: Headers(r); Rpc(r); break;
+                        case 14: Headers(r); Transaction(r); break;
+                        case 6: Done(0xFD, 0x20, 0, null); break;
+                        default: throw new SqlError(50000, $"Unsupported request type {type}.");
+                    }
+                }
+                catch (Exception e) when (e is not IOException)
+                {
+                    buf.SetLength(0);
+                    Error(e as SqlError ?? new SqlError(50000, "Malformed request: " + e.Message));
+                    Done(0xFD, 2, 0, null);
                 }
                 Flush();
             }
