@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace AccAllService.Tests
@@ -76,6 +77,34 @@ namespace AccAllService.Tests
             Assert.Equal(-20, db.ExecuteSqlUsingTransaction(insert, new[] { "UPDATE NoSuchTable SET X = 1" }));
             Assert.Equal(0, fixture.Query("SELECT D_No FROM AccDocument WHERE FK_Company = @p0", company).Rows.Count);
             Assert.Equal(2, db.ExecuteSqlUsingTransaction(insert, new[] { "UPDATE AccDocument SET D_Description = N'x' WHERE FK_Company = N'" + company + "'" }));
+        }
+            public class DocumentRow
+        {
+            public string D_No { get; set; }
+            public string D_Date { get; set; }
+        }
+
+        [Fact]
+        public void SqlQuery_ReadsRowsIntoAClassThroughEntityFramework()
+        {
+            Document("00003", "1403/03/01", false, 0);
+            Document("00004", "1403/03/02", false, 0);
+
+            var rows = db.SqlQuery<DocumentRow>("SELECT D_No, D_Date FROM AccDocument WHERE FK_Company = @p0 ORDER BY D_No", company).ToList();
+
+            Assert.Equal(new[] { "00003", "00004" }, rows.Select(r => r.D_No));
+            Assert.Equal("1403/03/02", rows[1].D_Date);
+            Assert.Equal(2, db.TableList<DocumentRow>("SELECT D_No, D_Date FROM AccDocument WHERE FK_Company = N'" + company + "'").Count());
+        }
+
+        [Fact]
+        public void ExecuteSqlCommand_ChangesRowsAndCountsThem()
+        {
+            Document("00003", "1403/03/01", false, 0);
+            Document("00004", "1403/03/02", false, 0);
+
+            Assert.Equal(2, db.ExecuteSqlCommand("UPDATE AccDocument SET D_Description = @p0 WHERE FK_Company = @p1", false, null, "checked", company));
+            Assert.Equal(2, fixture.Query("SELECT D_No FROM AccDocument WHERE FK_Company = @p0 AND D_Description = N'checked'", company).Rows.Count);
         }
     }
 }
