@@ -1686,7 +1686,8 @@ namespace AccAllService
 			{
 				ParameterName = "@retResultValue",
 				Direction = ParameterDirection.Output,
-				DbType = DbType.String
+				DbType = DbType.String,
+				Size = 50
 			};
 			SqlParameter value3 = new SqlParameter
 			{

@@ -72,6 +72,7 @@ namespace AccAllService.Tests
             Assert.StartsWith(holder.CompanyName, login.AccAuthrize(model));
             Assert.Equal("OK", login.IsAccAuthrized(model));
             Assert.Equal("1403/01/01", Assert.Single(login.ListOfFinanceYearsCompany(model)).FY_FromDate);
+            Assert.Equal(model.CurrentSessionStr, fixture.Client<ILogin2AccClient>("AccLogin").Login2Acc(LoginModel(holder, holder.Password)).SesionString);
 
             Assert.True(login.AccAuthrizedLogOut(model));
             Assert.Equal("False", login.IsAccAuthrized(model));
