@@ -31,30 +31,12 @@ namespace Acc4Service.Core.Domain.ReportViewModel
     }
 
     /// <summary>
-    /// The totals of the account flow report at the Kol, Moeen and Tafzili levels.
+    /// The header of the account flow report with its totals at the Kol, Moeen and Tafzili levels.
     /// </summary>
     [Serializable]
     [DataContract]
-    public class TotalKMTReport
+    public class TotalKMTReport : Flow2ColumnsHeaderRepot
     {
-        [DataMember]
-        public string FK_KolTitle { get; set; }
-        [DataMember]
-        public string FK_MoeenTitle { get; set; }
-        [DataMember]
-        public string FK_TafziliTitle { get; set; }
-        [DataMember]
-        public string FK_FinanceYear { get; set; }
-        [DataMember]
-        public string FK_Company { get; set; }
-        [DataMember]
-        public string LogoImgUrl { get; set; }
-        [DataMember]
-        public string KT_Description { get; set; }
-        [DataMember]
-        public string MT_Description { get; set; }
-        [DataMember]
-        public string TT_Description { get; set; }
         [DataMember]
         public long TotalKolDebit { get; set; }
         [DataMember]
