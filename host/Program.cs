@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
@@ -40,6 +43,7 @@ namespace AccAllService.Host
                 if (returned.IsGenericType && returned.GetGenericTypeDefinition() == typeof(Task<>))
                     operation.Behaviors.Add(new TaskResultBehavior(returned.GetGenericArguments()[0]));
             }
+            KnownTypesSerializerBehavior.Apply(endpoint.Contract);
             host.Open();
             return host;
         }
@@ -84,5 +88,34 @@ namespace AccAllService.Host
 
         public IAsyncResult InvokeBegin(object instance, object[] inputs, AsyncCallback callback, object state) { throw new NotSupportedException(); }
         public object InvokeEnd(object instance, out object[] outputs, IAsyncResult result) { throw new NotSupportedException(); }
+    }
+
+    /// <summary>
+    /// Mono's formatter gives the serializer an operation's known types ([ServiceKnownType]) only
+    /// for async operations: this serializer behavior adds them for the others, on the host's
+    /// endpoints and on a client's.
+    /// </summary>
+    public class KnownTypesSerializerBehavior : DataContractSerializerOperationBehavior
+    {
+        private readonly OperationDescription operation;
+
+        public KnownTypesSerializerBehavior(OperationDescription operation, DataContractFormatAttribute format) : base(operation, format)
+        {
+            this.operation = operation;
+        }
+
+        public static void Apply(ContractDescription contract)
+        {
+            foreach (OperationDescription operation in contract.Operations.Where(o => o.KnownTypes.Count > 0))
+            {
+                DataContractSerializerOperationBehavior serializer = operation.Behaviors.Remove<DataContractSerializerOperationBehavior>();
+                operation.Behaviors.Add(new KnownTypesSerializerBehavior(operation, serializer == null ? new DataContractFormatAttribute() : serializer.DataContractFormatAttribute));
+            }
+        }
+
+        public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
+        {
+            return base.CreateSerializer(type, name, ns, (knownTypes ?? new Type[0]).Union(operation.KnownTypes).ToList());
+        }
     }
 }

@@ -60,7 +60,9 @@ namespace AccAllService.Tests
         public T Client<T>(string serviceClass)
         {
             var binding = new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue };
-            return new ChannelFactory<T>(binding, "http://127.0.0.1:" + servicePort + "/" + serviceClass + ".svc").CreateChannel();
+            var factory = new ChannelFactory<T>(binding, "http://127.0.0.1:" + servicePort + "/" + serviceClass + ".svc");
+            Host.KnownTypesSerializerBehavior.Apply(factory.Endpoint.Contract);
+            return factory.CreateChannel();
         }
 
         public int Execute(string sql, params object[] values)
