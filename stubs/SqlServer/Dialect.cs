@@ -40,7 +40,7 @@ static class Dialect
         ["RIGHT"] = "tsql_right", ["CHAR"] = "tsql_char", ["NCHAR"] = "tsql_char", ["ASCII"] = "tsql_ascii",
         ["GETDATE"] = "tsql_now", ["GETUTCDATE"] = "tsql_utcnow", ["NEWID"] = "tsql_newid", ["CHARINDEX"] = "tsql_charindex",
         ["ISNUMERIC"] = "tsql_isnumeric", ["REPLICATE"] = "tsql_replicate", ["SERVERPROPERTY"] = "tsql_serverproperty",
-        ["DB_ID"] = "tsql_db_id"
+        ["DB_ID"] = "tsql_db_id", ["REPLACE"] = "tsql_replace"
     };
 
     // ---------------------------------------------------------------- lexer

@@ -338,8 +338,9 @@ sealed class Session
         }
         foreach (var p in r.Params.Where(p => !given.Contains(p)))
         {
-            if (p.Default == null && r.Name != "sp_executesql")
-                throw new SqlError(201, $"Procedure or function '{r.Name}' expects parameter '{p.Name}', which was not supplied.");
+            if (p.Default == null)
+                throw r.Name == "sp_executesql" ? new SqlError(8178, $"The parameterized query expects the parameter '{p.Name}', which was not supplied.")
+                    : new SqlError(201, $"Procedure or function '{r.Name}' expects parameter '{p.Name}', which was not supplied.");
             sc.Vars[p.Name.ToLowerInvariant()] = new Var { Type = p.Type, Value = p.Default == null ? null : Conv.Coerce(Eval(p.Default, sc), p.Type) };
         }
     }

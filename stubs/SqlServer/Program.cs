@@ -106,6 +106,9 @@ namespace SqlServer
             F1("tsql_ascii", s => Conv.ToStr(s) is { Length: > 0 } x ? (x[0] < 256 ? x[0] : 63L) : null);
             F2("tsql_replicate", (s, n) => Conv.ToLong(n, "int") is var k and >= 0 ? string.Concat(Enumerable.Repeat(Conv.ToStr(s), (int)k)) : null);
             F1("tsql_isnumeric", s => double.TryParse(Conv.ToStr(s), NumberStyles.Any, Inv, out _) ? 1L : 0L);
+            // REPLACE finds the pattern as the input's collation compares: the default one ignores case
+            Conn.CreateFunction<object, object, object, object>("tsql_replace", (s, p, r) => N(s) == null || N(p) == null || N(r) == null ? null
+                : Conv.ToStr(p) is { Length: > 0 } x ? Conv.ToStr(s).Replace(x, Conv.ToStr(r), StringComparison.OrdinalIgnoreCase) : Conv.ToStr(s), true);
             F2("tsql_charindex", (a, b) => (long)Conv.ToStr(b).IndexOf(Conv.ToStr(a), StringComparison.OrdinalIgnoreCase) + 1);
             Conn.CreateFunction("tsql_now", () => DateTime.Now.ToString(Conv.DateFormat, Inv));
             Conn.CreateFunction("tsql_utcnow", () => DateTime.UtcNow.ToString(Conv.DateFormat, Inv));
