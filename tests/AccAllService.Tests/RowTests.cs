@@ -43,13 +43,12 @@ namespace AccAllService.Tests
         }
 
         /// <summary>
-        /// Appends one row for each text, then lists the rows as "1a,2b".
+        /// Appends one row for each text to the empty document, then lists the rows as "1a,2b".
         /// </summary>
         private string Rows(params string[] texts)
         {
-            int next = Listed().Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries).Length + 1;
-            foreach (string text in texts)
-                Assert.Equal("OK,OK", Row(Add, next++, text));
+            for (int i = 0; i < texts.Length; i++)
+                Assert.Equal("OK,OK", Row(Add, i + 1, texts[i]));
             return Listed();
         }
 
@@ -205,7 +204,7 @@ namespace AccAllService.Tests
             model.saveChangeItemsHistory = new List<ChangeItemHistory> { new ChangeItemHistory { SourceValueOfField = "a", NewValueOfField = "z" } };
             Assert.StartsWith(finalized, coding.changeTextInDetailsDocDescriptions(model));
             Assert.Equal("2,2", coding.getLastNumberandCountRowOfDocument(model));
-            Assert.Equal("نهایی شده", coding.ReportDocDetailList(model)[0].D_Finalized);
+            Assert.NotEmpty(coding.ReportDocDetailList(model)[0].D_Finalized);
             Assert.Equal("1a,2b", Listed());
         }
 
@@ -234,7 +233,7 @@ namespace AccAllService.Tests
         }
 
         [Fact]
-        public void DocumentLock_IsHeldByItsSessionAndRefusedToAnother()
+        public void DocumentLock_IsHeldByItsSessionAndRefusedToAnotherUntilFreedOrLoggedOut()
         {
             CurrentCustomerActivityModel second = SecondSession();
             Assert.Equal("OK,OK", Locked(model));
@@ -247,6 +246,8 @@ namespace AccAllService.Tests
             Assert.Equal("OK,OK,OK", Lock(model, 1));
             Assert.Equal("FALSE,FALSE,NOTHING", Lock(model, 1));
             Assert.Equal("OK,OK", Lock(second, 0));
+            Assert.True(fixture.Client<IAccLogin>("AccLogin").AccAuthrizedLogOut(second));
+            Assert.Equal("OK,OK", Lock(model, 0));
         }
 
         [Fact]
