@@ -394,7 +394,18 @@ static class Dialect
         Top(l);
         Offset(l);
         Arith(l);
+        Collate(l);
         Joins(l);
+    }
+
+    /// <summary>SQL Server compares text by the default collation even where no column takes part (@v = N'', N'a' = N'A'),
+    /// where SQLite would compare bytes; a literal or variable on the right of a comparison takes MSSQL's.</summary>
+    static void Collate(List<Tok> l)
+    {
+        for (int i = l.Count - 2; i >= 0; i--)
+            if (l[i].K == K.Op && l[i].T is "=" or "<>" or "!=" or "<" or ">" or "<=" or ">=" && l[i + 1].K is K.Str or K.Var
+                && !(i + 2 < l.Count && l[i + 2].K == K.Raw && l[i + 2].T.StartsWith("COLLATE")))
+                l.Insert(i + 2, new Tok(K.Raw, "COLLATE MSSQL"));
     }
 
     static bool JoinWord(Tok t) => t.K == K.Word && t.T.ToUpperInvariant() is "INNER" or "LEFT" or "RIGHT" or "FULL" or "OUTER" or "CROSS" or "JOIN";
