@@ -68,7 +68,8 @@ namespace AccAllService.Tests
             Flow2ColumnsDetailsRepot deposit = Assert.Single(reports.GetDetailsOfFlow2ColumnsReport(model));
             Assert.Equal(new object[] { "00001", "1403/02/01", 1, "R00001", "deposit", 1000L, 0L, "C1" }, new object[] { deposit.D_No, deposit.D_Date,
                 deposit.DD_RowNo, deposit.DD_Refrence, deposit.DD_Description, deposit.DD_Debit, deposit.DD_Credit, deposit.FK_CenterTitle });
-            List<Flow2ColumnsDetailsRepot> kol = reports.GetDetailsOfFlow2ColumnsReport(Path("11", null, null));
+            // a blank Moeen is no Moeen (SQL Server ignores trailing blanks), a missing Tafzili takes the default
+            List<Flow2ColumnsDetailsRepot> kol = reports.GetDetailsOfFlow2ColumnsReport(Path("11", " ", null));
             Assert.Equal(new[] { "00001/1", "00002/1", "00002/2" }, kol.Select(r => r.D_No + "/" + r.DD_RowNo));
         }
 
