@@ -213,7 +213,9 @@ namespace AccAllService.Tests
             CurrentCustomerActivityModel request = Sessions.Model(holder, new LoginDataNeeds());
             request.Id = holder.Username;
             request.CurrentSessionStr = holder.Password;
+            request.CurrenthttpSession += "-other-browser";
             CurrentCustomerActivityModel second = Sessions.Model(holder, fixture.Client<ILogin2AccClient>("AccLogin").Login2Acc(request));
+            second.CurrenthttpSession = request.CurrenthttpSession;
             fixture.Client<IAccLogin>("AccLogin").AccAuthrize(second);
             second.CurrentDocumentNo = model.CurrentDocumentNo;
             return second;
