@@ -367,7 +367,26 @@ static class Dialect
     // ---------------------------------------------------------------- rewriting
     static void Rewrite(List<Tok> l, Db db)
     {
-        foreach (var t in l) if (t.Kids != null) Rewrite(t.Kids, db);
+        for (int i = 0; i < l.Count; i++)
+            if (l[i].Kids != null)
+            {
+                // the target type of CONVERT/CAST is a type name, not a call: nchar(2) stays nchar(2)
+                var f = l[i].K == K.Group && i > 0 && l[i - 1].K == K.Word ? l[i - 1].T.ToUpperInvariant() : "";
+                if (f is "CONVERT" or "TRY_CONVERT" && l[i].Kids.Count > 0)
+                {
+                    var a = Commas(l[i].Kids);
+                    var kids = new List<Tok>(a[0]);
+                    foreach (var x in a.Skip(1)) { Rewrite(x, db); kids.Add(new Tok(K.Op, ",")); kids.AddRange(x); }
+                    l[i].Kids = kids;
+                }
+                else if (f is "CAST" or "TRY_CAST" && l[i].Kids.FindLastIndex(x => x.Is("AS")) is var k and >= 0)
+                {
+                    var e = l[i].Kids.GetRange(0, k);
+                    Rewrite(e, db);
+                    l[i].Kids = e.Concat(l[i].Kids.Skip(k)).ToList();
+                }
+                else Rewrite(l[i].Kids, db);
+            }
         for (int i = 0; i < l.Count; i++)
         {
             var t = l[i];
@@ -528,6 +547,7 @@ static class Dialect
         string table = l[n - 1].T;
         var cols = new List<(string name, string type)>();
         var defs = new List<string>();
+        var trims = new List<(string name, int max)>();
         string identity = null, pk = null;
         foreach (var item in Commas(l[n].Kids))
         {
@@ -569,12 +589,23 @@ static class Dialect
             {
                 if (ci) sb.Append(" COLLATE MSSQL");
                 var len = type.Split('(', ')').ElementAtOrDefault(1);
-                if (int.TryParse(len, out var max)) sb.Append($" CHECK (length(rtrim(\"{name}\")) <= {max})");
+                if (int.TryParse(len, out var max)) { sb.Append($" CHECK (length(rtrim(\"{name}\")) <= {max})"); trims.Add((name, max)); }
             }
             defs.Add(sb.ToString());
         }
         if (pk != null) defs.Add(identity != null ? pk.Replace("PRIMARY KEY", "UNIQUE") : pk);
         db.AddTable(table, cols, identity);
-        return $"CREATE TABLE \"{table}\" ({string.Join(", ", defs)})";
+        var sql = $"CREATE TABLE \"{table}\" ({string.Join(", ", defs)})";
+        // SQL Server stores a value whose characters past the column's length are all blanks without them,
+        // where other characters there fail (the CHECK above): after each write, cut those blanks off.
+        if (trims.Count > 0)
+        {
+            string when = string.Join(" OR ", trims.Select(c => $"length(NEW.\"{c.name}\") > {c.max}"));
+            string set = string.Join(", ", trims.Select(c => $"\"{c.name}\" = substr(\"{c.name}\", 1, {c.max})"));
+            foreach (var ev in new[] { "INSERT", "UPDATE" })
+                sql += $"; CREATE TRIGGER \"{table}__blanks_{ev.ToLowerInvariant()}\" AFTER {ev} ON \"{table}\" WHEN {when} " +
+                       $"BEGIN UPDATE \"{table}\" SET {set} WHERE rowid = NEW.rowid; END";
+        }
+        return sql;
     }
 }

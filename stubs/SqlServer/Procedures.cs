@@ -612,6 +612,13 @@ sealed class Session
 static class Conv
 {
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+    /// <summary>The code page of the server's collation, SQL_Latin1_General_CP1_CI_AS: varchar text, CHAR and ASCII.</summary>
+    public static readonly System.Text.Encoding Ansi = AnsiCodePage();
+    static System.Text.Encoding AnsiCodePage()
+    {
+        System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+        return System.Text.Encoding.GetEncoding(1252);
+    }
     public const string DateFormat = "yyyy-MM-dd HH:mm:ss.fff";
 
     static (string b, int n, int s) Parts(string type)

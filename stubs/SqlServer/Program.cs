@@ -102,10 +102,14 @@ namespace SqlServer
             F1("tsql_len", s => (long)Conv.ToStr(s).TrimEnd(' ').Length);
             F2("tsql_left", (s, n) => { var x = Conv.ToStr(s); return x[..(int)Math.Clamp(Conv.ToLong(n, "int"), 0, x.Length)]; });
             F2("tsql_right", (s, n) => { var x = Conv.ToStr(s); return x[^(int)Math.Clamp(Conv.ToLong(n, "int"), 0, x.Length)..]; });
-            F1("tsql_char", n => Conv.ToLong(n, "int") is var c and >= 0 and < 256 ? ((char)c).ToString() : null);
-            F1("tsql_ascii", s => Conv.ToStr(s) is { Length: > 0 } x ? (x[0] < 256 ? x[0] : 63L) : null);
+            // CHAR and ASCII go through the server's code page, that of SQL_Latin1_General_CP1 (1252)
+            F1("tsql_char", n => Conv.ToLong(n, "int") is var c and >= 0 and < 256 ? Conv.Ansi.GetString(new[] { (byte)c }) : null);
+            F1("tsql_ascii", s => Conv.ToStr(s) is { Length: > 0 } x ? (long)Conv.Ansi.GetBytes(x[..(char.IsSurrogatePair(x, 0) ? 2 : 1)])[0] : null);
             F2("tsql_replicate", (s, n) => Conv.ToLong(n, "int") is var k and >= 0 ? string.Concat(Enumerable.Repeat(Conv.ToStr(s), (int)k)) : null);
-            F1("tsql_isnumeric", s => double.TryParse(Conv.ToStr(s), NumberStyles.Any, Inv, out _) ? 1L : 0L);
+            Conn.CreateFunction<object, long>("tsql_isnumeric", s => IsNumeric(Conv.ToStr(N(s))) ? 1L : 0L, true);
+            // LIKE as T-SQL reads its pattern ([…] and [^…] sets, case-insensitive), in place of SQLite's like()
+            Conn.CreateFunction<string, string, object>("like", (p, s) => p == null || s == null ? null : Like(s, p, null) ? 1L : 0L, true);
+            Conn.CreateFunction<string, string, string, object>("like", (p, s, e) => p == null || s == null || e == null ? null : Like(s, p, e) ? 1L : 0L, true);
             F2("tsql_charindex", (a, b) => (long)Conv.ToStr(b).IndexOf(Conv.ToStr(a), StringComparison.OrdinalIgnoreCase) + 1);
             Conn.CreateFunction("tsql_now", () => DateTime.Now.ToString(Conv.DateFormat, Inv));
             Conn.CreateFunction("tsql_utcnow", () => DateTime.UtcNow.ToString(Conv.DateFormat, Inv));
@@ -117,6 +121,58 @@ namespace SqlServer
                 "productlevel" => "RTM", "servername" => "ACC", _ => null
             });
         }
+
+        static readonly Regex Float = new(@"^[+-]?([0-9]+\.?[0-9]*|\.[0-9]+)([eEdD][+-]?[0-9]+)?$");
+        static readonly Regex Money = new(@"^([+-]?\s*[$£¥€¢₤₩₪₫₱₹﷼]?|[$£¥€¢₤₩₪₫₱₹﷼]\s*[+-]?)\s*[0-9,]*\.?[0-9]*$");
+
+        /// <summary>ISNUMERIC: 1 when the text converts to int, numeric, money or float; so a lone '+', '$', '.' or ','
+        /// counts, and so does '1d2', but not 'NaN' or NULL.</summary>
+        static bool IsNumeric(string s)
+        {
+            if (s == null) return false;
+            var t = s.Trim(' ', '\t', '\n', '\r', '\v', '\f');
+            if (t.Length == 0) return s.Length > 0 && s.Any(c => c is '\t' or '\n' or '\r' or '\v' or '\f');
+            return Float.IsMatch(t) || Money.IsMatch(t);
+        }
+
+        /// <summary>s LIKE p [ESCAPE e] as T-SQL matches it: % any run, _ one character, [abc], [a-f] and [^…] sets;
+        /// letters compared without case, as the default collation does.</summary>
+        static bool Like(string s, string p, string e)
+        {
+            if (e != null && e.Length != 1) throw new SqlError(506, $"The invalid escape character \"{e}\" was specified in a LIKE predicate.");
+            var key = (p, e);
+            Regex re;
+            lock (LikeCache)
+                if (!LikeCache.TryGetValue(key, out re))
+                {
+                    var sb = new System.Text.StringBuilder("^");
+                    for (int i = 0; i < p.Length; i++)
+                    {
+                        char c = p[i];
+                        if (e != null && c == e[0] && i + 1 < p.Length) { sb.Append(Regex.Escape(p[++i].ToString())); continue; }
+                        if (c == '%') sb.Append(".*");
+                        else if (c == '_') sb.Append('.');
+                        else if (c == '[' && p.IndexOf(']', i + 1) is var close and > 0)
+                        {
+                            var set = p[(i + 1)..close];
+                            bool not = set.StartsWith('^');
+                            if (not) set = set[1..];
+                            sb.Append(not ? "[^" : "[");
+                            for (int k = 0; k < set.Length; k++)
+                                sb.Append(set[k] == '-' && k > 0 && k < set.Length - 1 ? "-" : Regex.Escape(set[k].ToString()).Replace("]", "\\]").Replace("-", "\\-"));
+                            sb.Append(']');
+                            i = close;
+                        }
+                        else sb.Append(Regex.Escape(c.ToString()));
+                    }
+                    re = new(sb.Append('$').ToString(), RegexOptions.Singleline | RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
+                    if (LikeCache.Count > 1000) LikeCache.Clear();
+                    LikeCache[key] = re;
+                }
+            return re.IsMatch(s);
+        }
+
+        static readonly Dictionary<(string, string), Regex> LikeCache = new();
 
         /// <summary>a + b as SQL Server computes it: strings are joined, otherwise numbers added.</summary>
         static object Add(object a, object b)

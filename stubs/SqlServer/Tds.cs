@@ -106,7 +106,7 @@ sealed class TI
             if (total == ulong.MaxValue) return null;
             var ms = new MemoryStream();
             for (uint c; (c = r.ReadUInt32()) != 0;) ms.Write(r.ReadBytes((int)c));
-            return Type == VarBin ? ms.ToArray() : (Unicode ? Encoding.Unicode : Encoding.Latin1).GetString(ms.ToArray());
+            return Type == VarBin ? ms.ToArray() : (Unicode ? Encoding.Unicode : Conv.Ansi).GetString(ms.ToArray());
         }
         int n;
         if (Type is NVarChar or NChar or VarChar or Char or VarBin or Bin)
@@ -135,7 +135,7 @@ sealed class TI
                 long time = ReadInt(br, TimeLen(Scale)) * (long)Math.Pow(10, 7 - Scale);
                 return DateTime.MinValue.AddDays(ReadInt(br, 3)).AddTicks(time);
             case VarBin: case Bin: return bytes;
-            default: return (Unicode ? Encoding.Unicode : Encoding.Latin1).GetString(bytes);
+            default: return (Unicode ? Encoding.Unicode : Conv.Ansi).GetString(bytes);
         }
     }
 
@@ -144,7 +144,7 @@ sealed class TI
         if (v is DBNull) v = null;
         if (IsChar || Type is VarBin or Bin)
         {
-            byte[] b = v == null ? null : v is byte[] x ? x : (Unicode ? Encoding.Unicode : Encoding.Latin1).GetBytes(Conv.ToStr(v));
+            byte[] b = v == null ? null : v is byte[] x ? x : (Unicode ? Encoding.Unicode : Conv.Ansi).GetBytes(Conv.ToStr(v));
             if (Plp)
             {
                 if (b == null) { w.Write(ulong.MaxValue); return; }
