@@ -1,6 +1,20 @@
 -- Sign-up, login, sessions, companies, finance years and users (AccLogin, DbAcc).
 -- Procedures that change rows answer in @retCalcObject: 'OK,<code>' on success, 'NOTOK,<reason>' otherwise.
 
+-- The menu of a holder's company, copied from the template rows (ID_Holder 0): at sign-up and for each company added later.
+CREATE PROCEDURE dbo.CopyMenuTemplate
+    @h int, @cc nvarchar(10)
+AS
+BEGIN
+    SET NOCOUNT ON;
+    INSERT INTO dbo.AccSetting (LanguageId, ID_Holder, CompanyCode, LocaleKeyGroup, LocaleKey, LocaleValue, DisplayOrder, parentId, SLug, FontAssowmChar,
+        ClassNames, ItemStyles, ItemClassName, typeOfItem, ControllerName, ActionName, ItemEnable, ItemVisible, OpenUrlInNewTab, IsActive)
+    SELECT LanguageId, @h, @cc, LocaleKeyGroup, LocaleKey, LocaleValue, DisplayOrder, parentId, SLug, FontAssowmChar,
+        ClassNames, ItemStyles, ItemClassName, typeOfItem, ControllerName, ActionName, ItemEnable, ItemVisible, OpenUrlInNewTab, IsActive
+    FROM dbo.AccSetting WHERE ID_Holder = 0;
+END
+GO
+
 -- AccSignUpHolder: a new holder with its first company, finance year, user '001' and customer.
 -- @BR_FS/@BR_FE 'yyyy/MM/dd'; the year code is yy(start)+yy(end). Answer 'OK,<ID_Holder>,<C_Code>,<FY_Code>,<U_Code>'.
 CREATE PROCEDURE dbo.ACC_SIGNUPInDb
@@ -39,12 +53,8 @@ BEGIN
     INSERT INTO dbo.Customer_CustomerRole_Mapping (Customer_Id, CustomerRole_Id) SELECT @cu, Id FROM dbo.CustomerRole WHERE SystemName = @BR_E3;
     INSERT INTO dbo.[User] (U_Code, U_UserName, U_Password, FK_FinanceYear, FK_Company, ID_User) VALUES (N'001', @BR_UN, @BR_UP, @fy, @cc, @cu);
 
-    -- the holder's menu, copied from the template rows (ID_Holder 0)
-    INSERT INTO dbo.AccSetting (LanguageId, ID_Holder, CompanyCode, LocaleKeyGroup, LocaleKey, LocaleValue, DisplayOrder, parentId, SLug, FontAssowmChar,
-        ClassNames, ItemStyles, ItemClassName, typeOfItem, ControllerName, ActionName, ItemEnable, ItemVisible, OpenUrlInNewTab, IsActive)
-    SELECT LanguageId, @h, @cc, LocaleKeyGroup, LocaleKey, LocaleValue, DisplayOrder, parentId, SLug, FontAssowmChar,
-        ClassNames, ItemStyles, ItemClassName, typeOfItem, ControllerName, ActionName, ItemEnable, ItemVisible, OpenUrlInNewTab, IsActive
-    FROM dbo.AccSetting WHERE ID_Holder = 0;
+    -- the holder's menu
+    EXEC dbo.CopyMenuTemplate @h, @cc;
 
     SET @retCalcObject = N'OK,' + CONVERT(nvarchar(10), @h) + N',' + @cc + N',' + @fy + N',001';
 END
@@ -220,7 +230,7 @@ GO
 
 -- CompanyProperties. @BR_D2: 1 insert, 0 update, 2 delete; @BR_D1 the company's C_Code ('NewCompanyAdded' on insert);
 -- @BR_D3 0 = inactive, else active. Fields: P1 Date_Exp, P2 No_SabtCompany, P3 C_Economy, E1 Type_Company, E2 C_Address,
--- E3 C_Tel, T1 C_TypeActivity, T2 C_Name, T3 Max_Sanad (digits). Insert gives the session's user the new company.
+-- E3 C_Tel, T1 C_TypeActivity, T2 C_Name, T3 Max_Sanad (digits). Insert gives the session's user the new company and its menu.
 CREATE PROCEDURE dbo.CompanyCommandInDb
     @BR_SESION nvarchar(50), @BR_CO nvarchar(10), @BR_HO int, @BR_P1 nvarchar(10) = NULL, @BR_P2 nvarchar(50) = NULL,
     @BR_P3 nvarchar(50) = NULL, @BR_E1 nvarchar(50) = NULL, @BR_E2 nvarchar(400) = NULL, @BR_E3 nvarchar(100) = NULL,
@@ -244,6 +254,8 @@ BEGIN
         SELECT @cc = C_Code FROM dbo.Company WHERE ID_Company = @id;
         INSERT INTO dbo.[User] (U_Code, U_UserName, U_Password, FK_FinanceYear, FK_Company, ID_User)
         SELECT U_Code, U_UserName, U_Password, NULL, @cc, ID_User FROM dbo.[User] WHERE U_Code = @uc AND FK_Company = @BR_CO;
+        -- the new company's menu, as at sign-up
+        EXEC dbo.CopyMenuTemplate @BR_HO, @cc;
         SET @retCalcObject = N'OK,' + @cc;
         RETURN;
     END

@@ -1,4 +1,5 @@
 using AccAllService.Models;
+using AccAllService.Models.Finance;
 using Xunit;
 
 namespace AccAllService.Tests
@@ -58,7 +59,10 @@ namespace AccAllService.Tests
             model.CurrentDocumentNo = model.CurrentCompanyId;
             Assert.Equal(2, login.ListFinanceYearsOfCompany(model).Count);
             model.CurrentRowNo = "0404";
-            Assert.Equal("1404/12/29", login.GetFinanceYearOfCompanyProperty(model).FY_ToDate);
+            FinanceInfo year = login.GetFinanceYearOfCompanyProperty(model);
+            Assert.Equal("1404/12/29", year.FY_ToDate);
+            Assert.Equal(new[] { 1404, 1, 1, 1404, 12, 29 }, new[] { year.DateOfStartFinanceYear, year.DateOfStartFinanceMonth,
+                year.DateOfStartFinanceDay, year.DateOEndFinanceYear, year.DateOfEndFinanceMonth, year.DateOfEndFinanceDay });
 
             model.actParameter = ActionParametreDoing.UpdateRowGeneralTable;
             model.CurrentDocumentNo = "1404/01/01";
@@ -134,6 +138,12 @@ namespace AccAllService.Tests
             Assert.Equal("NOTOK,allocated", login.AllocateCFUser(model));
             model.actParameter = ActionParametreDoing.GetCountRowsFromGeneralTable;
             Assert.Equal("ثبت تغییرات مشخصات کاربر با اشکال مواجه شد", login.AllocateCFUser(model));
+
+            model.CurrentCompanyId = company;
+            login.AccAuthrize(model);
+            model.CodingConditionParameterItem.FK_Group = "Menu";
+            model.CodingConditionParameterItem.KT_Code = "Main";
+            Assert.Equal(3, login.SiteItems(model).Count);
         }
     }
 }
