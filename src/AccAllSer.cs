@@ -429,7 +429,7 @@ namespace AccAllService
                     string fileOut, string Password)
         {
             var fsIn = new FileStream(fileIn, FileMode.Open, FileAccess.Read);
-            var fsOut = new FileStream(fileOut, FileMode.OpenOrCreate,
+            var fsOut = new FileStream(fileOut, FileMode.Create,
                                 FileAccess.Write);
             var pdb = new PasswordDeriveBytes(Password,
               new byte[] {0x00, 0x01, 0x02, 0x03, 0x04, 0x05,
@@ -485,7 +485,7 @@ namespace AccAllService
                         string fileOut, string Password)
         {
             var fsIn = new FileStream(fileIn, FileMode.Open, FileAccess.Read);
-            var fsOut = new FileStream(fileOut, FileMode.OpenOrCreate,
+            var fsOut = new FileStream(fileOut, FileMode.Create,
                                 FileAccess.Write);
 
             var pdb = new PasswordDeriveBytes(Password,
@@ -502,16 +502,22 @@ namespace AccAllService
             var buffer = new byte[bufferLen];
             int bytesRead;
 
-            do
+            try
             {
+                do
+                {
 
-                bytesRead = fsIn.Read(buffer, 0, bufferLen);
-                cs.Write(buffer, 0, bytesRead);
+                    bytesRead = fsIn.Read(buffer, 0, bufferLen);
+                    cs.Write(buffer, 0, bytesRead);
 
-            } while (bytesRead != 0);
+                } while (bytesRead != 0);
 
-            cs.Close();
-            fsIn.Close();
+                cs.Close();
+            }
+            finally
+            {
+                fsIn.Close();
+            }
         }
         #endregion
     }

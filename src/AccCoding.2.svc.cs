@@ -96,29 +96,23 @@ namespace AccAllService
                         return "err,امکان اضافه کردن تحت این شماره ردیف وجود ندارد زیرا ردیفهایی که شما میخواهید بین آنها اضافه کنید وجود ندارند احتمال دارد کاربر دیگری در همین لحظه این ردیف(ها) را حذف نموده باشد ";
                     }
                 }
+                string shiftExpress = "Update AccDocumentDetail Set DD_RowNo=DD_RowNo+1  Where ( FK_Document=N'" + SqlText(bCCAM.CurrentDocumentNo) + "'  AND FK_Company=N'" + SqlText(bCCAM.CurrentCompanyId) + "' AND FK_FinanceYear=N'" + SqlText(bCCAM.CurrentFinanceYear) + "' AND DD_RowNo>=" + bCCAM.CurrentRowNo + ")";
+
                 sqlExpress = "";
-                sqlExpress = "Update AccDocumentDetail Set DD_RowNo=DD_RowNo+1  Where ( FK_Document=N'" + SqlText(bCCAM.CurrentDocumentNo) + "'  AND FK_Company=N'" + SqlText(bCCAM.CurrentCompanyId) + "' AND FK_FinanceYear=N'" + SqlText(bCCAM.CurrentFinanceYear) + "' AND DD_RowNo>=" + bCCAM.CurrentRowNo + ")";
-
-                int ir = c2db.AlterValue(sqlExpress);
-
-                if (ir >= 1 || ir == 0 && typeOperat == 1)
-                {
-                    sqlExpress = "";
-                    sqlExpress += " INSERT INTO AccDocumentDetail ";
-                    sqlExpress += "   (FK_Document, DD_RowNo, FK_KolTitle, FK_MoeenTitle, FK_TafziliTitle, FK_CenterTitle, DD_Description, DD_Debit, DD_Credit, DD_Refrence, DD_RefrenceDate, FK_FinanceYear, FK_Company, DocumentModelId, ";
-                    sqlExpress += "   UserCreatorCode, LastUserUpdated, UpdatedOnUtc) ";
-                    sqlExpress += " VALUES(N'" + SqlText(bCCAM.CurrentDocumentNo) + "', " + bCCAM.CurrentRowNo + ", N'" + SqlText(bCCAM.CurrentDocDetailsParameter.FK_KolTitle) + "', N'" + SqlText(bCCAM.CurrentDocDetailsParameter.FK_MoeenTitle) + "', N'" + SqlText(bCCAM.CurrentDocDetailsParameter.FK_TafziliTitle) + "', N'" +
+                sqlExpress += " INSERT INTO AccDocumentDetail ";
+                sqlExpress += "   (FK_Document, DD_RowNo, FK_KolTitle, FK_MoeenTitle, FK_TafziliTitle, FK_CenterTitle, DD_Description, DD_Debit, DD_Credit, DD_Refrence, DD_RefrenceDate, FK_FinanceYear, FK_Company, DocumentModelId, ";
+                sqlExpress += "   UserCreatorCode, LastUserUpdated, UpdatedOnUtc) ";
+                sqlExpress += " VALUES(N'" + SqlText(bCCAM.CurrentDocumentNo) + "', " + bCCAM.CurrentRowNo + ", N'" + SqlText(bCCAM.CurrentDocDetailsParameter.FK_KolTitle) + "', N'" + SqlText(bCCAM.CurrentDocDetailsParameter.FK_MoeenTitle) + "', N'" + SqlText(bCCAM.CurrentDocDetailsParameter.FK_TafziliTitle) + "', N'" +
 SqlText(bCCAM.CurrentDocDetailsParameter.FK_CenterTitle) + "', N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DD_Description) + "', " + bCCAM.CurrentDocDetailsParameter.DD_Debit.ToString() + ", " + bCCAM.CurrentDocDetailsParameter.DD_Credit.ToString() + ", N'" +
 SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DD_RefrenceDate) + "', N'" + SqlText(bCCAM.CurrentFinanceYear) + "', N'" + SqlText(bCCAM.CurrentCompanyId) + "', " + bCCAM.CurrentDocDetailsParameter.DocumentModelId.ToString() + ", N'" + convertedUser + "', N'" + convertedUser + "', GETUTCDATE()) ";
 
 
-                    if (c2db.AlterValue(sqlExpress) != 1)
-                    {
-                        return "false,false";
-                    }
-                    return "OK,OK";
+                // The shift and the insert commit together; the insert follows a shift that moved a row or, adding, none.
+                if (c2db.ExecuteSqlUsingTransaction(shiftExpress, new[] { sqlExpress }, ir => ir >= 1 || ir == 0 && typeOperat == 1) < 1)
+                {
+                    return "false,false";
                 }
-                return "false,false";
+                return "OK,OK";
             }
             else
             {
@@ -175,15 +169,10 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
 
 
             sqlExpress = "Delete  From [dbo].[AccDocumentDetail] Where   ([FK_Document] = N'" + SqlText(bCCAM.CurrentDocumentNo) + "') AND ([FK_Company] = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ([FK_FinanceYear] = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') And ([DD_RowNo]=" + bCCAM.CurrentRowNo + ")";
-            if (c2db.AlterValue(sqlExpress) == 1)
+            // The delete of the one row and the renumbering of the rows after it commit together.
+            if (c2db.ExecuteSqlUsingTransaction(sqlExpress, new[] { "Update [dbo].[AccDocumentDetail] Set [DD_RowNo]=[DD_RowNo]-1 where ([FK_Document] = N'" + SqlText(bCCAM.CurrentDocumentNo) + "') AND ([FK_Company] = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ([FK_FinanceYear] = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') And ([DD_RowNo]>" + bCCAM.CurrentRowNo + ")" }, deleted => deleted == 1) >= 1)
             {
-                if (c2db.AlterValue("Update [dbo].[AccDocumentDetail] Set [DD_RowNo]=[DD_RowNo]-1 where ([FK_Document] = N'" + SqlText(bCCAM.CurrentDocumentNo) + "') AND ([FK_Company] = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ([FK_FinanceYear] = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') And ([DD_RowNo]>" + bCCAM.CurrentRowNo + ")") >= 0)
-                    return "OK,OK";
-                else
-                {
-                    return "err,خطای 164 : فرایند حذف بطور کامل صورت نگرفت و نرم افزار در میانه کار با خطای غیر قابل پیش بینی مواجه شد";
-
-                }
+                return "OK,OK";
             }
             else
             {

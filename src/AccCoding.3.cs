@@ -284,7 +284,7 @@ namespace AccAllService
             
             SQL = "";
 
-            SQL = "UPDATE AccDocument SET D_Date = N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_Date) + "', D_Description = N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_Description) + "'" +
+            SQL = "UPDATE AccDocument SET D_Date = N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_Date.PersianToEnglish()) + "', D_Description = N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_Description) + "'" +
                     ", D_Include = '" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_Include) + "', UpdatedOnUtc = GETUTCDATE() WHERE        (D_No = N'" + SqlText(bCCAM.CurrentDocumentNo) + "') AND (FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND (FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "')";
 
             // Success is exactly one row changed. Zero rows, or several rows sharing one D_No,

@@ -231,14 +231,13 @@ namespace AccAllService
                     " Where (FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND (FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') And ([D_No]=N'" + SqlText(bCCAM.CurrentDocumentNo) + "' ) " +
                     " And (N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_No) + "' Not In (Select D_No From [dbo].[AccDocument] Where (FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND (FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "')))   ";
 
-                result = c2db.ExecuteSqlUsingTransaction(Q7, null);
-                if (result == 1)
-                {
-                    Q7 = "";
-                    Q7 = "Update [dbo].[AccDocumentDetail] Set [FK_Document]=N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_No) + "' ," +
+                // The header and its rows move together, the rows only after exactly one header moved.
+                result = c2db.ExecuteSqlUsingTransaction(Q7, new[] { "Update [dbo].[AccDocumentDetail] Set [FK_Document]=N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_No) + "' ," +
                         " LastUserUpdated=N'" + SqlText(userLoginCode) + "' ,UpdatedOnUtc=GETUTCDATE()  " +
-                        " where (FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND (FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') And (FK_Document=N'" + SqlText(bCCAM.CurrentDocumentNo) + "') ";
-                    result = c2db.ExecuteSqlUsingTransaction(Q7, null);
+                        " where (FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND (FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') And (FK_Document=N'" + SqlText(bCCAM.CurrentDocumentNo) + "') " }, headers => headers == 1);
+                if (result >= 1)
+                {
+                    result -= 1;
                     if (result == 0)
                     {
                         Q7 = "Update [dbo].[AccDocumentDetail] Set  LastUserUpdated=N'" + SqlText(userLoginCode) + "' ,UpdatedOnUtc=GETUTCDATE()  " +
@@ -344,6 +343,11 @@ namespace AccAllService
 
                 result = c2db.ExecuteSqlUsingTransaction(Q7, null);
 
+                // A copy that failed or fell short of the rows takes its new header and rows away again.
+                if (result < bCCAM.rowCountOfDocument)
+                {
+                    c2db.AlterValue("DELETE FROM AccDocumentDetail WHERE DocumentModelId = @NewId; DELETE FROM AccDocument WHERE Id = @NewId", new SqlParameter("@NewId", long.Parse(newId)));
+                }
 
                 if (result >= 0)
                 {
@@ -397,7 +401,7 @@ namespace AccAllService
                 ucDoc.D_Date = (dr["D_Date"].ToString());
                 ucDoc.D_Description = (dr["D_Description"].ToString());
                 ucDoc.D_Finalized = (dr["D_Finalized"].ToString().ToLower() == "true");
-                ucDoc.D_Include = int.Parse(dr["D_Include"].ToString());
+                ucDoc.D_Include = dr["D_Include"].ToString() == "" ? 0 : int.Parse(dr["D_Include"].ToString());
                 ucDoc.FK_Company = (dr["FK_Company"].ToString());
                 ucDoc.FK_FinanceYear = (dr["FK_FinanceYear"].ToString());
                 ucDoc.FK_UserExporter = (dr["FK_UserExporter"].ToString());

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Linq.Expressions;
 using System.ServiceModel;
@@ -110,12 +111,14 @@ namespace AccAllService
 
         private protected bool UserCanEditBaseCoding(string strsesion, String _tableName, Int32 _activity)
         {
-            return true;
+            return c2db.CountRecordSelectedStr("SELECT COUNT(*) FROM AccLogLogin WHERE (SesionCode = @SesionStr) AND (IsActiveSesion = 1)",
+                new SqlParameter("@SesionStr", Convert.ToString(strsesion))) > 0;
         }
 
         private protected bool IsCompanyValid(string CodeOfCompany, string strsesion, String _tableName, Int32 _activity)
         {
-            return true;
+            return c2db.CountRecordSelectedStr("SELECT COUNT(*) FROM AccLogLogin WHERE (SesionCode = @SesionStr) AND (IsActiveSesion = 1) AND (C_Code = @CompanyId)",
+                new SqlParameter("@SesionStr", Convert.ToString(strsesion)), new SqlParameter("@CompanyId", Convert.ToString(CodeOfCompany))) > 0;
         }
 
         #endregion
@@ -237,7 +240,7 @@ namespace AccAllService
                     DateOfDoc = (nr["D_Date"].ToString()),
                     DescriptionOfDoc = nr["D_Description"].ToString(),
                     IsFinalized = nr["D_Finalized"].ToString(),
-                    DocHasInclude = int.Parse(nr["D_Include"].ToString()),
+                    DocHasInclude = nr["D_Include"].ToString() == "" ? 0 : int.Parse(nr["D_Include"].ToString()),
                     DocCountOfRows = int.Parse(nr["RowsCount"].ToString()),
                     DocTotalDebitValue = long.Parse(nr["TotalDebit"].ToString()),
                     DocTotalCreditValue = long.Parse(nr["TotalCredit"].ToString())
@@ -292,7 +295,7 @@ namespace AccAllService
                 st.DateOfDoc = (nr["D_Date"].ToString());
                 st.DescriptionOfDoc = nr["D_Description"].ToString();
                 st.IsFinalized = nr["D_Finalized"].ToString();
-                st.DocHasInclude = int.Parse(nr["D_Include"].ToString());
+                st.DocHasInclude = nr["D_Include"].ToString() == "" ? 0 : int.Parse(nr["D_Include"].ToString());
                 st.DocCountOfRows = int.Parse(nr["RowsCount"].ToString());
                 st.DocTotalDebitValue = long.Parse(nr["TotalDebit"].ToString());
                 st.DocTotalCreditValue = long.Parse(nr["TotalCredit"].ToString());
@@ -398,7 +401,7 @@ namespace AccAllService
                 st.DateOfDoc = (nr["D_Date"].ToString());
                 st.DescriptionOfDoc = nr["D_Description"].ToString();
                 st.IsFinalized = nr["D_Finalized"].ToString();
-                st.DocHasInclude = int.Parse(nr["D_Include"].ToString());
+                st.DocHasInclude = nr["D_Include"].ToString() == "" ? 0 : int.Parse(nr["D_Include"].ToString());
                 st.DocCountOfRows = int.Parse(nr["RowsCount"].ToString());
                 st.DocTotalDebitValue = long.Parse(nr["TotalDebit"].ToString());
                 st.DocTotalCreditValue = long.Parse(nr["TotalCredit"].ToString());

@@ -122,7 +122,7 @@ namespace AccAllService
 					}
 
 					commandText += ((i == 0) ? " " : ", ");
-					commandText = commandText + "@" + sqlParameter.ParameterName;
+					commandText = commandText + "@" + sqlParameter.ParameterName.TrimStart('@');
 					if (sqlParameter.Direction == ParameterDirection.Output || sqlParameter.Direction == ParameterDirection.InputOutput)
 					{
 						commandText += " output";
@@ -134,7 +134,7 @@ namespace AccAllService
 			using (DbContext dbContext = new DbContext(this.connStr()))
 			{
 				dbContext.Database.Connection.Open();
-				result = dbContext.Database.SqlQuery(typeof(int), commandText, parameters).ToString();
+				result = Convert.ToString(dbContext.Database.SqlQuery(typeof(int), commandText, parameters).Cast<object>().FirstOrDefault());
 			}
 			return result;
 		}
@@ -161,7 +161,7 @@ namespace AccAllService
 									throw new Exception("Not support parameter type");
 								}
 
-								sqlParameter.ParameterName = "@" + sqlParameter.ParameterName;
+								sqlParameter.ParameterName = "@" + sqlParameter.ParameterName.TrimStart('@');
 								sqlCommand.Parameters.Add(sqlParameter);
 							}
 						}
@@ -293,7 +293,7 @@ namespace AccAllService
 						using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
 						{
 							sqlDataReader.FieldCount.ToString();
-							result = (Array)(object)((IEnumerable)sqlDataReader).AsQueryable();
+							result = ((IEnumerable)sqlDataReader).Cast<IDataRecord>().ToArray();
 							sqlDataReader.Close();
 						}
 
@@ -398,7 +398,7 @@ namespace AccAllService
 			return result;
 		}
 
-		internal int ExecuteSqlUsingTransaction(string _mainSQLString, string[] _SQlString = null)
+		internal int ExecuteSqlUsingTransaction(string _mainSQLString, string[] _SQlString = null, Func<int, bool> _mainRowsAccepted = null)
 		{
 			int result = 0;
 			using (SqlConnection sqlConnection = new SqlConnection(this.connStr()))
@@ -412,6 +412,12 @@ namespace AccAllService
 						{
 							sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
 							result = sqlCommand.ExecuteNonQuery();
+							// A main statement whose row count the caller refuses is undone, and nothing after it runs.
+							if (_mainRowsAccepted != null && !_mainRowsAccepted(result))
+							{
+								sqlTransaction.Rollback();
+								return 0;
+							}
 							if (_SQlString != null)
 							{
 								int num = 0;
@@ -655,6 +661,12 @@ namespace AccAllService
 		{
 			mDateR = mDateR.Trim();
 			if (mDateR.Length != 10 && mDateR.Length != 8 && mDateR.Length != 6 && mDateR.Length != 5 && mDateR.Length != 4)
+			{
+				return "f,f";
+			}
+
+			// Only digits may stand outside the two separators of an 8- or 10-character date.
+			if (!this.IsStrNumber(mDateR.Length > 6 ? mDateR.Remove(mDateR.Length - 3, 1).Remove(mDateR.Length - 6, 1) : mDateR))
 			{
 				return "f,f";
 			}
@@ -2032,8 +2044,10 @@ namespace AccAllService
                                         string deletingOne = "Delete::BR::Number::BR::" + uCustomer.Id + "::BR::" + uCustomerRole.Id + "::BR::0::BR::0";
                                         string insertingOne = "Insert::BR::Number::BR::" + niewuCustomer.Id + "::BR::" + niewuCustomerRole.Id + "::BR::0::BR::0";
 
-                                        InsertUpdateDeleteMappingItems(deletingOne, objName);
-                                        InsertUpdateDeleteMappingItems(insertingOne, objName);
+                                        if (InsertUpdateDeleteMappingItems(deletingOne, objName) != 1 || InsertUpdateDeleteMappingItems(insertingOne, objName) != 1)
+                                        {
+                                            retResulte = -1;
+                                        }
                                     }
                                 }
                             }
@@ -2079,8 +2093,10 @@ namespace AccAllService
                                         string deletingOne = "Delete::BR::Number::BR::" + pPermissionRecord.Id + "::BR::" + pCustomerRole.Id + "::BR::0::BR::0";
                                         string insertingOne = "Insert::BR::Number::BR::" + niewpPermissionRecord.Id + "::BR::" + niewpCustomerRole.Id + "::BR::0::BR::0";
 
-                                        InsertUpdateDeleteMappingItems(deletingOne, objName);
-                                        InsertUpdateDeleteMappingItems(insertingOne, objName);
+                                        if (InsertUpdateDeleteMappingItems(deletingOne, objName) != 1 || InsertUpdateDeleteMappingItems(insertingOne, objName) != 1)
+                                        {
+                                            retResulte = -1;
+                                        }
                                     }
                                 }
                             }
@@ -2819,6 +2835,7 @@ namespace AccAllService
 				}
 				catch (Exception)
 				{
+					num = -1;
 				}
 			}
 			return num;
@@ -3605,7 +3622,7 @@ namespace AccAllService
 
 		internal void WriteToFile(string fileName, string txtWriteContentText)
 		{
-			using (StreamWriter streamWriter = new StreamWriter(Path.Combine(HttpContext.Current.Server.MapPath("~/TestFolder"), fileName)))
+			using (StreamWriter streamWriter = new StreamWriter(Path.Combine(HttpContext.Current.Server.MapPath("~/TestFolder"), fileName), true))
 			{
 				streamWriter.WriteLine(txtWriteContentText);
 			}

@@ -57,6 +57,8 @@ static class Parser
     public static List<Stmt> Parse(List<Tok> t)
     {
         int i = 0; var r = new List<Stmt>();
+        // A batch may open with a procedure's name and its arguments, EXEC left out.
+        if (t.Count > 0 && t[0].IsName && !Start(t[0])) r.Add(Exec(t, ref i, new Stmt { Line = t[0].Line }));
         while (i < t.Count) { var s = Statement(t, ref i); if (s != null) r.Add(s); }
         return r;
     }

@@ -146,6 +146,18 @@ namespace AccAllService.Tests
             Assert.True(coding.AccGroupDestroy(model));
             Assert.Equal(new[] { "01" }, GroupCodes());
             Assert.False(coding.AccGroupDestroy(model));
+
+            // Neither a company the session is not open on nor a session that has ended deletes a group.
+            string own = model.CurrentCompanyId;
+            model.CurrentCompanyId = Sessions.Authorized(fixture).CurrentCompanyId;
+            Group("01", "c");
+            model.CodingConditionParameterItem.FK_Group = "01";
+            Assert.False(coding.AccGroupDestroy(model));
+            Assert.Equal(new[] { "01" }, GroupCodes());
+            model.CurrentCompanyId = own;
+            Assert.True(fixture.Client<IAccLogin>("AccLogin").AccAuthrizedLogOut(model));
+            Assert.False(coding.AccGroupDestroy(model));
+            Assert.Equal(new[] { "01" }, GroupCodes());
         }
 
         [Fact]

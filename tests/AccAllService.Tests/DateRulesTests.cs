@@ -19,6 +19,8 @@ namespace AccAllService.Tests
         [InlineData("03125", "t,{0}03/12/05")]
         [InlineData("0359", "t,{0}03/05/09")]
         [InlineData("1403/0509", "f,f")]
+        [InlineData("14a3/05/09", "f,f")]
+        [InlineData("03a15", "f,f")]
         public void ChkFarsiDateRequest_NormalisesEachAcceptedLength(string entered, string expected)
         {
             string century = PersianDateTime.Now.ToShortDateString().Substring(0, 2);

@@ -1,4 +1,6 @@
 using System;
+using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using Xunit;
 
@@ -95,6 +97,22 @@ namespace AccAllService.Tests
             Assert.Equal(new[] { "00003", "00004" }, rows.Select(r => r.D_No));
             Assert.Equal("1403/03/02", rows[1].D_Date);
             Assert.Equal(2, db.TableList<DocumentRow>("SELECT D_No, D_Date FROM AccDocument WHERE FK_Company = N'" + company + "'").Count());
+        }
+
+        [Fact]
+        public void ProcedureAndRowHelpers_RunWhatTheyAreGiven()
+        {
+            Document("00003", "1403/03/01", false, 0);
+            Document("00004", "1403/03/02", false, 0);
+
+            Assert.Equal(new[] { "00003", "00004" }, db.RowExecuteReaderSqlStr("SELECT D_No FROM AccDocument WHERE FK_Company = N'" + company + "' ORDER BY D_No")
+                .Cast<IDataRecord>().Select(r => (string)r["D_No"]));
+            fixture.Execute("CREATE PROCEDURE dbo.DocumentsOf" + company + " @company nvarchar(10) AS SELECT COUNT(*) FROM AccDocument WHERE FK_Company = @company");
+            Assert.Equal("2", db.ExecutStoredProcedure("dbo.DocumentsOf" + company, new SqlParameter("company", company)));
+            Assert.Equal(1, db.IntExecutStoredProcedure("dbo.SetLockedDocObjectDb", new SqlParameter("@BR_HAVETOLOCKORUNLOCL", (object)0), new SqlParameter("@BR_SESION", company),
+                new SqlParameter("@BR_COMPANY", company), new SqlParameter("@BR_FINANCE", "0304"), new SqlParameter("@BR_DOCNO", "00003"),
+                new SqlParameter("@retCalcObject", SqlDbType.Int) { Direction = ParameterDirection.Output }));
+            Assert.Equal(-1, db.InsertUpdateDeleteTablesByLinQ("update", "{", "ScheduleTask"));
         }
 
         [Fact]

@@ -59,13 +59,13 @@ namespace AccAllService.Tests
             return coding.porposeDNoAndDDateForNew(model);
         }
 
-        private string CopyOrMove(ActionParametreDoing act, string from, string to, string date, string autoNumber = "0")
+        private string CopyOrMove(ActionParametreDoing act, string from, string to, string date, string autoNumber = "0", int rows = 1)
         {
             Header(to, date, "");
             model.CurrentDocumentNo = from;
             model.actParameter = act;
             model.CurrentRowNo = autoNumber;
-            model.rowCountOfDocument = 1;
+            model.rowCountOfDocument = rows;
             return coding.copyOrMoveDocumentComplete(model);
         }
 
@@ -85,6 +85,9 @@ namespace AccAllService.Tests
             Header("00001", "1403/01/07", "edited").D_Include = 2;
             Assert.Equal("OK,OK", coding.UpdateDocumentHeaderFields(model));
             Assert.Equal("1403/01/07|edited|2", string.Join("|", Stored("D_Date, D_Description, D_Include").Rows[0].ItemArray));
+            Header("00001", "۱۴۰۳/۰۱/۰۸", "edited");
+            Assert.Equal("OK,OK", coding.UpdateDocumentHeaderFields(model));
+            Assert.Equal("1403/01/08", Stored("D_Date").Rows[0][0]);
             Assert.Equal("OK,0", coding.IsDocumentReleased(model));
             model.CurrentDocumentNo = "00009";
             Assert.Equal("FALSE,FALSE", coding.IsDocumentExist(model));
@@ -178,6 +181,9 @@ namespace AccAllService.Tests
             Assert.StartsWith("err,خطای 174", CopyOrMove(copy, "00004", "00002", "1403/01/06"));
             Assert.Equal("err,شماره با تاریخ مقصد همخوانی ندارند", CopyOrMove(copy, "00001", "00002", "1403/01/15"));
             Assert.StartsWith("err,خطای 1596", CopyOrMove(copy, "00001", "0000x", "1403/01/06"));
+            // A copy that gets fewer rows than the document showed keeps no new header.
+            Assert.StartsWith("err,خطای 1593", CopyOrMove(copy, "00001", "00002", "1403/01/06", "0", 2));
+            Assert.Equal(0, fixture.Query("SELECT COUNT(*) FROM AccDocumentDetail WHERE FK_Company = @p0 AND FK_Document = N'00002'", model.CurrentCompanyId).Rows[0][0]);
             Assert.Equal(3, Stored("D_No").Rows.Count);
         }
     }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using AccAllService.Models;
 using AccAllService.Models.AccDocument;
 using Newtonsoft.Json.Linq;
@@ -84,6 +86,22 @@ namespace AccAllService.Tests
             Rows("a", "b");
             Assert.Equal("OK,OK", Row(Insert, 1, "c"));
             Assert.Equal("1c,2a,3b", Listed());
+            // A row the table refuses leaves the rows after it where they were.
+            Assert.Equal("false,false", Row(Insert, 2, new string('x', 401)));
+            Assert.Equal("1c,2a,3b", Listed());
+        }
+
+        [Fact]
+        public void ALineInItsDocumentsRows_IsSerializedOnce()
+        {
+            var line = new DocumentDetailsModel { DD_Description = "a" };
+            line.DocumentModel.DocumentDetails.Add(line);
+            var serializer = new DataContractSerializer(typeof(DocumentDetailsModel));
+            var stream = new MemoryStream();
+            serializer.WriteObject(stream, line);
+            stream.Position = 0;
+            var read = (DocumentDetailsModel)serializer.ReadObject(stream);
+            Assert.Same(read, read.DocumentModel.DocumentDetails.Single());
         }
 
         [Fact]

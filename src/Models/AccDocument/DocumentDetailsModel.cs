@@ -8,7 +8,7 @@ namespace AccAllService.Models.AccDocument
     /// DocumentModelId.
     /// </summary>
     [Serializable]
-    [DataContract]
+    [DataContract(IsReference = true)]
     public class DocumentDetailsModel
     {
         public DocumentDetailsModel()
@@ -69,8 +69,8 @@ namespace AccAllService.Models.AccDocument
 
         /// <summary>
         /// Serializing this navigation makes the parent travel with every line, and the parent's
-        /// lines travel with it. That reference loop can fail serialization unless references are
-        /// preserved.
+        /// lines travel with it. A line is written once and referred to after, so that loop
+        /// serializes.
         /// </summary>
         [DataMember]
         public virtual DocumentModel DocumentModel { get; set; }
