@@ -90,10 +90,10 @@ namespace AccAllService
 			using (DbContext dbContext = new DbContext(this.connStr()))
 			{
 				DbContext dbContext2 = dbContext;
-				int? num = null;
+				int? previousTimeout = null;
 				if (timeout != null)
 				{
-					num = ((IObjectContextAdapter)dbContext2).ObjectContext.CommandTimeout;
+					previousTimeout = ((IObjectContextAdapter)dbContext2).ObjectContext.CommandTimeout;
 					((IObjectContextAdapter)dbContext2).ObjectContext.CommandTimeout = timeout;
 				}
 
@@ -101,7 +101,7 @@ namespace AccAllService
 				int num2 = dbContext2.Database.ExecuteSqlCommand(transactionalBehavior, sql, parameters);
 				if (timeout != null)
 				{
-					((IObjectContextAdapter)dbContext2).ObjectContext.CommandTimeout = num;
+					((IObjectContextAdapter)dbContext2).ObjectContext.CommandTimeout = previousTimeout;
 				}
 
 				result = num2;
@@ -177,14 +177,14 @@ namespace AccAllService
 					}
 					catch (ReflectionTypeLoadException ex)
 					{
-						string text = string.Empty;
+						string loaderMessages = string.Empty;
 						foreach (Exception ex2 in ex.LoaderExceptions)
 						{
-							text += ex2.Message;
-							text += Environment.NewLine;
+							loaderMessages += ex2.Message;
+							loaderMessages += Environment.NewLine;
 						}
 
-						this.WriteToFile("ErrorLogLogin.txt", text);
+						this.WriteToFile("ErrorLogLogin.txt", loaderMessages);
 						if (this.cnn.State == ConnectionState.Open)
 						{
 							this.cnn.Close();
@@ -210,14 +210,14 @@ namespace AccAllService
 					}
 					catch (ReflectionTypeLoadException ex)
 					{
-						string text = string.Empty;
+						string loaderMessages = string.Empty;
 						foreach (Exception ex2 in ex.LoaderExceptions)
 						{
-							text += ex2.Message;
-							text += Environment.NewLine;
+							loaderMessages += ex2.Message;
+							loaderMessages += Environment.NewLine;
 						}
 
-						this.WriteToFile("ErrorLogLogin.txt", text);
+						this.WriteToFile("ErrorLogLogin.txt", loaderMessages);
 						if (this.cnn.State == ConnectionState.Open)
 						{
 							this.cnn.Close();
@@ -261,14 +261,14 @@ namespace AccAllService
 					}
 					catch (ReflectionTypeLoadException ex)
 					{
-						string text = string.Empty;
+						string loaderMessages = string.Empty;
 						foreach (Exception ex2 in ex.LoaderExceptions)
 						{
-							text += ex2.Message;
-							text += Environment.NewLine;
+							loaderMessages += ex2.Message;
+							loaderMessages += Environment.NewLine;
 						}
 
-						this.WriteToFile("ErrorLogLogin.txt", text);
+						this.WriteToFile("ErrorLogLogin.txt", loaderMessages);
 						if (this.cnn.State == ConnectionState.Open)
 						{
 							this.cnn.Close();
@@ -301,14 +301,14 @@ namespace AccAllService
 					}
 					catch (ReflectionTypeLoadException ex)
 					{
-						string text = string.Empty;
+						string loaderMessages = string.Empty;
 						foreach (Exception ex2 in ex.LoaderExceptions)
 						{
-							text += ex2.Message;
-							text += Environment.NewLine;
+							loaderMessages += ex2.Message;
+							loaderMessages += Environment.NewLine;
 						}
 
-						this.WriteToFile("ErrorLogLogin.txt", text);
+						this.WriteToFile("ErrorLogLogin.txt", loaderMessages);
 						if (this.cnn.State == ConnectionState.Open)
 						{
 							this.cnn.Close();
@@ -322,7 +322,7 @@ namespace AccAllService
 
 		internal string ExecQueryOneResult(string _SelectString, params SqlParameter[] parameters)
 		{
-			string text = string.Empty;
+			string result = string.Empty;
 			using (this.cnn = new SqlConnection(this.connStr()))
 			{
 				using (SqlCommand sqlCommand = new SqlCommand(_SelectString, this.cnn))
@@ -335,19 +335,19 @@ namespace AccAllService
 						{
 							sqlCommand.Parameters.AddRange(parameters);
 						}
-						text = (string)sqlCommand.ExecuteScalar();
+						result = (string)sqlCommand.ExecuteScalar();
 						this.cnn.Close();
 					}
 					catch (ReflectionTypeLoadException ex)
 					{
-						string text2 = string.Empty;
+						string loaderMessages = string.Empty;
 						foreach (Exception ex2 in ex.LoaderExceptions)
 						{
-							text2 += ex2.Message;
-							text2 += Environment.NewLine;
+							loaderMessages += ex2.Message;
+							loaderMessages += Environment.NewLine;
 						}
 
-						this.WriteToFile("ErrorLogLogin.txt", text2);
+						this.WriteToFile("ErrorLogLogin.txt", loaderMessages);
 						if (this.cnn.State == ConnectionState.Open)
 						{
 							this.cnn.Close();
@@ -356,7 +356,7 @@ namespace AccAllService
 					}
 				}
 			}
-			return text;
+			return result;
 		}
 
 		internal int AlterValue(string _SQlString, params SqlParameter[] parameters)
@@ -380,13 +380,13 @@ namespace AccAllService
 					}
 					catch (ReflectionTypeLoadException ex)
 					{
-						string text = string.Empty;
+						string loaderMessages = string.Empty;
 						foreach (Exception ex2 in ex.LoaderExceptions)
 						{
-							text += ex2.Message;
-							text += Environment.NewLine;
+							loaderMessages += ex2.Message;
+							loaderMessages += Environment.NewLine;
 						}
-						this.WriteToFile("ErrorLogLogin.txt", text);
+						this.WriteToFile("ErrorLogLogin.txt", loaderMessages);
 						if (this.cnn.State == ConnectionState.Open)
 						{
 							this.cnn.Close();
@@ -479,14 +479,14 @@ namespace AccAllService
 					}
 					catch (ReflectionTypeLoadException ex)
 					{
-						string text = string.Empty;
+						string loaderMessages = string.Empty;
 						foreach (Exception ex2 in ex.LoaderExceptions)
 						{
-							text += ex2.Message;
-							text += Environment.NewLine;
+							loaderMessages += ex2.Message;
+							loaderMessages += Environment.NewLine;
 						}
 
-						this.WriteToFile("ErrorLogLogin.txt", text);
+						this.WriteToFile("ErrorLogLogin.txt", loaderMessages);
 						if (this.cnn.State == ConnectionState.Open)
 						{
 							this.cnn.Close();
@@ -501,25 +501,25 @@ namespace AccAllService
 		internal bool SaveLoginInfo(LoginDataNeeds mLogInf, string HolderIdNumber)
 		{
 			new PersianDateTime(DateTime.Now);
-			string text = "INSERT INTO [dbo].[AccLogLogin] ";
-			text += " ([U_Code],[U_MacAddress],[C_Code],[DateOfLogin],[TimeOfLogin],[SesionCode],[IsActiveSesion], [ID_Holder],[ID_User],[U_IpAddress],";
-			text += " [U_Browser],[UserLocationLatitude],[UserLocationLongitude],[UserDeviceName])";
-			text += " VALUES ";
-			text = text + " (@CurrentUserCode";
-			text = text + " ,@UserDeviceMacAddress";
-			text += " ,N'-1'";
-			text = text + " ,N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToShortDateString()) + "'";
-			text = text + " ,N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToLongTimeString()) + "'";
-			text = text + " ,@SesionString";
-			text += " , 0 ";
-			text = text + " , @HolderIdNumber ";
-			text += " , 0 ";
-			text = text + " ,@UserIpAddress";
-			text = text + " ,@UserBrowserUsed";
-			text = text + " ,@UserLocationLatitude";
-			text = text + " ,@UserLocationLongitude";
-			text = text + " ,@UserDeviceName)";
-			return this.AlterValue(text,
+			string sql = "INSERT INTO [dbo].[AccLogLogin] ";
+			sql += " ([U_Code],[U_MacAddress],[C_Code],[DateOfLogin],[TimeOfLogin],[SesionCode],[IsActiveSesion], [ID_Holder],[ID_User],[U_IpAddress],";
+			sql += " [U_Browser],[UserLocationLatitude],[UserLocationLongitude],[UserDeviceName])";
+			sql += " VALUES ";
+			sql = sql + " (@CurrentUserCode";
+			sql = sql + " ,@UserDeviceMacAddress";
+			sql += " ,N'-1'";
+			sql = sql + " ,N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToShortDateString()) + "'";
+			sql = sql + " ,N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToLongTimeString()) + "'";
+			sql = sql + " ,@SesionString";
+			sql += " , 0 ";
+			sql = sql + " , @HolderIdNumber ";
+			sql += " , 0 ";
+			sql = sql + " ,@UserIpAddress";
+			sql = sql + " ,@UserBrowserUsed";
+			sql = sql + " ,@UserLocationLatitude";
+			sql = sql + " ,@UserLocationLongitude";
+			sql = sql + " ,@UserDeviceName)";
+			return this.AlterValue(sql,
 				TextParameter("@CurrentUserCode", mLogInf.CurrentUserCode),
 				TextParameter("@UserDeviceMacAddress", mLogInf.UserDeviceMacAddress),
 				TextParameter("@SesionString", mLogInf.SesionString),
@@ -534,51 +534,51 @@ namespace AccAllService
 		internal long IsUserAuthorized(string CurrentSessionStr, string CurrenthttpSessionStr, string browserName)
 		{
 			long result = 0L;
-			SqlParameter value = new SqlParameter
+			SqlParameter sessionParameter = new SqlParameter
 			{
 				ParameterName = "@BR_SESSION",
 				Value = CurrentSessionStr,
 				DbType = DbType.String
 			};
-			SqlParameter value2 = new SqlParameter
+			SqlParameter financeParameter = new SqlParameter
 			{
 				ParameterName = "@BR_FINANCE",
 				Value = CurrenthttpSessionStr,
 				DbType = DbType.String
 			};
-			SqlParameter value3 = new SqlParameter
+			SqlParameter p1Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_P1",
 				Value = browserName,
 				DbType = DbType.String
 			};
-			SqlParameter value4 = new SqlParameter
+			SqlParameter p2Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_P2",
 				Value = "Acc4Client",
 				DbType = DbType.String
 			};
-			SqlParameter value5 = new SqlParameter
+			SqlParameter resultParameter = new SqlParameter
 			{
 				ParameterName = "@retResultValue",
 				Direction = ParameterDirection.Output,
 				DbType = DbType.Int64
 			};
-			string text = "dbo.IsUserAuthorizedAcc";
+			string procedureName = "dbo.IsUserAuthorizedAcc";
 			using (this.cnn = new SqlConnection(this.connStr()))
 			{
-				using (SqlCommand sqlCommand = new SqlCommand(text, this.cnn))
+				using (SqlCommand sqlCommand = new SqlCommand(procedureName, this.cnn))
 				{
 					try
 					{
 						this.cnn.Open();
 						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
 						sqlCommand.CommandType = CommandType.StoredProcedure;
-						sqlCommand.Parameters.Add(value);
-						sqlCommand.Parameters.Add(value2);
-						sqlCommand.Parameters.Add(value3);
-						sqlCommand.Parameters.Add(value4);
-						sqlCommand.Parameters.Add(value5);
+						sqlCommand.Parameters.Add(sessionParameter);
+						sqlCommand.Parameters.Add(financeParameter);
+						sqlCommand.Parameters.Add(p1Parameter);
+						sqlCommand.Parameters.Add(p2Parameter);
+						sqlCommand.Parameters.Add(resultParameter);
 						result = (long)sqlCommand.ExecuteNonQuery();
 						result = long.Parse(sqlCommand.Parameters["@retResultValue"].Value.ToString());
 					}
@@ -594,15 +594,15 @@ namespace AccAllService
 
 		internal bool SaveAuthorizeLogin(string msesionstr, string companyselected)
 		{
-			string text = "Update [dbo].[AccLogLogin] SET IsActiveSesion=1,C_Code=@CompanySelected where (SesionCode=@SesionCode)";
-			return this.AlterValue(text, TextParameter("@CompanySelected", companyselected), TextParameter("@SesionCode", msesionstr)) == 1;
+			string sql = "Update [dbo].[AccLogLogin] SET IsActiveSesion=1,C_Code=@CompanySelected where (SesionCode=@SesionCode)";
+			return this.AlterValue(sql, TextParameter("@CompanySelected", companyselected), TextParameter("@SesionCode", msesionstr)) == 1;
 		}
 
 		internal bool SaveAuthorizedLogout(string msesionstr)
 		{
 			new PersianDateTime(DateTime.Now);
-			string text = "Update [dbo].[AccLogLogin] SET IsActiveSesion=0,DateOfLogout=N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToShortDateString()) + "',TimeOfLogout=N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToLongTimeString()) + "' where (SesionCode=@SesionCode)";
-			return this.AlterValue(text, TextParameter("@SesionCode", msesionstr)) == 1;
+			string sql = "Update [dbo].[AccLogLogin] SET IsActiveSesion=0,DateOfLogout=N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToShortDateString()) + "',TimeOfLogout=N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToLongTimeString()) + "' where (SesionCode=@SesionCode)";
+			return this.AlterValue(sql, TextParameter("@SesionCode", msesionstr)) == 1;
 		}
 
 		internal string GetUserIpAddress()
@@ -632,11 +632,11 @@ namespace AccAllService
 
 		internal int CheckRequest(string HolderId, string CompanyId, string SesionStr, out string IdOfUser)
 		{
-			string text = " ";
-			text += " SELECT HolderInfo.ID_Holder, AccLogLogin.U_Code";
-			text += " FROM  HolderInfo INNER JOIN  AccLogLogin ON HolderInfo.ID_Holder = AccLogLogin.ID_Holder INNER JOIN Company ON AccLogLogin.ID_Holder = Company.ID_Holder AND AccLogLogin.C_Code COLLATE SQL_Latin1_General_CP1_CI_AS = Company.C_Code";
-			text = text + " WHERE(HolderInfo.HO_Email = @HolderId) AND(Company.C_Code = @CompanyId) AND(AccLogLogin.SesionCode = @SesionStr) AND(AccLogLogin.IsActiveSesion = 1)";
-			DataTable dataTable = this.ExecuteReaderSqlStr(text, TextParameter("@HolderId", HolderId), TextParameter("@CompanyId", CompanyId), TextParameter("@SesionStr", SesionStr));
+			string sql = " ";
+			sql += " SELECT HolderInfo.ID_Holder, AccLogLogin.U_Code";
+			sql += " FROM  HolderInfo INNER JOIN  AccLogLogin ON HolderInfo.ID_Holder = AccLogLogin.ID_Holder INNER JOIN Company ON AccLogLogin.ID_Holder = Company.ID_Holder AND AccLogLogin.C_Code COLLATE SQL_Latin1_General_CP1_CI_AS = Company.C_Code";
+			sql = sql + " WHERE(HolderInfo.HO_Email = @HolderId) AND(Company.C_Code = @CompanyId) AND(AccLogLogin.SesionCode = @SesionStr) AND(AccLogLogin.IsActiveSesion = 1)";
+			DataTable dataTable = this.ExecuteReaderSqlStr(sql, TextParameter("@HolderId", HolderId), TextParameter("@CompanyId", CompanyId), TextParameter("@SesionStr", SesionStr));
 			if (dataTable == null)
 			{
 				dataTable.Dispose();
@@ -672,73 +672,73 @@ namespace AccAllService
 			}
 
 			new PersianDateTime(DateTime.Now);
-			string text = MyExtensions.PersianToEnglish(PersianDateTime.Now.ToShortDateString()).Substring(0, 2);
-			string text2 = "";
-			string text3 = "";
-			string text4 = "";
+			string century = MyExtensions.PersianToEnglish(PersianDateTime.Now.ToShortDateString()).Substring(0, 2);
+			string year = "";
+			string month = "";
+			string day = "";
 			if (mDateR.Length == 10)
 			{
-				text = mDateR.Substring(0, 2).Trim();
-				text2 = mDateR.Substring(2, 2).Trim();
-				text3 = mDateR.Substring(5, 2).Trim();
-				text4 = mDateR.Substring(8, 2).Trim();
+				century = mDateR.Substring(0, 2).Trim();
+				year = mDateR.Substring(2, 2).Trim();
+				month = mDateR.Substring(5, 2).Trim();
+				day = mDateR.Substring(8, 2).Trim();
 			}
 			else if (mDateR.Length == 8)
 			{
-				text2 = mDateR.Substring(0, 2).Trim();
-				text3 = mDateR.Substring(3, 2).Trim();
-				text4 = mDateR.Substring(6, 2).Trim();
+				year = mDateR.Substring(0, 2).Trim();
+				month = mDateR.Substring(3, 2).Trim();
+				day = mDateR.Substring(6, 2).Trim();
 			}
 			else if (mDateR.Length == 6)
 			{
-				text2 = mDateR.Substring(0, 2).Trim();
-				text3 = mDateR.Substring(2, 2).Trim();
-				text4 = mDateR.Substring(4, 2).Trim();
+				year = mDateR.Substring(0, 2).Trim();
+				month = mDateR.Substring(2, 2).Trim();
+				day = mDateR.Substring(4, 2).Trim();
 			}
 			else if (mDateR.Length == 5)
 			{
-				text2 = mDateR.Substring(0, 2).Trim();
-				text3 = mDateR.Substring(2, 2).Trim();
-				if (int.Parse(text3) > 12)
+				year = mDateR.Substring(0, 2).Trim();
+				month = mDateR.Substring(2, 2).Trim();
+				if (int.Parse(month) > 12)
 				{
-					text3 = mDateR.Substring(2, 1).Trim();
-					text4 = mDateR.Substring(3, 2).Trim();
+					month = mDateR.Substring(2, 1).Trim();
+					day = mDateR.Substring(3, 2).Trim();
 				}
 				else
 				{
-					text4 = mDateR.Substring(4, 1).Trim();
+					day = mDateR.Substring(4, 1).Trim();
 				}
 			}
 			else if (mDateR.Length == 4)
 			{
-				text2 = mDateR.Substring(0, 2).Trim();
-				text3 = mDateR.Substring(2, 1).Trim();
-				text4 = mDateR.Substring(3, 1).Trim();
+				year = mDateR.Substring(0, 2).Trim();
+				month = mDateR.Substring(2, 1).Trim();
+				day = mDateR.Substring(3, 1).Trim();
 			}
 			else
 			{
 				return "f,f";
 			}
 
-			text2 = ((int.Parse(text2) < 10) ? ("0" + int.Parse(text2)) : text2);
-			text3 = ((int.Parse(text3) < 10) ? ("0" + int.Parse(text3)) : text3);
-			text4 = ((int.Parse(text4) < 10) ? ("0" + int.Parse(text4)) : text4);
-			string text5 = MyExtensions.PersianToEnglish(PersianDateTime.Parse(text + text2 + "/" + text3 + "/" + text4, "/").ToShortDateString().ToString());
-			if (text5.Length == 10)
+			year = ((int.Parse(year) < 10) ? ("0" + int.Parse(year)) : year);
+			month = ((int.Parse(month) < 10) ? ("0" + int.Parse(month)) : month);
+			day = ((int.Parse(day) < 10) ? ("0" + int.Parse(day)) : day);
+			string persianDate = MyExtensions.PersianToEnglish(PersianDateTime.Parse(century + year + "/" + month + "/" + day, "/").ToShortDateString().ToString());
+			if (persianDate.Length == 10)
 			{
-				return "t," + text5;
+				return "t," + persianDate;
 			}
 			return "f,f";
 		}
 
 		internal bool IsStrNumber(string mNumber)
 		{
-			string value = "0123456789";
-			string text = "";
+			string digits = "0123456789";
+			string character = "";
 			for (int i = 0; i < mNumber.Length; i++)
 			{
-				text = mNumber.Substring(i, 1);
-				if (!value.Contains(text))
+				character = mNumber.Substring(i, 1);
+				if (!digits.Contains(character))
 				{
 					return false;
 				}
@@ -754,17 +754,17 @@ namespace AccAllService
 			}
 
 			int result = 0;
-			PersianDateTime persianDateTime = new PersianDateTime(int.Parse(mDate1.Substring(0, 4)), int.Parse(mDate1.Substring(5, 2)), int.Parse(mDate1.Substring(8, 2)));
-			PersianDateTime persianDateTime2 = new PersianDateTime(int.Parse(mDate2.Substring(0, 4)), int.Parse(mDate2.Substring(5, 2)), int.Parse(mDate2.Substring(8, 2)));
-			if (persianDateTime > persianDateTime2)
+			PersianDateTime firstDate = new PersianDateTime(int.Parse(mDate1.Substring(0, 4)), int.Parse(mDate1.Substring(5, 2)), int.Parse(mDate1.Substring(8, 2)));
+			PersianDateTime secondDate = new PersianDateTime(int.Parse(mDate2.Substring(0, 4)), int.Parse(mDate2.Substring(5, 2)), int.Parse(mDate2.Substring(8, 2)));
+			if (firstDate > secondDate)
 			{
 				result = 1;
 			}
-			else if (persianDateTime < persianDateTime2)
+			else if (firstDate < secondDate)
 			{
 				result = 2;
 			}
-			else if (persianDateTime == persianDateTime2)
+			else if (firstDate == secondDate)
 			{
 				if (compstate2Date == 1)
 				{
@@ -784,8 +784,8 @@ namespace AccAllService
 
 		internal string IsDocNoAndDateValid(int IdOfHolder, string CompanyId, string FinanceYearCode, string DocumentNumber, string DocumentDate, int MustHaveNewDate = 0)
 		{
-			string text = " ";
-			string text2 = "";
+			string sql = " ";
+			string result = "";
 			if (DocumentNumber.Trim() == "")
 			{
 				return "-4,NaN,NaN,NaN,NaN";
@@ -818,39 +818,39 @@ namespace AccAllService
 
 			if (DocumentDate.Trim() != "")
 			{
-				string text3 = this.ChkFarsiDateRequest(DocumentDate).Split(new char[] { ',' })[1];
-				if (text3.Length != 10)
+				string normalizedDate = this.ChkFarsiDateRequest(DocumentDate).Split(new char[] { ',' })[1];
+				if (normalizedDate.Length != 10)
 				{
 					return "-5,NaN,NaN,NaN,NaN";
 				}
 
-				DocumentDate = text3;
+				DocumentDate = normalizedDate;
 			}
-			text += " SELECT AccDocument.D_No, AccDocument.D_Date ";
-			text += "     FROM  Company INNER JOIN ";
-			text += "              HolderInfo ON Company.ID_Holder = HolderInfo.ID_Holder INNER JOIN ";
-			text += "              AccDocument ON Company.C_Code = AccDocument.FK_Company ";
-			text += "     Group By AccDocument.D_No, AccDocument.D_Date,AccDocument.FK_Company,AccDocument.FK_FinanceYear,HolderInfo.ID_Holder ";
-			text = text + "     Having (AccDocument.FK_Company = @CompanyId) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
-			text += "            And  ((AccDocument.D_No In( ";
-			text += "                                      SELECT TOP(1) AccDocument.D_No ";
-			text += "                                             FROM Company INNER JOIN ";
-			text += "                                                  HolderInfo ON Company.ID_Holder = HolderInfo.ID_Holder INNER JOIN ";
-			text += "                                                  AccDocument ON Company.C_Code = AccDocument.FK_Company ";
-			text += "                                             Group By AccDocument.D_No, AccDocument.D_Date, AccDocument.FK_Company, AccDocument.FK_FinanceYear, HolderInfo.ID_Holder ";
-			text = text + "                                             Having (AccDocument.FK_Company = @CompanyId) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(AccDocument.D_No < N'" + DocumentNumber + "') AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
-			text += "                                             ORDER BY AccDocument.D_No DESC)) ";
-			text += "            OR (AccDocument.D_No In ( ";
-			text += "                                      SELECT TOP(1) AccDocument.D_No ";
-			text += "                                             FROM Company INNER JOIN ";
-			text += "                                                  HolderInfo ON Company.ID_Holder = HolderInfo.ID_Holder INNER JOIN ";
-			text += "                                                  AccDocument ON Company.C_Code = AccDocument.FK_Company ";
-			text += "                                             Group By AccDocument.D_No, AccDocument.D_Date, AccDocument.FK_Company, AccDocument.FK_FinanceYear, HolderInfo.ID_Holder ";
-			text = text + "                                             Having (AccDocument.FK_Company = @CompanyId) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(AccDocument.D_No > N'" + DocumentNumber + "') AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
-			text += "                                             ORDER BY AccDocument.D_No ";
-			text += "                                     ))) ";
-			text += "     ORDER BY AccDocument.D_No ";
-			DataTable dataTable = this.ExecuteReaderSqlStr(text, TextParameter("@CompanyId", CompanyId), TextParameter("@FinanceYearCode", FinanceYearCode));
+			sql += " SELECT AccDocument.D_No, AccDocument.D_Date ";
+			sql += "     FROM  Company INNER JOIN ";
+			sql += "              HolderInfo ON Company.ID_Holder = HolderInfo.ID_Holder INNER JOIN ";
+			sql += "              AccDocument ON Company.C_Code = AccDocument.FK_Company ";
+			sql += "     Group By AccDocument.D_No, AccDocument.D_Date,AccDocument.FK_Company,AccDocument.FK_FinanceYear,HolderInfo.ID_Holder ";
+			sql = sql + "     Having (AccDocument.FK_Company = @CompanyId) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
+			sql += "            And  ((AccDocument.D_No In( ";
+			sql += "                                      SELECT TOP(1) AccDocument.D_No ";
+			sql += "                                             FROM Company INNER JOIN ";
+			sql += "                                                  HolderInfo ON Company.ID_Holder = HolderInfo.ID_Holder INNER JOIN ";
+			sql += "                                                  AccDocument ON Company.C_Code = AccDocument.FK_Company ";
+			sql += "                                             Group By AccDocument.D_No, AccDocument.D_Date, AccDocument.FK_Company, AccDocument.FK_FinanceYear, HolderInfo.ID_Holder ";
+			sql = sql + "                                             Having (AccDocument.FK_Company = @CompanyId) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(AccDocument.D_No < N'" + DocumentNumber + "') AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
+			sql += "                                             ORDER BY AccDocument.D_No DESC)) ";
+			sql += "            OR (AccDocument.D_No In ( ";
+			sql += "                                      SELECT TOP(1) AccDocument.D_No ";
+			sql += "                                             FROM Company INNER JOIN ";
+			sql += "                                                  HolderInfo ON Company.ID_Holder = HolderInfo.ID_Holder INNER JOIN ";
+			sql += "                                                  AccDocument ON Company.C_Code = AccDocument.FK_Company ";
+			sql += "                                             Group By AccDocument.D_No, AccDocument.D_Date, AccDocument.FK_Company, AccDocument.FK_FinanceYear, HolderInfo.ID_Holder ";
+			sql = sql + "                                             Having (AccDocument.FK_Company = @CompanyId) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(AccDocument.D_No > N'" + DocumentNumber + "') AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
+			sql += "                                             ORDER BY AccDocument.D_No ";
+			sql += "                                     ))) ";
+			sql += "     ORDER BY AccDocument.D_No ";
+			DataTable dataTable = this.ExecuteReaderSqlStr(sql, TextParameter("@CompanyId", CompanyId), TextParameter("@FinanceYearCode", FinanceYearCode));
 			if (dataTable == null)
 			{
 				dataTable.Dispose();
@@ -867,12 +867,12 @@ namespace AccAllService
 				commandText += "    HAVING  (HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") AND (AccDocument.FK_Company = @CompanyId) AND (AccDocument.FK_FinanceYear = @FinanceYearCode)";
 				if (this.CountRecordSelectedStr(commandText, TextParameter("@CompanyId", CompanyId), TextParameter("@FinanceYearCode", FinanceYearCode)) > 0)
 				{
-					text2 = "-2,NaN,NaN,NaN,NaN";
+					result = "-2,NaN,NaN,NaN,NaN";
 				}
 			}
             else if (dataTable.Rows.Count > 2)
             {
-                text2 = "-3,NaN,NaN,NaN,NaN";
+                result = "-3,NaN,NaN,NaN,NaN";
             }
             else if (dataTable.Rows.Count <= 2)
             {
@@ -882,7 +882,7 @@ namespace AccAllService
                     {
                         if ((int.Parse(DocumentNumber) > int.Parse(dataTable.Rows[0]["D_No"].ToString()) && this.Compare2PersionDateString(DocumentDate, dataTable.Rows[0]["D_Date"].ToString(), 1) == 1) && (int.Parse(DocumentNumber) < int.Parse(dataTable.Rows[1]["D_No"].ToString()) && this.Compare2PersionDateString(DocumentDate, dataTable.Rows[1]["D_Date"].ToString(), 2) == 2))
                         {
-                            text2 = string.Concat(new object[]
+                            result = string.Concat(new object[]
 		                    {
 		                        "1,",
 		                        dataTable.Rows[0]["D_No"].ToString(),
@@ -896,12 +896,12 @@ namespace AccAllService
                         }
                         else
                         {
-                            text2 = "-7,NaN,NaN,NaN,NaN";
+                            result = "-7,NaN,NaN,NaN,NaN";
                         }
                     }
                     else if ((int.Parse(DocumentNumber) > int.Parse(dataTable.Rows[0]["D_No"].ToString()) && int.Parse(DocumentNumber) < int.Parse(dataTable.Rows[1]["D_No"].ToString())))
                     {
-                        text2 = string.Concat(new object[]
+                        result = string.Concat(new object[]
                         {
                             "1,",
                             dataTable.Rows[0]["D_No"].ToString(),
@@ -915,7 +915,7 @@ namespace AccAllService
                     }
                     else
                     {
-                        text2 = "-7,NaN,NaN,NaN,NaN";
+                        result = "-7,NaN,NaN,NaN,NaN";
                     }
                 }
                 else if (int.Parse(DocumentNumber) > int.Parse(dataTable.Rows[0]["D_No"].ToString()))
@@ -924,7 +924,7 @@ namespace AccAllService
                     {
                         if (int.Parse(DocumentNumber) > int.Parse(dataTable.Rows[0]["D_No"].ToString()) && this.Compare2PersionDateString(DocumentDate, dataTable.Rows[0]["D_Date"].ToString(), 1) == 1)
                         {
-                            text2 = string.Concat(new object[]
+                            result = string.Concat(new object[]
 		                    {
 		                        "2,",
 		                        dataTable.Rows[0]["D_No"].ToString(),
@@ -935,12 +935,12 @@ namespace AccAllService
                         }
                         else
                         {
-                             text2 = "-7,NaN,NaN,NaN,NaN";
+                             result = "-7,NaN,NaN,NaN,NaN";
                         }
                     }
                     else
                     {
-                        text2 = string.Concat(new object[]
+                        result = string.Concat(new object[]
 		                {
 		                    "2,",
 		                    dataTable.Rows[0]["D_No"].ToString(),
@@ -956,7 +956,7 @@ namespace AccAllService
                     {
                         if (int.Parse(DocumentNumber) < int.Parse(dataTable.Rows[0]["D_No"].ToString()) && this.Compare2PersionDateString(DocumentDate, dataTable.Rows[0]["D_Date"].ToString(), 2) == 2)
                         {
-                            text2 = string.Concat(new object[]
+                            result = string.Concat(new object[]
 		                    {
 		                        "3,NaN,Nan,",
 		                        dataTable.Rows[0]["D_No"].ToString(),
@@ -966,12 +966,12 @@ namespace AccAllService
                         }
                         else
                         {
-                            text2 = "-7,NaN,NaN,NaN,NaN";
+                            result = "-7,NaN,NaN,NaN,NaN";
                         }
                     }
                     else
                     {
-                        text2 = string.Concat(new object[]
+                        result = string.Concat(new object[]
 		                {
 		                    "3,NaN,Nan,",
 		                    dataTable.Rows[0]["D_No"].ToString(),
@@ -982,30 +982,30 @@ namespace AccAllService
                 }
                 else
                 {
-                    text2 = "-7,NaN,NaN,NaN,NaN";
+                    result = "-7,NaN,NaN,NaN,NaN";
                 }
             }
             else
             {
-                text2 = "-6,NaN,NaN,NaN,NaN";
+                result = "-6,NaN,NaN,NaN,NaN";
             }
 			dataTable.Dispose();
-			return text2;
+			return result;
 		}
 
 		internal bool IsDocumentFinalDocument(int IdOfHolder, string CompanyId, string FinanceYearCode, string DocumentNumber)
 		{
-			string text = " ";
-			text += "  SELECT AccDocument.D_No, Convert(int, AccDocument.D_Finalized) As D_Finalized ";
-			text += "      FROM HolderInfo INNER JOIN ";
-			text += "                               Company ON HolderInfo.ID_Holder = Company.ID_Holder INNER JOIN ";
-			text += "                               AccDocument INNER JOIN ";
-			text += "                               FinanceYear ON AccDocument.FK_Company = FinanceYear.FK_Company AND AccDocument.FK_FinanceYear = FinanceYear.FY_Code ON Company.C_Code = AccDocument.FK_Company CROSS JOIN ";
-			text += "                               AccDocumentDetail ";
-			text += "      GROUP BY AccDocument.D_No, Company.C_Code, FinanceYear.FY_Code, HolderInfo.ID_Holder, AccDocument.D_Finalized ";
-			text = text + "      HAVING(AccDocument.D_No = @DocumentNumber) AND(Company.C_Code = @CompanyId) AND(FinanceYear.FY_Code = @FinanceYearCode) AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
-			DataTable dataTable = this.ExecuteReaderSqlStr(text, TextParameter("@DocumentNumber", DocumentNumber), TextParameter("@CompanyId", CompanyId), TextParameter("@FinanceYearCode", FinanceYearCode));
-			int num;
+			string sql = " ";
+			sql += "  SELECT AccDocument.D_No, Convert(int, AccDocument.D_Finalized) As D_Finalized ";
+			sql += "      FROM HolderInfo INNER JOIN ";
+			sql += "                               Company ON HolderInfo.ID_Holder = Company.ID_Holder INNER JOIN ";
+			sql += "                               AccDocument INNER JOIN ";
+			sql += "                               FinanceYear ON AccDocument.FK_Company = FinanceYear.FK_Company AND AccDocument.FK_FinanceYear = FinanceYear.FY_Code ON Company.C_Code = AccDocument.FK_Company CROSS JOIN ";
+			sql += "                               AccDocumentDetail ";
+			sql += "      GROUP BY AccDocument.D_No, Company.C_Code, FinanceYear.FY_Code, HolderInfo.ID_Holder, AccDocument.D_Finalized ";
+			sql = sql + "      HAVING(AccDocument.D_No = @DocumentNumber) AND(Company.C_Code = @CompanyId) AND(FinanceYear.FY_Code = @FinanceYearCode) AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
+			DataTable dataTable = this.ExecuteReaderSqlStr(sql, TextParameter("@DocumentNumber", DocumentNumber), TextParameter("@CompanyId", CompanyId), TextParameter("@FinanceYearCode", FinanceYearCode));
+			int finalized;
 			if (dataTable == null)
 			{
 				dataTable.Dispose();
@@ -1014,33 +1014,33 @@ namespace AccAllService
 
 			if (dataTable.Rows.Count == 0)
 			{
-				num = -2;
+				finalized = -2;
 			}
 			else if (dataTable.Rows.Count > 1)
 			{
-				num = -3;
+				finalized = -3;
 			}
 			else
 			{
-				num = (int)dataTable.Rows[0]["D_Finalized"];
+				finalized = (int)dataTable.Rows[0]["D_Finalized"];
 			}
 			dataTable.Dispose();
-			return num >= 0 && num == 1;
+			return finalized >= 0 && finalized == 1;
 		}
 
 		internal int IsDocNumberValid(int IdOfHolder, string CompanyId, string FinanceYearCode, string DocumentNumber, out string DocDateString)
 		{
-			string text = " ";
+			string sql = " ";
 			DocDateString = string.Empty;
-			text += " SELECT AccDocument.D_No, AccDocument.D_Date ,Convert(int,D_Finalized) As D_Finalized, COUNT(AccDocumentDetail.FK_Document) AS documentrowcount ";
-			text += " FROM AccDocumentDetail RIGHT OUTER JOIN ";
-			text += "               AccDocument INNER JOIN ";
-			text += "                          HolderInfo INNER JOIN ";
-			text += "                          Company ON HolderInfo.ID_Holder = Company.ID_Holder ON AccDocument.FK_Company = Company.C_Code ON AccDocumentDetail.FK_Document = AccDocument.D_No AND ";
-			text += "                          AccDocumentDetail.FK_FinanceYear = AccDocument.FK_FinanceYear AND AccDocumentDetail.FK_Company = AccDocument.FK_Company ";
-			text = text + " WHERE(AccDocument.D_No = @DocumentNumber) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(AccDocument.FK_Company = @CompanyId) AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
-			text += " GROUP BY AccDocument.D_No, AccDocument.D_Date,D_Finalized ";
-			DataTable dataTable = this.ExecuteReaderSqlStr(text, TextParameter("@DocumentNumber", DocumentNumber), TextParameter("@FinanceYearCode", FinanceYearCode), TextParameter("@CompanyId", CompanyId));
+			sql += " SELECT AccDocument.D_No, AccDocument.D_Date ,Convert(int,D_Finalized) As D_Finalized, COUNT(AccDocumentDetail.FK_Document) AS documentrowcount ";
+			sql += " FROM AccDocumentDetail RIGHT OUTER JOIN ";
+			sql += "               AccDocument INNER JOIN ";
+			sql += "                          HolderInfo INNER JOIN ";
+			sql += "                          Company ON HolderInfo.ID_Holder = Company.ID_Holder ON AccDocument.FK_Company = Company.C_Code ON AccDocumentDetail.FK_Document = AccDocument.D_No AND ";
+			sql += "                          AccDocumentDetail.FK_FinanceYear = AccDocument.FK_FinanceYear AND AccDocumentDetail.FK_Company = AccDocument.FK_Company ";
+			sql = sql + " WHERE(AccDocument.D_No = @DocumentNumber) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(AccDocument.FK_Company = @CompanyId) AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") ";
+			sql += " GROUP BY AccDocument.D_No, AccDocument.D_Date,D_Finalized ";
+			DataTable dataTable = this.ExecuteReaderSqlStr(sql, TextParameter("@DocumentNumber", DocumentNumber), TextParameter("@FinanceYearCode", FinanceYearCode), TextParameter("@CompanyId", CompanyId));
 			int result;
 			if (dataTable == null)
 			{
@@ -1074,15 +1074,15 @@ namespace AccAllService
 		internal int IsRowOfDocumentValid(int IdOfHolder, string CompanyId, string FinanceYearCode, string DocumentNumber, string rowNumberOfDocument)
 		{
 			int result = 0;
-			string text = "";
-			text += " SELECT AccDocument.D_No, AccDocument.D_Date, AccDocumentDetail.DD_RowNo ";
-			text += "  FROM   AccDocumentDetail INNER JOIN ";
-			text += "         AccDocument INNER JOIN ";
-			text += "         HolderInfo INNER JOIN ";
-			text += "         Company ON HolderInfo.ID_Holder = Company.ID_Holder ON AccDocument.FK_Company = Company.C_Code ON AccDocumentDetail.FK_Document = AccDocument.D_No AND ";
-			text += "         AccDocumentDetail.FK_FinanceYear = AccDocument.FK_FinanceYear AND AccDocumentDetail.FK_Company = AccDocument.FK_Company ";
-			text = text + " WHERE(AccDocument.D_No = @DocumentNumber) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(AccDocument.FK_Company = @CompanyId) AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") AND(AccDocumentDetail.DD_RowNo = @RowNumberOfDocument) ";
-			DataTable dataTable = this.ExecuteReaderSqlStr(text, TextParameter("@DocumentNumber", DocumentNumber), TextParameter("@FinanceYearCode", FinanceYearCode), TextParameter("@CompanyId", CompanyId), TextParameter("@RowNumberOfDocument", rowNumberOfDocument));
+			string sql = "";
+			sql += " SELECT AccDocument.D_No, AccDocument.D_Date, AccDocumentDetail.DD_RowNo ";
+			sql += "  FROM   AccDocumentDetail INNER JOIN ";
+			sql += "         AccDocument INNER JOIN ";
+			sql += "         HolderInfo INNER JOIN ";
+			sql += "         Company ON HolderInfo.ID_Holder = Company.ID_Holder ON AccDocument.FK_Company = Company.C_Code ON AccDocumentDetail.FK_Document = AccDocument.D_No AND ";
+			sql += "         AccDocumentDetail.FK_FinanceYear = AccDocument.FK_FinanceYear AND AccDocumentDetail.FK_Company = AccDocument.FK_Company ";
+			sql = sql + " WHERE(AccDocument.D_No = @DocumentNumber) AND(AccDocument.FK_FinanceYear = @FinanceYearCode) AND(AccDocument.FK_Company = @CompanyId) AND(HolderInfo.ID_Holder = " + IdOfHolder.ToString() + ") AND(AccDocumentDetail.DD_RowNo = @RowNumberOfDocument) ";
+			DataTable dataTable = this.ExecuteReaderSqlStr(sql, TextParameter("@DocumentNumber", DocumentNumber), TextParameter("@FinanceYearCode", FinanceYearCode), TextParameter("@CompanyId", CompanyId), TextParameter("@RowNumberOfDocument", rowNumberOfDocument));
 			if (dataTable == null)
 			{
 				dataTable.Dispose();
@@ -1126,8 +1126,8 @@ namespace AccAllService
 
 		internal string IsHolderExist(string HolderIdentity)
 		{
-			string variable = this.ExecQueryOneResult("Select Convert(nvarchar(20), [ID_Holder]) As ID_Holder from HolderInfo Where (HO_Email=@HolderIdentity) ", TextParameter("@HolderIdentity", HolderIdentity));
-			if (string.IsNullOrEmpty(variable))
+			string holderId = this.ExecQueryOneResult("Select Convert(nvarchar(20), [ID_Holder]) As ID_Holder from HolderInfo Where (HO_Email=@HolderIdentity) ", TextParameter("@HolderIdentity", HolderIdentity));
+			if (string.IsNullOrEmpty(holderId))
 			{
 				return "None";
 			}
@@ -1137,65 +1137,65 @@ namespace AccAllService
 		internal long CreateInstanceOfCookie(string CurrentSessionStr, string CurrenthttpSessionStr, string browserName)
 		{
 			long result = 0L;
-			SqlParameter value = new SqlParameter
+			SqlParameter sessionParameter = new SqlParameter
 			{
 				ParameterName = "@BR_SESION",
 				Value = CurrentSessionStr,
 				DbType = DbType.String
 			};
-			SqlParameter value2 = new SqlParameter
+			SqlParameter companyParameter = new SqlParameter
 			{
 				ParameterName = "@BR_COMPANY",
 				Value = "Acc4Client",
 				DbType = DbType.String
 			};
-			SqlParameter value3 = new SqlParameter
+			SqlParameter financeParameter = new SqlParameter
 			{
 				ParameterName = "@BR_FINANCE",
 				Value = CurrenthttpSessionStr,
 				DbType = DbType.String
 			};
-			SqlParameter value4 = new SqlParameter
+			SqlParameter p1Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_P1",
 				Value = browserName,
 				DbType = DbType.String
 			};
-			SqlParameter value5 = new SqlParameter
+			SqlParameter p2Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_P2",
 				Value = "Acc4Client",
 				DbType = DbType.String
 			};
-			SqlParameter value6 = new SqlParameter
+			SqlParameter p3Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_P3",
 				Value = browserName,
 				DbType = DbType.String
 			};
-			SqlParameter value7 = new SqlParameter
+			SqlParameter resultParameter = new SqlParameter
 			{
 				ParameterName = "@retIdOfInstance",
 				Direction = ParameterDirection.Output,
 				DbType = DbType.Int64
 			};
-			string text = "dbo.CreateInstanceCookieManager";
+			string procedureName = "dbo.CreateInstanceCookieManager";
 			using (this.cnn = new SqlConnection(this.connStr()))
 			{
-				using (SqlCommand sqlCommand = new SqlCommand(text, this.cnn))
+				using (SqlCommand sqlCommand = new SqlCommand(procedureName, this.cnn))
 				{
 					try
 					{
 						this.cnn.Open();
 						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
 						sqlCommand.CommandType = CommandType.StoredProcedure;
-						sqlCommand.Parameters.Add(value);
-						sqlCommand.Parameters.Add(value2);
-						sqlCommand.Parameters.Add(value3);
-						sqlCommand.Parameters.Add(value4);
-						sqlCommand.Parameters.Add(value5);
-						sqlCommand.Parameters.Add(value6);
-						sqlCommand.Parameters.Add(value7);
+						sqlCommand.Parameters.Add(sessionParameter);
+						sqlCommand.Parameters.Add(companyParameter);
+						sqlCommand.Parameters.Add(financeParameter);
+						sqlCommand.Parameters.Add(p1Parameter);
+						sqlCommand.Parameters.Add(p2Parameter);
+						sqlCommand.Parameters.Add(p3Parameter);
+						sqlCommand.Parameters.Add(resultParameter);
 						result = (long)sqlCommand.ExecuteNonQuery();
 						result = long.Parse(sqlCommand.Parameters["@retIdOfInstance"].Value.ToString());
 					}
@@ -1212,72 +1212,72 @@ namespace AccAllService
 		internal int CreateCustomerInDb(string CurrentSessionStr, string P1, int P2, string P3, string E1, int E2, string E3)
 		{
 			int result = 0;
-			SqlParameter value = new SqlParameter
+			SqlParameter sessionParameter = new SqlParameter
 			{
 				ParameterName = "@BR_SESION",
 				Value = CurrentSessionStr,
 				DbType = DbType.String
 			};
-			SqlParameter value2 = new SqlParameter
+			SqlParameter p1Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_P1",
 				Value = P1,
 				DbType = DbType.String
 			};
-			SqlParameter value3 = new SqlParameter
+			SqlParameter p2Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_P2",
 				Value = P2,
 				DbType = DbType.Int32
 			};
-			SqlParameter value4 = new SqlParameter
+			SqlParameter p3Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_P3",
 				Value = P3,
 				DbType = DbType.String
 			};
-			SqlParameter value5 = new SqlParameter
+			SqlParameter e1Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_E1",
 				Value = E1,
 				DbType = DbType.String
 			};
-			SqlParameter value6 = new SqlParameter
+			SqlParameter e2Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_E2",
 				Value = E2,
 				DbType = DbType.Int32
 			};
-			SqlParameter value7 = new SqlParameter
+			SqlParameter e3Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_E3",
 				Value = E3,
 				DbType = DbType.String
 			};
-			SqlParameter value8 = new SqlParameter
+			SqlParameter resultParameter = new SqlParameter
 			{
 				ParameterName = "@retCalcObject",
 				Direction = ParameterDirection.Output,
 				DbType = DbType.Int32
 			};
-			string text = "dbo.CreateCustomerInDb";
+			string procedureName = "dbo.CreateCustomerInDb";
 			using (this.cnn = new SqlConnection(this.connStr()))
 			{
-				using (SqlCommand sqlCommand = new SqlCommand(text, this.cnn))
+				using (SqlCommand sqlCommand = new SqlCommand(procedureName, this.cnn))
 				{
 					try
 					{
 						this.cnn.Open();
 						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
 						sqlCommand.CommandType = CommandType.StoredProcedure;
-						sqlCommand.Parameters.Add(value);
-						sqlCommand.Parameters.Add(value2);
-						sqlCommand.Parameters.Add(value3);
-						sqlCommand.Parameters.Add(value4);
-						sqlCommand.Parameters.Add(value5);
-						sqlCommand.Parameters.Add(value6);
-						sqlCommand.Parameters.Add(value7);
-						sqlCommand.Parameters.Add(value8);
+						sqlCommand.Parameters.Add(sessionParameter);
+						sqlCommand.Parameters.Add(p1Parameter);
+						sqlCommand.Parameters.Add(p2Parameter);
+						sqlCommand.Parameters.Add(p3Parameter);
+						sqlCommand.Parameters.Add(e1Parameter);
+						sqlCommand.Parameters.Add(e2Parameter);
+						sqlCommand.Parameters.Add(e3Parameter);
+						sqlCommand.Parameters.Add(resultParameter);
 						result = sqlCommand.ExecuteNonQuery();
 						result = int.Parse(sqlCommand.Parameters["@retCalcObject"].Value.ToString());
 					}
@@ -1293,132 +1293,132 @@ namespace AccAllService
 
 		internal string CreateOrChangeCompanyInDb(string CurrentSessionStr, string CompanyId, int IdHolder, string P1, string P2, string P3, string E1, string E2, string E3, string T1, string T2, string T3, string D1, int NewOrEdit, int company_will_active)
 		{
-			string text = "";
-			SqlParameter value = new SqlParameter
+			string result = "";
+			SqlParameter sessionParameter = new SqlParameter
 			{
 				ParameterName = "@BR_SESION",
 				Value = CurrentSessionStr,
 				DbType = DbType.String
 			};
-			SqlParameter value2 = new SqlParameter
+			SqlParameter companyParameter = new SqlParameter
 			{
 				ParameterName = "@BR_CO",
 				Value = CompanyId,
 				DbType = DbType.String
 			};
-			SqlParameter value3 = new SqlParameter
+			SqlParameter holderParameter = new SqlParameter
 			{
 				ParameterName = "@BR_HO",
 				Value = IdHolder,
 				DbType = DbType.Int32
 			};
-			SqlParameter value4 = new SqlParameter
+			SqlParameter p1Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_P1",
 				Value = P1,
 				DbType = DbType.String
 			};
-			SqlParameter value5 = new SqlParameter
+			SqlParameter p2Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_P2",
 				Value = P2,
 				DbType = DbType.String
 			};
-			SqlParameter value6 = new SqlParameter
+			SqlParameter p3Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_P3",
 				Value = P3,
 				DbType = DbType.String
 			};
-			SqlParameter value7 = new SqlParameter
+			SqlParameter e1Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_E1",
 				Value = E1,
 				DbType = DbType.String
 			};
-			SqlParameter value8 = new SqlParameter
+			SqlParameter e2Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_E2",
 				Value = E2,
 				DbType = DbType.String
 			};
-			SqlParameter value9 = new SqlParameter
+			SqlParameter e3Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_E3",
 				Value = E3,
 				DbType = DbType.String
 			};
-			SqlParameter value10 = new SqlParameter
+			SqlParameter t1Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_T1",
 				Value = T1,
 				DbType = DbType.String
 			};
-			SqlParameter value11 = new SqlParameter
+			SqlParameter t2Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_T2",
 				Value = T2,
 				DbType = DbType.String
 			};
-			SqlParameter value12 = new SqlParameter
+			SqlParameter t3Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_T3",
 				Value = T3,
 				DbType = DbType.String
 			};
-			SqlParameter value13 = new SqlParameter
+			SqlParameter d1Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_D1",
 				Value = D1,
 				DbType = DbType.String
 			};
-			SqlParameter value14 = new SqlParameter
+			SqlParameter d2Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_D2",
 				Value = NewOrEdit,
 				DbType = DbType.Int32
 			};
-			SqlParameter value15 = new SqlParameter
+			SqlParameter d3Parameter = new SqlParameter
 			{
 				ParameterName = "@BR_D3",
 				Value = company_will_active,
 				DbType = DbType.Int32
 			};
-			SqlParameter value16 = new SqlParameter
+			SqlParameter resultParameter = new SqlParameter
 			{
 				ParameterName = "@retCalcObject",
 				Direction = ParameterDirection.Output,
 				DbType = DbType.String,
 				Size = 100
 			};
-			string text2 = "dbo.CompanyCommandInDb";
+			string procedureName = "dbo.CompanyCommandInDb";
 			using (this.cnn = new SqlConnection(this.connStr()))
 			{
-				using (SqlCommand sqlCommand = new SqlCommand(text2, this.cnn))
+				using (SqlCommand sqlCommand = new SqlCommand(procedureName, this.cnn))
 				{
 					try
 					{
 						this.cnn.Open();
 						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
 						sqlCommand.CommandType = CommandType.StoredProcedure;
-						sqlCommand.Parameters.Add(value);
-						sqlCommand.Parameters.Add(value2);
-						sqlCommand.Parameters.Add(value3);
-						sqlCommand.Parameters.Add(value4);
-						sqlCommand.Parameters.Add(value5);
-						sqlCommand.Parameters.Add(value6);
-						sqlCommand.Parameters.Add(value7);
-						sqlCommand.Parameters.Add(value8);
-						sqlCommand.Parameters.Add(value9);
-						sqlCommand.Parameters.Add(value10);
-						sqlCommand.Parameters.Add(value11);
-						sqlCommand.Parameters.Add(value12);
-						sqlCommand.Parameters.Add(value13);
-						sqlCommand.Parameters.Add(value14);
-						sqlCommand.Parameters.Add(value15);
-						sqlCommand.Parameters.Add(value16);
+						sqlCommand.Parameters.Add(sessionParameter);
+						sqlCommand.Parameters.Add(companyParameter);
+						sqlCommand.Parameters.Add(holderParameter);
+						sqlCommand.Parameters.Add(p1Parameter);
+						sqlCommand.Parameters.Add(p2Parameter);
+						sqlCommand.Parameters.Add(p3Parameter);
+						sqlCommand.Parameters.Add(e1Parameter);
+						sqlCommand.Parameters.Add(e2Parameter);
+						sqlCommand.Parameters.Add(e3Parameter);
+						sqlCommand.Parameters.Add(t1Parameter);
+						sqlCommand.Parameters.Add(t2Parameter);
+						sqlCommand.Parameters.Add(t3Parameter);
+						sqlCommand.Parameters.Add(d1Parameter);
+						sqlCommand.Parameters.Add(d2Parameter);
+						sqlCommand.Parameters.Add(d3Parameter);
+						sqlCommand.Parameters.Add(resultParameter);
 						sqlCommand.ExecuteNonQuery();
-						text = sqlCommand.Parameters["@retCalcObject"].Value.ToString();
+						result = sqlCommand.Parameters["@retCalcObject"].Value.ToString();
 					}
 					catch (Exception ex)
 					{
@@ -1427,7 +1427,7 @@ namespace AccAllService
 					}
 				}
 			}
-			return text;
+			return result;
 		}
 
 		internal int InternalSetLockedOrFreeObject(int LockedOrFreeObject, string CurrentSessionStr, string CurrentDocumentNo, string CurrentRowNo, string UserId, string CurrentCompanyId, string CurrentFinanceYear, string TableNameStr, string FieldValue1, string FieldValue2, string FieldValue3)
@@ -1441,48 +1441,48 @@ namespace AccAllService
 			{
 				CurrentRowNo = "-1";
 			}
-			SqlParameter value = new SqlParameter
+			SqlParameter lockOrUnlockParameter = new SqlParameter
 			{
 				ParameterName = "@BR_HAVETOLOCKORUNLOCL",
 				Value = LockedOrFreeObject,
 				DbType = DbType.Int32
 			};
-			SqlParameter value2 = new SqlParameter
+			SqlParameter userCodeParameter = new SqlParameter
 			{
 				ParameterName = "@BR_UCODE",
 				Value = UserId,
 				DbType = DbType.String
 			};
-			SqlParameter value3 = new SqlParameter
+			SqlParameter companyParameter = new SqlParameter
 			{
 				ParameterName = "@BR_COMPANY",
 				Value = CurrentCompanyId,
 				DbType = DbType.String
 			};
-			SqlParameter value4 = new SqlParameter
+			SqlParameter financeParameter = new SqlParameter
 			{
 				ParameterName = "@BR_FINANCE",
 				Value = CurrentFinanceYear,
 				DbType = DbType.String
 			};
-			SqlParameter value5 = new SqlParameter
+			SqlParameter resultParameter = new SqlParameter
 			{
 				ParameterName = "@retCalcObject",
 				Direction = ParameterDirection.Output,
 				DbType = DbType.Int32
 			};
-			string text;
+			string procedureName;
 			if (!string.IsNullOrEmpty(CurrentSessionStr))
 			{
-				text = "dbo.SetLockedDocObjectDb";
+				procedureName = "dbo.SetLockedDocObjectDb";
 			}
 			else
 			{
-				text = "dbo.SetLockedObjectDbRecord";
+				procedureName = "dbo.SetLockedObjectDbRecord";
 			}
 			using (this.cnn = new SqlConnection(this.connStr()))
 			{
-				using (SqlCommand sqlCommand = new SqlCommand(text, this.cnn))
+				using (SqlCommand sqlCommand = new SqlCommand(procedureName, this.cnn))
 				{
 					try
 					{
@@ -1491,68 +1491,68 @@ namespace AccAllService
 						sqlCommand.CommandType = CommandType.StoredProcedure;
 						if (!string.IsNullOrEmpty(CurrentSessionStr))
 						{
-							SqlParameter value6 = new SqlParameter
+							SqlParameter documentNoParameter = new SqlParameter
 							{
 								ParameterName = "@BR_DOCNO",
 								Value = CurrentDocumentNo,
 								DbType = DbType.String
 							};
-							SqlParameter value7 = new SqlParameter
+							SqlParameter rowNoParameter = new SqlParameter
 							{
 								ParameterName = "@BR_DDROWNO",
 								Value = int.Parse(CurrentRowNo),
 								DbType = DbType.Int32
 							};
-							SqlParameter value8 = new SqlParameter
+							SqlParameter sessionParameter = new SqlParameter
 							{
 								ParameterName = "@BR_SESION",
 								Value = CurrentSessionStr,
 								DbType = DbType.String
 							};
-							sqlCommand.Parameters.Add(value);
-							sqlCommand.Parameters.Add(value8);
-							sqlCommand.Parameters.Add(value3);
-							sqlCommand.Parameters.Add(value4);
-							sqlCommand.Parameters.Add(value6);
-							sqlCommand.Parameters.Add(value7);
-							sqlCommand.Parameters.Add(value2);
-							sqlCommand.Parameters.Add(value5);
+							sqlCommand.Parameters.Add(lockOrUnlockParameter);
+							sqlCommand.Parameters.Add(sessionParameter);
+							sqlCommand.Parameters.Add(companyParameter);
+							sqlCommand.Parameters.Add(financeParameter);
+							sqlCommand.Parameters.Add(documentNoParameter);
+							sqlCommand.Parameters.Add(rowNoParameter);
+							sqlCommand.Parameters.Add(userCodeParameter);
+							sqlCommand.Parameters.Add(resultParameter);
 						}
 						else
 						{
-							SqlParameter value9 = new SqlParameter
+							SqlParameter tableNameParameter = new SqlParameter
 							{
 								ParameterName = "@TABLENAMEStr",
 								Value = TableNameStr,
 								DbType = DbType.String
 							};
-							SqlParameter value10 = new SqlParameter
+							SqlParameter field1Parameter = new SqlParameter
 							{
 								ParameterName = "@InIdFieldNameStr",
 								Value = FieldValue1,
 								DbType = DbType.String
 							};
-							SqlParameter value11 = new SqlParameter
+							SqlParameter field2Parameter = new SqlParameter
 							{
 								ParameterName = "@InIdFieldNameStr1",
 								Value = FieldValue2,
 								DbType = DbType.String
 							};
-							SqlParameter value12 = new SqlParameter
+							SqlParameter field3Parameter = new SqlParameter
 							{
 								ParameterName = "@InIdFieldNameStr2",
 								Value = FieldValue3,
 								DbType = DbType.String
 							};
-							sqlCommand.Parameters.Add(value);
-							sqlCommand.Parameters.Add(value3);
-							sqlCommand.Parameters.Add(value4);
-							sqlCommand.Parameters.Add(value2);
-							sqlCommand.Parameters.Add(value9);
-							sqlCommand.Parameters.Add(value10);
-							sqlCommand.Parameters.Add(value11);
-							sqlCommand.Parameters.Add(value12);
-							sqlCommand.Parameters.Add(value5);
+							sqlCommand.Parameters.Add(lockOrUnlockParameter);
+							sqlCommand.Parameters.Add(companyParameter);
+							sqlCommand.Parameters.Add(financeParameter);
+							sqlCommand.Parameters.Add(userCodeParameter);
+							sqlCommand.Parameters.Add(tableNameParameter);
+							sqlCommand.Parameters.Add(field1Parameter);
+							sqlCommand.Parameters.Add(field2Parameter);
+							sqlCommand.Parameters.Add(field3Parameter);
+							sqlCommand.Parameters.Add(resultParameter);
 						}
 						result = sqlCommand.ExecuteNonQuery();
 						result = int.Parse(sqlCommand.Parameters["@retCalcObject"].Value.ToString());
@@ -1569,7 +1569,7 @@ namespace AccAllService
 
 		internal int InternalIsLockedObjectOrNot(string CurrentSessionStr, string CurrentDocumentNo, string CurrentRowNo, string UserId, string CurrentCompanyId, string CurrentFinanceYear, string TableNameStr, string FieldValue1, string FieldValue2, string FieldValue3)
 		{
-			string text = "0";
+			string lockStatus = "0";
 			if (string.IsNullOrEmpty(CurrentRowNo))
 			{
 				CurrentRowNo = "-1";
@@ -1578,19 +1578,19 @@ namespace AccAllService
 			{
 				CurrentRowNo = "-1";
 			}
-			SqlParameter value = new SqlParameter
+			SqlParameter userCodeParameter = new SqlParameter
 			{
 				ParameterName = "@BR_UCODE",
 				Value = UserId,
 				DbType = DbType.String
 			};
-			SqlParameter value2 = new SqlParameter
+			SqlParameter companyParameter = new SqlParameter
 			{
 				ParameterName = "@BR_COMPANY",
 				Value = CurrentCompanyId,
 				DbType = DbType.String
 			};
-			SqlParameter value3 = new SqlParameter
+			SqlParameter financeParameter = new SqlParameter
 			{
 				ParameterName = "@BR_FINANCE",
 				Value = CurrentFinanceYear,
@@ -1616,92 +1616,92 @@ namespace AccAllService
 						sqlCommand.CommandType = CommandType.Text;
 						if (!string.IsNullOrEmpty(CurrentSessionStr))
 						{
-							SqlParameter value4 = new SqlParameter
+							SqlParameter documentNoParameter = new SqlParameter
 							{
 								ParameterName = "@BR_DOCNO",
 								Value = CurrentDocumentNo,
 								DbType = DbType.String
 							};
-							SqlParameter value5 = new SqlParameter
+							SqlParameter rowNoParameter = new SqlParameter
 							{
 								ParameterName = "@BR_DDROWNO",
 								Value = int.Parse(CurrentRowNo),
 								DbType = DbType.Int32
 							};
-							SqlParameter value6 = new SqlParameter
+							SqlParameter sessionParameter = new SqlParameter
 							{
 								ParameterName = "@BR_SESIONID",
 								Value = CurrentSessionStr,
 								DbType = DbType.String
 							};
-							sqlCommand.Parameters.Add(value6);
-							sqlCommand.Parameters.Add(value2);
-							sqlCommand.Parameters.Add(value3);
-							sqlCommand.Parameters.Add(value4);
-							sqlCommand.Parameters.Add(value5);
-							sqlCommand.Parameters.Add(value);
+							sqlCommand.Parameters.Add(sessionParameter);
+							sqlCommand.Parameters.Add(companyParameter);
+							sqlCommand.Parameters.Add(financeParameter);
+							sqlCommand.Parameters.Add(documentNoParameter);
+							sqlCommand.Parameters.Add(rowNoParameter);
+							sqlCommand.Parameters.Add(userCodeParameter);
 						}
 						else
 						{
-							SqlParameter value7 = new SqlParameter
+							SqlParameter tableNameParameter = new SqlParameter
 							{
 								ParameterName = "@TABLENAMEStr",
 								Value = TableNameStr,
 								DbType = DbType.String
 							};
-							SqlParameter value8 = new SqlParameter
+							SqlParameter field1Parameter = new SqlParameter
 							{
 								ParameterName = "@InIdFieldNameStr",
 								Value = FieldValue1,
 								DbType = DbType.String
 							};
-							SqlParameter value9 = new SqlParameter
+							SqlParameter field2Parameter = new SqlParameter
 							{
 								ParameterName = "@InIdFieldNameStr1",
 								Value = FieldValue2,
 								DbType = DbType.String
 							};
-							SqlParameter value10 = new SqlParameter
+							SqlParameter field3Parameter = new SqlParameter
 							{
 								ParameterName = "@InIdFieldNameStr2",
 								Value = FieldValue3,
 								DbType = DbType.String
 							};
-							sqlCommand.Parameters.Add(value2);
-							sqlCommand.Parameters.Add(value3);
-							sqlCommand.Parameters.Add(value);
-							sqlCommand.Parameters.Add(value7);
-							sqlCommand.Parameters.Add(value8);
-							sqlCommand.Parameters.Add(value9);
-							sqlCommand.Parameters.Add(value10);
+							sqlCommand.Parameters.Add(companyParameter);
+							sqlCommand.Parameters.Add(financeParameter);
+							sqlCommand.Parameters.Add(userCodeParameter);
+							sqlCommand.Parameters.Add(tableNameParameter);
+							sqlCommand.Parameters.Add(field1Parameter);
+							sqlCommand.Parameters.Add(field2Parameter);
+							sqlCommand.Parameters.Add(field3Parameter);
 						}
-						text = (string)sqlCommand.ExecuteScalar();
+						lockStatus = (string)sqlCommand.ExecuteScalar();
 					}
 					catch
 					{
 					}
 				}
 			}
-			return int.Parse(text);
+			return int.Parse(lockStatus);
 		}
 
 		internal string GetLastActiveSession(string CurrenthttpSession)
 		{
 			string result = "";
-			SqlParameter value = new SqlParameter
+			SqlParameter sessionParameter = new SqlParameter
 			{
 				ParameterName = "@BR_SESSION",
 				Value = CurrenthttpSession,
 				DbType = DbType.String
 			};
-			SqlParameter value2 = new SqlParameter
+			SqlParameter resultParameter = new SqlParameter
 			{
 				ParameterName = "@retResultValue",
 				Direction = ParameterDirection.Output,
 				DbType = DbType.String,
 				Size = 50
 			};
-			SqlParameter value3 = new SqlParameter
+			SqlParameter intResultParameter = new SqlParameter
 			{
 				ParameterName = "@retIntResultValue",
 				Direction = ParameterDirection.Output,
@@ -1717,9 +1717,9 @@ namespace AccAllService
 						sqlConnection.Open();
 						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
 						sqlCommand.CommandType = CommandType.StoredProcedure;
-						sqlCommand.Parameters.Add(value);
-						sqlCommand.Parameters.Add(value2);
-						sqlCommand.Parameters.Add(value3);
+						sqlCommand.Parameters.Add(sessionParameter);
+						sqlCommand.Parameters.Add(resultParameter);
+						sqlCommand.Parameters.Add(intResultParameter);
 						sqlCommand.ExecuteNonQuery();
 						if (int.Parse(sqlCommand.Parameters["@retIntResultValue"].Value.ToString()) == 1)
 						{
@@ -1740,9 +1740,9 @@ namespace AccAllService
 
 		internal string ExecuteAccSPWithParametersAndReturnString(string commandText, params string[] parameters)
 		{
-			long num = 0L;
-			string text = string.Empty;
-			string text2 = string.Empty;
+			long rowsAffected = 0L;
+			string result = string.Empty;
+			string outputParameterName = string.Empty;
 			using (this.cnn = new SqlConnection(this.connStr()))
 			{
 				using (SqlCommand sqlCommand = new SqlCommand(commandText, this.cnn))
@@ -1763,7 +1763,7 @@ namespace AccAllService
 								if (parameters[i + 2] == "OUT")
 								{
 									sqlParameter.Direction = ParameterDirection.Output;
-									text2 = "@" + parameters[i];
+									outputParameterName = "@" + parameters[i];
 									if (parameters[i + 1] == "16")
 									{
 										sqlParameter.Size = int.Parse(parameters[i + 3]);
@@ -1816,14 +1816,14 @@ namespace AccAllService
 							sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
 							sqlCommand.CommandType = CommandType.StoredProcedure;
 
-							num = sqlCommand.ExecuteNonQuery();
-							if (!string.IsNullOrEmpty(text2))
+							rowsAffected = sqlCommand.ExecuteNonQuery();
+							if (!string.IsNullOrEmpty(outputParameterName))
 							{
-								text = sqlCommand.Parameters[text2].Value.ToString();
+								result = sqlCommand.Parameters[outputParameterName].Value.ToString();
 							}
 							else
 							{
-								text = num.ToString();
+								result = rowsAffected.ToString();
 							}
 						}
 						catch (Exception ex)
@@ -1839,7 +1839,7 @@ namespace AccAllService
 					}
 				}
 			}
-			return text;
+			return result;
 		}
 
 		internal DataTable ExecuteAccStoredProcedureWithStringParameters(string commandText, params string[] parameters)
@@ -2418,19 +2418,19 @@ namespace AccAllService
 			SqlParameter sqlParameter = new SqlParameter();
 			try
 			{
-				string text = spstr.Split(new string[]
+				string parameterName = spstr.Split(new string[]
 				{
 					":BR:"
 				}, StringSplitOptions.None)[0];
-				string text2 = spstr.Split(new string[]
+				string valueType = spstr.Split(new string[]
 				{
 					":BR:"
 				}, StringSplitOptions.None)[1];
-				string text3 = spstr.Split(new string[]
+				string valueText = spstr.Split(new string[]
 				{
 					":BR:"
 				}, StringSplitOptions.None)[2];
-				string text4 = spstr.Split(new string[]
+				string direction = spstr.Split(new string[]
 				{
 					":BR:"
 				}, StringSplitOptions.None)[3];
@@ -2438,13 +2438,13 @@ namespace AccAllService
 				{
 					":BR:"
 				}, StringSplitOptions.None)[4];
-				sqlParameter.ParameterName = text;
+				sqlParameter.ParameterName = parameterName;
 				sqlParameter.DbType = this.ConvertStringToDbType(dbTypeStr);
-				if (text4.ToLower() == "output")
+				if (direction.ToLower() == "output")
 				{
 					sqlParameter.Direction = ParameterDirection.Output;
 				}
-				else if (text3.ToLower() == "null")
+				else if (valueText.ToLower() == "null")
 				{
 					sqlParameter.Value = DBNull.Value;
 				}
@@ -2453,76 +2453,76 @@ namespace AccAllService
 					switch (sqlParameter.DbType)
 					{
 					case DbType.String:
-						sqlParameter.Value = text3;
+						sqlParameter.Value = valueText;
 						break;
 					case DbType.Int32:
-						sqlParameter.Value = int.Parse(text3);
+						sqlParameter.Value = int.Parse(valueText);
 						break;
 					case DbType.Int64:
-						sqlParameter.Value = long.Parse(text3);
+						sqlParameter.Value = long.Parse(valueText);
 						break;
 					case DbType.Decimal:
-						sqlParameter.Value = decimal.Parse(text3);
+						sqlParameter.Value = decimal.Parse(valueText);
 						break;
 					case DbType.Double:
-						sqlParameter.Value = double.Parse(text3);
+						sqlParameter.Value = double.Parse(valueText);
 						break;
 					case DbType.Single:
-						sqlParameter.Value = float.Parse(text3);
+						sqlParameter.Value = float.Parse(valueText);
 						break;
 					case DbType.UInt16:
-						sqlParameter.Value = ushort.Parse(text3);
+						sqlParameter.Value = ushort.Parse(valueText);
 						break;
 					case DbType.UInt32:
-						sqlParameter.Value = uint.Parse(text3);
+						sqlParameter.Value = uint.Parse(valueText);
 						break;
 					case DbType.UInt64:
-						sqlParameter.Value = ulong.Parse(text3);
+						sqlParameter.Value = ulong.Parse(valueText);
 						break;
 					case DbType.Boolean:
-						sqlParameter.Value = bool.Parse(text3);
+						sqlParameter.Value = bool.Parse(valueText);
 						break;
 					case DbType.Byte:
-						sqlParameter.Value = byte.Parse(text3);
+						sqlParameter.Value = byte.Parse(valueText);
 						break;
 					case DbType.Date:
-						if (text2.ToLower() == "object")
+						if (valueType.ToLower() == "object")
 						{
-							DateTime? dateTime = new DateTime?(DateTime.Parse(text3));
+							DateTime? dateTime = new DateTime?(DateTime.Parse(valueText));
 							sqlParameter.Value = dateTime.Value;
 						}
 						else
 						{
-							sqlParameter.Value = DateTime.Parse(text3);
+							sqlParameter.Value = DateTime.Parse(valueText);
 						}
 						break;
 					case DbType.DateTime:
-						if (text2.ToLower() == "object")
+						if (valueType.ToLower() == "object")
 						{
-							DateTime? dateTime2 = new DateTime?(DateTime.Parse(text3));
+							DateTime? dateTime2 = new DateTime?(DateTime.Parse(valueText));
 							sqlParameter.Value = dateTime2.Value;
 						}
 						else
 						{
-							sqlParameter.Value = DateTime.Parse(text3);
+							sqlParameter.Value = DateTime.Parse(valueText);
 						}
 						break;
 					case DbType.DateTime2:
-						if (text2.ToLower() == "object")
+						if (valueType.ToLower() == "object")
 						{
-							DateTime? dateTime3 = new DateTime?(DateTime.Parse(text3));
+							DateTime? dateTime3 = new DateTime?(DateTime.Parse(valueText));
 							sqlParameter.Value = dateTime3.Value;
 						}
 						else
 						{
-							sqlParameter.Value = DateTime.Parse(text3);
+							sqlParameter.Value = DateTime.Parse(valueText);
 						}
 						break;
 					case DbType.Guid:
-						sqlParameter.Value = Guid.Parse(text3);
+						sqlParameter.Value = Guid.Parse(valueText);
 						break;
 					case DbType.Int16:
-						sqlParameter.Value = short.Parse(text3);
+						sqlParameter.Value = short.Parse(valueText);
 						break;
 					}
 				}
@@ -2618,7 +2618,7 @@ namespace AccAllService
 
 		internal int InsertUpdateDeleteTablesByLinQ(string IUDDoing, string itemRow, string objName)
 		{
-			int num = 1;
+			int result = 1;
 			string commandText;
 			if (IUDDoing.ToLower() == "update")
 			{
@@ -2637,51 +2637,51 @@ namespace AccAllService
 
 				commandText = "dbo.ACCINSERTTODataTableValueRow";
 			}
-			SqlParameter item = new SqlParameter
+			SqlParameter sessionParameter = new SqlParameter
 			{
 				ParameterName = "@BR_SESION",
 				DbType = DbType.String,
 				Value = "<SESSION_KEY>"
 			};
-			SqlParameter item2 = new SqlParameter
+			SqlParameter httpSessionParameter = new SqlParameter
 			{
 				ParameterName = "@BR_HSESION",
 				DbType = DbType.String,
 				Value = "<HSESSION_KEY>"
 			};
-			SqlParameter item3 = new SqlParameter
+			SqlParameter companyParameter = new SqlParameter
 			{
 				ParameterName = "@BR_COMPANY",
 				DbType = DbType.String,
 				Value = "<COMPANY_KEY>"
 			};
-			SqlParameter item4 = new SqlParameter
+			SqlParameter financeParameter = new SqlParameter
 			{
 				ParameterName = "@BR_FINANCE",
 				DbType = DbType.String,
 				Value = "<FINANCE_KEY>"
 			};
-			SqlParameter item5 = new SqlParameter
+			SqlParameter entityParameter = new SqlParameter
 			{
 				ParameterName = "@BR_ENTITY",
 				DbType = DbType.String,
 				Value = objName
 			};
-			SqlParameter item6 = new SqlParameter
+			SqlParameter entityStrParameter = new SqlParameter
 			{
 				ParameterName = "@BR_ENTITYSTR",
 				DbType = DbType.String
 			};
 			if (IUDDoing.ToLower() == "delete")
 			{
-				item6.Value = "DelRowFromTable";
+				entityStrParameter.Value = "DelRowFromTable";
 			}
-			SqlParameter item7 = new SqlParameter
+			SqlParameter entityWvParameter = new SqlParameter
 			{
 				ParameterName = "@BR_ENTITYWV",
 				DbType = DbType.String
 			};
-			SqlParameter item8 = new SqlParameter
+			SqlParameter rowsAffectedParameter = new SqlParameter
 			{
 				ParameterName = "@BRROWSEFFECTED",
 				Direction = ParameterDirection.Output,
@@ -2699,10 +2699,10 @@ namespace AccAllService
 							Acc4Service.Core.Domain.Tasks.ScheduleTask scheduleTask = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Tasks.ScheduleTask>(itemRow);
 							if (IUDDoing.ToLower() == "update" || IUDDoing.ToLower() == "delete")
 							{
-								item7.Value = scheduleTask.Id.ToString();
+								entityWvParameter.Value = scheduleTask.Id.ToString();
 								if (IUDDoing.ToLower() == "update")
 								{
-									string value = string.Format("  [Name]=N'{0}',[Seconds]={1},[Type]=N'{2}',[Enabled]={3},[StopOnError]={4},[LeasedByMachineName]=N'{5}',[LeasedUntilUtc]={6},[LastStartUtc]={7},[LastEndUtc]={8},[LastSuccessUtc]={9}  Where Id={10}", new object[]
+									string setList = string.Format("  [Name]=N'{0}',[Seconds]={1},[Type]=N'{2}',[Enabled]={3},[StopOnError]={4},[LeasedByMachineName]=N'{5}',[LeasedUntilUtc]={6},[LastStartUtc]={7},[LastEndUtc]={8},[LastSuccessUtc]={9}  Where Id={10}", new object[]
 									{
 										SqlTextLiteral(scheduleTask.Name),
 										scheduleTask.Seconds,
@@ -2716,13 +2716,13 @@ namespace AccAllService
 										ToListLinq.DateTimeInSQl(scheduleTask.LastSuccessUtc),
 										scheduleTask.Id
 									});
-									item6.Value = value;
+									entityStrParameter.Value = setList;
 								}
 							}
 							else if (IUDDoing.ToLower() == "insert")
 							{
-								string value = string.Format("  [Name],[Seconds],[Type],[Enabled],[StopOnError],[LeasedByMachineName],[LeasedUntilUtc],[LastStartUtc],[LastEndUtc],[LastSuccessUtc]", new object[0]);
-								string value2 = string.Format("  N'{0}',{1},N'{2}',{3},{4},N'{5}',{6},{7},{8},{9}", new object[]
+								string columnList = string.Format("  [Name],[Seconds],[Type],[Enabled],[StopOnError],[LeasedByMachineName],[LeasedUntilUtc],[LastStartUtc],[LastEndUtc],[LastSuccessUtc]", new object[0]);
+								string valueList = string.Format("  N'{0}',{1},N'{2}',{3},{4},N'{5}',{6},{7},{8},{9}", new object[]
 								{
 									SqlTextLiteral(scheduleTask.Name),
 									scheduleTask.Seconds,
@@ -2735,19 +2735,19 @@ namespace AccAllService
 									ToListLinq.DateTimeInSQl(scheduleTask.LastEndUtc),
 									ToListLinq.DateTimeInSQl(scheduleTask.LastSuccessUtc)
 								});
-								item6.Value = value;
-								item7.Value = value2;
+								entityStrParameter.Value = columnList;
+								entityWvParameter.Value = valueList;
 							}
-							num = this.IntExecutStoredProcedure(commandText, new object[]
+							result = this.IntExecutStoredProcedure(commandText, new object[]
 							{
-								item,
-								item2,
-								item3,
-								item4,
-								item5,
-								item6,
-								item7,
-								item8
+								sessionParameter,
+								httpSessionParameter,
+								companyParameter,
+								financeParameter,
+								entityParameter,
+								entityStrParameter,
+								entityWvParameter,
+								rowsAffectedParameter
 							});
 							break;
 						}
@@ -2829,16 +2829,16 @@ namespace AccAllService
 					case "UrlRecord":
 						break;
 					default:
-						num = 0;
+						result = 0;
 						break;
 					}
 				}
 				catch (Exception)
 				{
-					num = -1;
+					result = -1;
 				}
 			}
-			return num;
+			return result;
 		}
 
 		internal int UpdateTablesByLinQ(string itemRow, string objName, int idFieldValue)
@@ -3443,77 +3443,77 @@ namespace AccAllService
 		{
 			DataTable dataTable = new DataTable();
 			mrowsEffect = 0;
-			string text = "dbo.GetDataTableValueROWs";
-			string value = "<SESSION_KEY>";
+			string procedureName = "dbo.GetDataTableValueROWs";
+			string sessionKey = "<SESSION_KEY>";
 			using (this.cnn = new SqlConnection(this.connStr()))
 			{
-				using (SqlCommand sqlCommand = new SqlCommand(text, this.cnn))
+				using (SqlCommand sqlCommand = new SqlCommand(procedureName, this.cnn))
 				{
 					try
 					{
 						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
 						sqlCommand.CommandType = CommandType.StoredProcedure;
-						SqlParameter value2 = new SqlParameter
+						SqlParameter sessionParameter = new SqlParameter
 						{
 							ParameterName = "@BR_SESION",
 							DbType = DbType.String
 						};
-						SqlParameter value3 = new SqlParameter
+						SqlParameter companyParameter = new SqlParameter
 						{
 							ParameterName = "@BR_COMPANY",
 							DbType = DbType.String
 						};
-						SqlParameter value4 = new SqlParameter
+						SqlParameter queryString0Parameter = new SqlParameter
 						{
 							ParameterName = "@BRQueryString0",
 							DbType = DbType.String
 						};
-						SqlParameter value5 = new SqlParameter
+						SqlParameter queryString1Parameter = new SqlParameter
 						{
 							ParameterName = "@BRQueryString1",
 							DbType = DbType.String
 						};
-						SqlParameter value6 = new SqlParameter
+						SqlParameter tableNameParameter = new SqlParameter
 						{
 							ParameterName = "@BRTName",
 							DbType = DbType.String
 						};
-						SqlParameter value7 = new SqlParameter
+						SqlParameter field1NameParameter = new SqlParameter
 						{
 							ParameterName = "@BRIFINAME",
 							DbType = DbType.String
 						};
-						SqlParameter value8 = new SqlParameter
+						SqlParameter field2NameParameter = new SqlParameter
 						{
 							ParameterName = "@BRIFIINAME",
 							DbType = DbType.String
 						};
-						SqlParameter value9 = new SqlParameter
+						SqlParameter field3NameParameter = new SqlParameter
 						{
 							ParameterName = "@BRIFIIINAME",
 							DbType = DbType.String
 						};
-						SqlParameter value10 = new SqlParameter
+						SqlParameter field1ValueParameter = new SqlParameter
 						{
 							ParameterName = "@BRIFIVALUE",
 							DbType = DbType.String
 						};
-						SqlParameter value11 = new SqlParameter
+						SqlParameter field2ValueParameter = new SqlParameter
 						{
 							ParameterName = "@BRIFIIVALUE",
 							DbType = DbType.String
 						};
-						SqlParameter value12 = new SqlParameter
+						SqlParameter field3ValueParameter = new SqlParameter
 						{
 							ParameterName = "@BRIFIIIVALUE",
 							DbType = DbType.String
 						};
-						SqlParameter value13 = new SqlParameter
+						SqlParameter modeParameter = new SqlParameter
 						{
 							ParameterName = "@BRNVALUE",
 							DbType = DbType.Int32
 						};
-						SqlParameter value14 = new SqlParameter
+						SqlParameter rowsAffectedParameter = new SqlParameter
 						{
 							ParameterName = "@BRROWSEFFECTED",
 							Direction = ParameterDirection.Output,
@@ -3525,72 +3525,72 @@ namespace AccAllService
 							{
 								if (parameters.Length == 2 || parameters.Length == 3)
 								{
-									value2.Value = parameters[0];
-									value3.Value = parameters[1];
-									value4.Value = queryStr;
-									value5.Value = "";
-									value6.Value = "";
+									sessionParameter.Value = parameters[0];
+									companyParameter.Value = parameters[1];
+									queryString0Parameter.Value = queryStr;
+									queryString1Parameter.Value = "";
+									tableNameParameter.Value = "";
 								}
 								else if (parameters.Length == 4)
 								{
-									value2.Value = parameters[2];
-									value3.Value = parameters[3];
-									value4.Value = parameters[0];
-									value5.Value = parameters[1];
-									value6.Value = queryStr;
+									sessionParameter.Value = parameters[2];
+									companyParameter.Value = parameters[3];
+									queryString0Parameter.Value = parameters[0];
+									queryString1Parameter.Value = parameters[1];
+									tableNameParameter.Value = queryStr;
 								}
-								value7.Value = "";
-								value8.Value = "";
-								value9.Value = "";
-								value10.Value = "";
-								value11.Value = "";
-								value12.Value = "";
-								value13.Value = -1;
+								field1NameParameter.Value = "";
+								field2NameParameter.Value = "";
+								field3NameParameter.Value = "";
+								field1ValueParameter.Value = "";
+								field2ValueParameter.Value = "";
+								field3ValueParameter.Value = "";
+								modeParameter.Value = -1;
 							}
 							else
 							{
-								value2.Value = parameters[0];
-								value3.Value = parameters[1];
-								value4.Value = parameters[2];
-								value5.Value = parameters[3];
-								value6.Value = parameters[4];
-								value7.Value = parameters[5];
-								value8.Value = parameters[6];
-								value9.Value = parameters[7];
-								value10.Value = parameters[8];
-								value11.Value = parameters[9];
-								value12.Value = parameters[10];
-								value13.Value = int.Parse(parameters[11]);
+								sessionParameter.Value = parameters[0];
+								companyParameter.Value = parameters[1];
+								queryString0Parameter.Value = parameters[2];
+								queryString1Parameter.Value = parameters[3];
+								tableNameParameter.Value = parameters[4];
+								field1NameParameter.Value = parameters[5];
+								field2NameParameter.Value = parameters[6];
+								field3NameParameter.Value = parameters[7];
+								field1ValueParameter.Value = parameters[8];
+								field2ValueParameter.Value = parameters[9];
+								field3ValueParameter.Value = parameters[10];
+								modeParameter.Value = int.Parse(parameters[11]);
 							}
 						}
 						else
 						{
-							value2.Value = value;
-							value3.Value = "";
-							value4.Value = queryStr;
-							value5.Value = "";
-							value6.Value = "";
-							value7.Value = "";
-							value8.Value = "";
-							value9.Value = "";
-							value10.Value = "";
-							value11.Value = "";
-							value12.Value = "";
-							value13.Value = -2;
+							sessionParameter.Value = sessionKey;
+							companyParameter.Value = "";
+							queryString0Parameter.Value = queryStr;
+							queryString1Parameter.Value = "";
+							tableNameParameter.Value = "";
+							field1NameParameter.Value = "";
+							field2NameParameter.Value = "";
+							field3NameParameter.Value = "";
+							field1ValueParameter.Value = "";
+							field2ValueParameter.Value = "";
+							field3ValueParameter.Value = "";
+							modeParameter.Value = -2;
 						}
-						sqlCommand.Parameters.Add(value2);
-						sqlCommand.Parameters.Add(value3);
-						sqlCommand.Parameters.Add(value4);
-						sqlCommand.Parameters.Add(value5);
-						sqlCommand.Parameters.Add(value6);
-						sqlCommand.Parameters.Add(value7);
-						sqlCommand.Parameters.Add(value8);
-						sqlCommand.Parameters.Add(value9);
-						sqlCommand.Parameters.Add(value10);
-						sqlCommand.Parameters.Add(value11);
-						sqlCommand.Parameters.Add(value12);
-						sqlCommand.Parameters.Add(value13);
-						sqlCommand.Parameters.Add(value14);
+						sqlCommand.Parameters.Add(sessionParameter);
+						sqlCommand.Parameters.Add(companyParameter);
+						sqlCommand.Parameters.Add(queryString0Parameter);
+						sqlCommand.Parameters.Add(queryString1Parameter);
+						sqlCommand.Parameters.Add(tableNameParameter);
+						sqlCommand.Parameters.Add(field1NameParameter);
+						sqlCommand.Parameters.Add(field2NameParameter);
+						sqlCommand.Parameters.Add(field3NameParameter);
+						sqlCommand.Parameters.Add(field1ValueParameter);
+						sqlCommand.Parameters.Add(field2ValueParameter);
+						sqlCommand.Parameters.Add(field3ValueParameter);
+						sqlCommand.Parameters.Add(modeParameter);
+						sqlCommand.Parameters.Add(rowsAffectedParameter);
 						this.cnn.Open();
 						using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
 						{
@@ -3631,10 +3631,10 @@ namespace AccAllService
 		internal string ReadFromFile(string fileName)
 		{
 			string result = string.Empty;
-			string text = Path.Combine(HttpContext.Current.Server.MapPath("~/TestFolder"), fileName);
-			if (File.Exists(text))
+			string path = Path.Combine(HttpContext.Current.Server.MapPath("~/TestFolder"), fileName);
+			if (File.Exists(path))
 			{
-				using (StreamReader streamReader = new StreamReader(text))
+				using (StreamReader streamReader = new StreamReader(path))
 				{
 					result = streamReader.ReadToEnd();
 				}
