@@ -70,7 +70,7 @@ namespace AccAllService
 		{
 			using (DbContext dbContext = new DbContext(this.connStr()))
 			{
-				return dbContext.Database.SqlQuery<T>(sql, new object[0]).ToList().AsQueryable<T>();
+				return dbContext.Database.SqlQuery<T>(sql).ToList().AsQueryable<T>();
 			}
 		}
 
@@ -89,22 +89,19 @@ namespace AccAllService
 			int result;
 			using (DbContext dbContext = new DbContext(this.connStr()))
 			{
-				DbContext dbContext2 = dbContext;
 				int? previousTimeout = null;
 				if (timeout != null)
 				{
-					previousTimeout = ((IObjectContextAdapter)dbContext2).ObjectContext.CommandTimeout;
-					((IObjectContextAdapter)dbContext2).ObjectContext.CommandTimeout = timeout;
+					previousTimeout = ((IObjectContextAdapter)dbContext).ObjectContext.CommandTimeout;
+					((IObjectContextAdapter)dbContext).ObjectContext.CommandTimeout = timeout;
 				}
 
 				TransactionalBehavior transactionalBehavior = doNotEnsureTransaction ? TransactionalBehavior.DoNotEnsureTransaction : TransactionalBehavior.EnsureTransaction;
-				int num2 = dbContext2.Database.ExecuteSqlCommand(transactionalBehavior, sql, parameters);
+				result = dbContext.Database.ExecuteSqlCommand(transactionalBehavior, sql, parameters);
 				if (timeout != null)
 				{
-					((IObjectContextAdapter)dbContext2).ObjectContext.CommandTimeout = previousTimeout;
+					((IObjectContextAdapter)dbContext).ObjectContext.CommandTimeout = previousTimeout;
 				}
-
-				result = num2;
 			}
 			return result;
 		}
@@ -292,8 +289,7 @@ namespace AccAllService
 						sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
 						using (SqlDataReader sqlDataReader = sqlCommand.ExecuteReader())
 						{
-							sqlDataReader.FieldCount.ToString();
-							result = ((IEnumerable)sqlDataReader).Cast<IDataRecord>().ToArray();
+							result = sqlDataReader.Cast<IDataRecord>().ToArray();
 							sqlDataReader.Close();
 						}
 
@@ -420,15 +416,11 @@ namespace AccAllService
 							}
 							if (_SQlString != null)
 							{
-								int num = 0;
-								string[] array = _SQlString;
-								for (int i = 0; i < array.Length; i++)
+								foreach (string commandText in _SQlString)
 								{
-									string commandText = array[i];
 									sqlCommand.CommandText = commandText;
 									sqlCommand.CommandTimeout = sqlCommand.Connection.ConnectionTimeout;
-									num = sqlCommand.ExecuteNonQuery();
-									result += num;
+									result += sqlCommand.ExecuteNonQuery();
 								}
 							}
 
@@ -442,15 +434,13 @@ namespace AccAllService
 							try
 							{
 								sqlTransaction.Rollback();
-								int result2 = -20;
-								return result2;
+								return -20;
 							}
 							catch (Exception ex2)
 							{
 								Console.WriteLine("Rollback Exception Type: {0}", ex2.GetType());
 								Console.WriteLine("  Message: {0}", ex2.Message);
-								int result3 = -30;
-								return result3;
+								return -30;
 							}
 						}
 					}
@@ -500,7 +490,6 @@ namespace AccAllService
 
 		internal bool SaveLoginInfo(LoginDataNeeds mLogInf, string HolderIdNumber)
 		{
-			new PersianDateTime(DateTime.Now);
 			string sql = "INSERT INTO [dbo].[AccLogLogin] ";
 			sql += " ([U_Code],[U_MacAddress],[C_Code],[DateOfLogin],[TimeOfLogin],[SesionCode],[IsActiveSesion], [ID_Holder],[ID_User],[U_IpAddress],";
 			sql += " [U_Browser],[UserLocationLatitude],[UserLocationLongitude],[UserDeviceName])";
@@ -579,7 +568,7 @@ namespace AccAllService
 						sqlCommand.Parameters.Add(p1Parameter);
 						sqlCommand.Parameters.Add(p2Parameter);
 						sqlCommand.Parameters.Add(resultParameter);
-						result = (long)sqlCommand.ExecuteNonQuery();
+						result = sqlCommand.ExecuteNonQuery();
 						result = long.Parse(sqlCommand.Parameters["@retResultValue"].Value.ToString());
 					}
 					catch (Exception ex)
@@ -600,7 +589,6 @@ namespace AccAllService
 
 		internal bool SaveAuthorizedLogout(string msesionstr)
 		{
-			new PersianDateTime(DateTime.Now);
 			string sql = "Update [dbo].[AccLogLogin] SET IsActiveSesion=0,DateOfLogout=N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToShortDateString()) + "',TimeOfLogout=N'" + MyExtensions.PersianToEnglish(PersianDateTime.Now.ToLongTimeString()) + "' where (SesionCode=@SesionCode)";
 			return this.AlterValue(sql, TextParameter("@SesionCode", msesionstr)) == 1;
 		}
@@ -671,7 +659,6 @@ namespace AccAllService
 				return "f,f";
 			}
 
-			new PersianDateTime(DateTime.Now);
 			string century = MyExtensions.PersianToEnglish(PersianDateTime.Now.ToShortDateString()).Substring(0, 2);
 			string year = "";
 			string month = "";
@@ -723,7 +710,7 @@ namespace AccAllService
 			year = ((int.Parse(year) < 10) ? ("0" + int.Parse(year)) : year);
 			month = ((int.Parse(month) < 10) ? ("0" + int.Parse(month)) : month);
 			day = ((int.Parse(day) < 10) ? ("0" + int.Parse(day)) : day);
-			string persianDate = MyExtensions.PersianToEnglish(PersianDateTime.Parse(century + year + "/" + month + "/" + day, "/").ToShortDateString().ToString());
+			string persianDate = MyExtensions.PersianToEnglish(PersianDateTime.Parse(century + year + "/" + month + "/" + day, "/").ToShortDateString());
 			if (persianDate.Length == 10)
 			{
 				return "t," + persianDate;
@@ -859,8 +846,7 @@ namespace AccAllService
 
 			if (dataTable.Rows.Count == 0)
 			{
-				string commandText = " ";
-				commandText = "SELECT COUNT(*) AS CtCount  ";
+				string commandText = "SELECT COUNT(*) AS CtCount  ";
 				commandText += "    FROM HolderInfo INNER JOIN Company ON HolderInfo.ID_Holder = Company.ID_Holder INNER JOIN AccDocument ON Company.C_Code = AccDocument.FK_Company INNER JOIN  ";
 				commandText += "         FinanceYear ON AccDocument.FK_Company = FinanceYear.FK_Company AND AccDocument.FK_FinanceYear = FinanceYear.FY_Code AND Company.C_Code = FinanceYear.FK_Company ";
 				commandText += "    GROUP BY HolderInfo.ID_Holder, AccDocument.FK_Company, AccDocument.FK_FinanceYear ";
@@ -882,17 +868,7 @@ namespace AccAllService
                     {
                         if ((int.Parse(DocumentNumber) > int.Parse(dataTable.Rows[0]["D_No"].ToString()) && this.Compare2PersionDateString(DocumentDate, dataTable.Rows[0]["D_Date"].ToString(), 1) == 1) && (int.Parse(DocumentNumber) < int.Parse(dataTable.Rows[1]["D_No"].ToString()) && this.Compare2PersionDateString(DocumentDate, dataTable.Rows[1]["D_Date"].ToString(), 2) == 2))
                         {
-                            result = string.Concat(new object[]
-		                    {
-		                        "1,",
-		                        dataTable.Rows[0]["D_No"].ToString(),
-		                        ",",
-		                        dataTable.Rows[0]["D_Date"].ToString(),
-		                        ",",
-		                        dataTable.Rows[1]["D_No"].ToString(),
-		                        ",",
-		                        dataTable.Rows[1]["D_Date"].ToString()
-		                    });
+                            result = "1," + dataTable.Rows[0]["D_No"].ToString() + "," + dataTable.Rows[0]["D_Date"].ToString() + "," + dataTable.Rows[1]["D_No"].ToString() + "," + dataTable.Rows[1]["D_Date"].ToString();
                         }
                         else
                         {
@@ -901,17 +877,7 @@ namespace AccAllService
                     }
                     else if ((int.Parse(DocumentNumber) > int.Parse(dataTable.Rows[0]["D_No"].ToString()) && int.Parse(DocumentNumber) < int.Parse(dataTable.Rows[1]["D_No"].ToString())))
                     {
-                        result = string.Concat(new object[]
-                        {
-                            "1,",
-                            dataTable.Rows[0]["D_No"].ToString(),
-                            ",",
-                            dataTable.Rows[0]["D_Date"].ToString(),
-                            ",",
-                            dataTable.Rows[1]["D_No"].ToString(),
-                            ",",
-                            dataTable.Rows[1]["D_Date"].ToString()
-                        });
+                        result = "1," + dataTable.Rows[0]["D_No"].ToString() + "," + dataTable.Rows[0]["D_Date"].ToString() + "," + dataTable.Rows[1]["D_No"].ToString() + "," + dataTable.Rows[1]["D_Date"].ToString();
                     }
                     else
                     {
@@ -924,14 +890,7 @@ namespace AccAllService
                     {
                         if (int.Parse(DocumentNumber) > int.Parse(dataTable.Rows[0]["D_No"].ToString()) && this.Compare2PersionDateString(DocumentDate, dataTable.Rows[0]["D_Date"].ToString(), 1) == 1)
                         {
-                            result = string.Concat(new object[]
-		                    {
-		                        "2,",
-		                        dataTable.Rows[0]["D_No"].ToString(),
-		                        ",",
-		                        dataTable.Rows[0]["D_Date"].ToString(),
-		                        ",NaN,Nan"
-		                    });
+                            result = "2," + dataTable.Rows[0]["D_No"].ToString() + "," + dataTable.Rows[0]["D_Date"].ToString() + ",NaN,Nan";
                         }
                         else
                         {
@@ -940,14 +899,7 @@ namespace AccAllService
                     }
                     else
                     {
-                        result = string.Concat(new object[]
-		                {
-		                    "2,",
-		                    dataTable.Rows[0]["D_No"].ToString(),
-		                    ",",
-		                    dataTable.Rows[0]["D_Date"].ToString(),
-		                    ",NaN,Nan"
-		                });
+                        result = "2," + dataTable.Rows[0]["D_No"].ToString() + "," + dataTable.Rows[0]["D_Date"].ToString() + ",NaN,Nan";
                     }
                 }
                 else if (int.Parse(DocumentNumber) < int.Parse(dataTable.Rows[0]["D_No"].ToString()))
@@ -956,13 +908,7 @@ namespace AccAllService
                     {
                         if (int.Parse(DocumentNumber) < int.Parse(dataTable.Rows[0]["D_No"].ToString()) && this.Compare2PersionDateString(DocumentDate, dataTable.Rows[0]["D_Date"].ToString(), 2) == 2)
                         {
-                            result = string.Concat(new object[]
-		                    {
-		                        "3,NaN,Nan,",
-		                        dataTable.Rows[0]["D_No"].ToString(),
-		                        ",",
-		                        dataTable.Rows[0]["D_Date"].ToString()
-		                    });
+                            result = "3,NaN,Nan," + dataTable.Rows[0]["D_No"].ToString() + "," + dataTable.Rows[0]["D_Date"].ToString();
                         }
                         else
                         {
@@ -971,13 +917,7 @@ namespace AccAllService
                     }
                     else
                     {
-                        result = string.Concat(new object[]
-		                {
-		                    "3,NaN,Nan,",
-		                    dataTable.Rows[0]["D_No"].ToString(),
-		                    ",",
-		                    dataTable.Rows[0]["D_Date"].ToString()
-		                });
+                        result = "3,NaN,Nan," + dataTable.Rows[0]["D_No"].ToString() + "," + dataTable.Rows[0]["D_Date"].ToString();
                     }
                 }
                 else
@@ -1196,7 +1136,7 @@ namespace AccAllService
 						sqlCommand.Parameters.Add(p2Parameter);
 						sqlCommand.Parameters.Add(p3Parameter);
 						sqlCommand.Parameters.Add(resultParameter);
-						result = (long)sqlCommand.ExecuteNonQuery();
+						result = sqlCommand.ExecuteNonQuery();
 						result = long.Parse(sqlCommand.Parameters["@retIdOfInstance"].Value.ToString());
 					}
 					catch (Exception ex)
@@ -1764,7 +1704,7 @@ namespace AccAllService
 								{
 									sqlParameter.Direction = ParameterDirection.Output;
 									outputParameterName = "@" + parameters[i];
-									if (parameters[i + 1] == "16")
+									if (sqlParameter.DbType == DbType.String)
 									{
 										sqlParameter.Size = int.Parse(parameters[i + 3]);
 									}
@@ -1865,7 +1805,7 @@ namespace AccAllService
 								if (parameters[i + 2] == "OUT")
 								{
 									sqlParameter.Direction = ParameterDirection.Output;
-									if (parameters[i + 1] == "16")
+									if (sqlParameter.DbType == DbType.String)
 									{
 										sqlParameter.Size = int.Parse(parameters[i + 3]);
 									}
@@ -2031,18 +1971,18 @@ namespace AccAllService
                             }
                             else if (IUDDoing.ToLower() == "update")
                             {
-                                Customer niewuCustomer = new Customer();
-                                niewuCustomer = dc.Customers.Single(u => u.Id == int.Parse(newidForCustomerMapping));
+                                Customer newuCustomer = new Customer();
+                                newuCustomer = dc.Customers.Single(u => u.Id == int.Parse(newidForCustomerMapping));
 
-                                if (niewuCustomer != null && niewuCustomer.Id > 0)
+                                if (newuCustomer != null && newuCustomer.Id > 0)
                                 {
-                                    CustomerRole niewuCustomerRole = new CustomerRole();
-                                    niewuCustomerRole = dc.CustomerRoles.Single(u => u.Id == int.Parse(newidForRoleMapping)); ;
+                                    CustomerRole newuCustomerRole = new CustomerRole();
+                                    newuCustomerRole = dc.CustomerRoles.Single(u => u.Id == int.Parse(newidForRoleMapping)); ;
 
-                                    if (niewuCustomerRole != null && niewuCustomerRole.Id > 0)
+                                    if (newuCustomerRole != null && newuCustomerRole.Id > 0)
                                     {
                                         string deletingOne = "Delete::BR::Number::BR::" + uCustomer.Id + "::BR::" + uCustomerRole.Id + "::BR::0::BR::0";
-                                        string insertingOne = "Insert::BR::Number::BR::" + niewuCustomer.Id + "::BR::" + niewuCustomerRole.Id + "::BR::0::BR::0";
+                                        string insertingOne = "Insert::BR::Number::BR::" + newuCustomer.Id + "::BR::" + newuCustomerRole.Id + "::BR::0::BR::0";
 
                                         if (InsertUpdateDeleteMappingItems(deletingOne, objName) != 1 || InsertUpdateDeleteMappingItems(insertingOne, objName) != 1)
                                         {
@@ -2080,18 +2020,18 @@ namespace AccAllService
                             }
                             else if (IUDDoing.ToLower() == "update")
                             {
-                                PermissionRecord niewpPermissionRecord = new PermissionRecord();
-                                niewpPermissionRecord = dc.PermissionRecords.Single(u => u.Id == int.Parse(newidForCustomerMapping));
+                                PermissionRecord newpPermissionRecord = new PermissionRecord();
+                                newpPermissionRecord = dc.PermissionRecords.Single(u => u.Id == int.Parse(newidForCustomerMapping));
 
-                                if (niewpPermissionRecord != null && niewpPermissionRecord.Id > 0)
+                                if (newpPermissionRecord != null && newpPermissionRecord.Id > 0)
                                 {
-                                    CustomerRole niewpCustomerRole = new CustomerRole();
-                                    niewpCustomerRole = dc.CustomerRoles.Single(u => u.Id == int.Parse(newidForRoleMapping));
+                                    CustomerRole newpCustomerRole = new CustomerRole();
+                                    newpCustomerRole = dc.CustomerRoles.Single(u => u.Id == int.Parse(newidForRoleMapping));
 
-                                    if (niewpCustomerRole != null && niewpCustomerRole.Id > 0)
+                                    if (newpCustomerRole != null && newpCustomerRole.Id > 0)
                                     {
                                         string deletingOne = "Delete::BR::Number::BR::" + pPermissionRecord.Id + "::BR::" + pCustomerRole.Id + "::BR::0::BR::0";
-                                        string insertingOne = "Insert::BR::Number::BR::" + niewpPermissionRecord.Id + "::BR::" + niewpCustomerRole.Id + "::BR::0::BR::0";
+                                        string insertingOne = "Insert::BR::Number::BR::" + newpPermissionRecord.Id + "::BR::" + newpCustomerRole.Id + "::BR::0::BR::0";
 
                                         if (InsertUpdateDeleteMappingItems(deletingOne, objName) != 1 || InsertUpdateDeleteMappingItems(insertingOne, objName) != 1)
                                         {
@@ -2537,8 +2477,7 @@ namespace AccAllService
 		private protected DbType ConvertStringToDbType(string dbTypeStr)
 		{
 			DbType result = DbType.AnsiString;
-			string text = dbTypeStr;
-			switch (text)
+			switch (dbTypeStr)
 			{
 			case "DbType.String":
 				result = DbType.String;
@@ -2721,7 +2660,7 @@ namespace AccAllService
 							}
 							else if (IUDDoing.ToLower() == "insert")
 							{
-								string columnList = string.Format("  [Name],[Seconds],[Type],[Enabled],[StopOnError],[LeasedByMachineName],[LeasedUntilUtc],[LastStartUtc],[LastEndUtc],[LastSuccessUtc]", new object[0]);
+								string columnList = "  [Name],[Seconds],[Type],[Enabled],[StopOnError],[LeasedByMachineName],[LeasedUntilUtc],[LastStartUtc],[LastEndUtc],[LastSuccessUtc]";
 								string valueList = string.Format("  N'{0}',{1},N'{2}',{3},{4},N'{5}',{6},{7},{8},{9}", new object[]
 								{
 									SqlTextLiteral(scheduleTask.Name),
