@@ -164,8 +164,8 @@ namespace AccAllService
 						}
 
 						result = sqlCommand.ExecuteNonQuery();
-						SqlParameter sqlParameter2 = parameters[parameters.Length - 1] as SqlParameter;
-						if (sqlParameter2.Direction == ParameterDirection.Output || sqlParameter2.Direction == ParameterDirection.InputOutput)
+						SqlParameter lastParameter = parameters[parameters.Length - 1] as SqlParameter;
+						if (lastParameter.Direction == ParameterDirection.Output || lastParameter.Direction == ParameterDirection.InputOutput)
 						{
 							result = int.Parse(sqlCommand.Parameters[parameters.Length - 1].Value.ToString());
 						}
@@ -2439,8 +2439,8 @@ namespace AccAllService
 					case DbType.DateTime:
 						if (valueType.ToLower() == "object")
 						{
-							DateTime? dateTime2 = new DateTime?(DateTime.Parse(valueText));
-							sqlParameter.Value = dateTime2.Value;
+							DateTime? dateTime = new DateTime?(DateTime.Parse(valueText));
+							sqlParameter.Value = dateTime.Value;
 						}
 						else
 						{
@@ -2450,8 +2450,8 @@ namespace AccAllService
 					case DbType.DateTime2:
 						if (valueType.ToLower() == "object")
 						{
-							DateTime? dateTime3 = new DateTime?(DateTime.Parse(valueText));
-							sqlParameter.Value = dateTime3.Value;
+							DateTime? dateTime = new DateTime?(DateTime.Parse(valueText));
+							sqlParameter.Value = dateTime.Value;
 						}
 						else
 						{
@@ -3061,304 +3061,304 @@ namespace AccAllService
 						{
 							Acc4Service.Core.Domain.Common.Address address = new Acc4Service.Core.Domain.Common.Address();
 						    address = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Common.Address>(itemRow);
-							Address entity2 = dataContext.Addresses.Single((Address u) => u.Id == address.Id);
-							dataContext.Addresses.DeleteOnSubmit(entity2);
+							Address entity = dataContext.Addresses.Single((Address u) => u.Id == address.Id);
+							dataContext.Addresses.DeleteOnSubmit(entity);
 							break;
 						}
 					case "AclRecord":
 						{
 							Acc4Service.Core.Domain.Security.AclRecord aclRecord = new Acc4Service.Core.Domain.Security.AclRecord();
 						    aclRecord = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Security.AclRecord>(itemRow);
-							AclRecord entity3 = dataContext.AclRecords.Single((AclRecord u) => u.Id == aclRecord.Id);
-							dataContext.AclRecords.DeleteOnSubmit(entity3);
+							AclRecord entity = dataContext.AclRecords.Single((AclRecord u) => u.Id == aclRecord.Id);
+							dataContext.AclRecords.DeleteOnSubmit(entity);
 							break;
 						}
 					case "ActivityLog":
 						{
 							Acc4Service.Core.Domain.Logging.ActivityLog activityLog = new Acc4Service.Core.Domain.Logging.ActivityLog();
 						    activityLog = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Logging.ActivityLog>(itemRow);
-							ActivityLog entity4 = dataContext.ActivityLogs.Single((ActivityLog u) => u.Id == activityLog.Id);
-							dataContext.ActivityLogs.DeleteOnSubmit(entity4);
+							ActivityLog entity = dataContext.ActivityLogs.Single((ActivityLog u) => u.Id == activityLog.Id);
+							dataContext.ActivityLogs.DeleteOnSubmit(entity);
 							break;
 						}
 					case "ActivityLogType":
 						{
 							Acc4Service.Core.Domain.Logging.ActivityLogType activityLogType = new Acc4Service.Core.Domain.Logging.ActivityLogType();
 						    activityLogType = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Logging.ActivityLogType>(itemRow);
-							ActivityLogType entity5 = dataContext.ActivityLogTypes.Single((ActivityLogType u) => u.Id == activityLogType.Id);
-							dataContext.ActivityLogTypes.DeleteOnSubmit(entity5);
+							ActivityLogType entity = dataContext.ActivityLogTypes.Single((ActivityLogType u) => u.Id == activityLogType.Id);
+							dataContext.ActivityLogTypes.DeleteOnSubmit(entity);
 							break;
 						}
 					case "AddressAttribute":
 						{
 							Acc4Service.Core.Domain.Common.AddressAttribute addressAttribute = new Acc4Service.Core.Domain.Common.AddressAttribute();
 						    addressAttribute = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Common.AddressAttribute>(itemRow);
-							AddressAttribute entity6 = dataContext.AddressAttributes.Single((AddressAttribute u) => u.Id == addressAttribute.Id);
-							dataContext.AddressAttributes.DeleteOnSubmit(entity6);
+							AddressAttribute entity = dataContext.AddressAttributes.Single((AddressAttribute u) => u.Id == addressAttribute.Id);
+							dataContext.AddressAttributes.DeleteOnSubmit(entity);
 							break;
 						}
 					case "AddressAttributeValue":
 						{
 							Acc4Service.Core.Domain.Common.AddressAttributeValue addressAttributeValue = new Acc4Service.Core.Domain.Common.AddressAttributeValue();
 						    addressAttributeValue = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Common.AddressAttributeValue>(itemRow);
-							AddressAttributeValue entity7 = dataContext.AddressAttributeValues.Single((AddressAttributeValue u) => u.Id == addressAttributeValue.Id);
-							dataContext.AddressAttributeValues.DeleteOnSubmit(entity7);
+							AddressAttributeValue entity = dataContext.AddressAttributeValues.Single((AddressAttributeValue u) => u.Id == addressAttributeValue.Id);
+							dataContext.AddressAttributeValues.DeleteOnSubmit(entity);
 							break;
 						}
 					case "Country":
 						{
 							Acc4Service.Core.Domain.Directory.Country country = new Acc4Service.Core.Domain.Directory.Country();
 						    country = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Directory.Country>(itemRow);
-							Country entity8 = dataContext.Countries.Single((Country u) => u.Id == country.Id);
-							dataContext.Countries.DeleteOnSubmit(entity8);
+							Country entity = dataContext.Countries.Single((Country u) => u.Id == country.Id);
+							dataContext.Countries.DeleteOnSubmit(entity);
 							break;
 						}
 					case "City":
 						{
 							Acc4Service.Core.Domain.Directory.City city = new Acc4Service.Core.Domain.Directory.City();
 						    city = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Directory.City>(itemRow);
-							City entity9 = dataContext.Cities.Single((City u) => u.Id == city.Id);
-							dataContext.Cities.DeleteOnSubmit(entity9);
+							City entity = dataContext.Cities.Single((City u) => u.Id == city.Id);
+							dataContext.Cities.DeleteOnSubmit(entity);
 							break;
 						}
 					case "CustomerAttribute":
 						{
 							Acc4Service.Core.Domain.Customers.CustomerAttribute customerAttribute = new Acc4Service.Core.Domain.Customers.CustomerAttribute();
 						    customerAttribute = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Customers.CustomerAttribute>(itemRow);
-							CustomerAttribute entity10 = dataContext.CustomerAttributes.Single((CustomerAttribute u) => u.Id == customerAttribute.Id);
-							dataContext.CustomerAttributes.DeleteOnSubmit(entity10);
+							CustomerAttribute entity = dataContext.CustomerAttributes.Single((CustomerAttribute u) => u.Id == customerAttribute.Id);
+							dataContext.CustomerAttributes.DeleteOnSubmit(entity);
 							break;
 						}
 					case "CustomerAttributeValue":
 						{
 							Acc4Service.Core.Domain.Customers.CustomerAttributeValue customerAttributeValue = new Acc4Service.Core.Domain.Customers.CustomerAttributeValue();
 						    customerAttributeValue = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Customers.CustomerAttributeValue>(itemRow);
-							CustomerAttributeValue entity11 = dataContext.CustomerAttributeValues.Single((CustomerAttributeValue u) => u.Id == customerAttributeValue.Id);
-							dataContext.CustomerAttributeValues.DeleteOnSubmit(entity11);
+							CustomerAttributeValue entity = dataContext.CustomerAttributeValues.Single((CustomerAttributeValue u) => u.Id == customerAttributeValue.Id);
+							dataContext.CustomerAttributeValues.DeleteOnSubmit(entity);
 							break;
 						}
 					case "CustomerInfo":
 						{
 							Acc4Service.Core.Domain.Customers.CustomerInfo customerInfo = new Acc4Service.Core.Domain.Customers.CustomerInfo();
 						    customerInfo = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Customers.CustomerInfo>(itemRow);
-							CustomerInfo entity12 = dataContext.CustomerInfos.Single((CustomerInfo u) => u.id == customerInfo.Id);
-							dataContext.CustomerInfos.DeleteOnSubmit(entity12);
+							CustomerInfo entity = dataContext.CustomerInfos.Single((CustomerInfo u) => u.id == customerInfo.Id);
+							dataContext.CustomerInfos.DeleteOnSubmit(entity);
 							break;
 						}
 					case "CustomerRole":
 						{
 							Acc4Service.Core.Domain.Customers.CustomerRole customerRole = new Acc4Service.Core.Domain.Customers.CustomerRole();
 						    customerRole = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Customers.CustomerRole>(itemRow);
-							CustomerRole entity13 = dataContext.CustomerRoles.Single((CustomerRole u) => u.Id == customerRole.Id);
-							dataContext.CustomerRoles.DeleteOnSubmit(entity13);
+							CustomerRole entity = dataContext.CustomerRoles.Single((CustomerRole u) => u.Id == customerRole.Id);
+							dataContext.CustomerRoles.DeleteOnSubmit(entity);
 							break;
 						}
 					case "Customer":
 						{
 							Acc4Service.Core.Domain.Customers.Customer customer = new Acc4Service.Core.Domain.Customers.Customer();
 						    customer = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Customers.Customer>(itemRow);
-							Customer entity14 = dataContext.Customers.Single((Customer u) => u.Id == customer.Id);
-							dataContext.Customers.DeleteOnSubmit(entity14);
+							Customer entity = dataContext.Customers.Single((Customer u) => u.Id == customer.Id);
+							dataContext.Customers.DeleteOnSubmit(entity);
 							break;
 						}
 					case "Description":
 						{
 							Acc4Service.Core.Domain.AccHolder.Descriptions description = new Acc4Service.Core.Domain.AccHolder.Descriptions();
 						    description = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.AccHolder.Descriptions>(itemRow);
-							Description entity15 = dataContext.Descriptions.Single((Description u) => u.ID_Desc == description.ID_Desc);
-							dataContext.Descriptions.DeleteOnSubmit(entity15);
+							Description entity = dataContext.Descriptions.Single((Description u) => u.ID_Desc == description.ID_Desc);
+							dataContext.Descriptions.DeleteOnSubmit(entity);
 							break;
 						}
 					case "EmailAccount":
 						{
 							Acc4Service.Core.Domain.Messages.EmailAccount emailAccount = new Acc4Service.Core.Domain.Messages.EmailAccount();
 						    emailAccount = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Messages.EmailAccount>(itemRow);
-							EmailAccount entity16 = dataContext.EmailAccounts.Single((EmailAccount u) => u.Id == emailAccount.Id);
-							dataContext.EmailAccounts.DeleteOnSubmit(entity16);
+							EmailAccount entity = dataContext.EmailAccounts.Single((EmailAccount u) => u.Id == emailAccount.Id);
+							dataContext.EmailAccounts.DeleteOnSubmit(entity);
 							break;
 						}
 					case "ExternalAuthenticationRecord":
 						{
 							Acc4Service.Core.Domain.Customers.ExternalAuthenticationRecord externalAuthenticationRecord = new Acc4Service.Core.Domain.Customers.ExternalAuthenticationRecord();
 						    externalAuthenticationRecord = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Customers.ExternalAuthenticationRecord>(itemRow);
-							ExternalAuthenticationRecord entity17 = dataContext.ExternalAuthenticationRecords.Single((ExternalAuthenticationRecord u) => u.Id == externalAuthenticationRecord.Id);
-							dataContext.ExternalAuthenticationRecords.DeleteOnSubmit(entity17);
+							ExternalAuthenticationRecord entity = dataContext.ExternalAuthenticationRecords.Single((ExternalAuthenticationRecord u) => u.Id == externalAuthenticationRecord.Id);
+							dataContext.ExternalAuthenticationRecords.DeleteOnSubmit(entity);
 							break;
 						}
 					case "GenericAttribute":
 						{
 							Acc4Service.Core.Domain.Common.GenericAttribute genericAttribute = new Acc4Service.Core.Domain.Common.GenericAttribute();
 						    genericAttribute = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Common.GenericAttribute>(itemRow);
-							GenericAttribute entity18 = dataContext.GenericAttributes.Single((GenericAttribute u) => u.Id == genericAttribute.Id);
-							dataContext.GenericAttributes.DeleteOnSubmit(entity18);
+							GenericAttribute entity = dataContext.GenericAttributes.Single((GenericAttribute u) => u.Id == genericAttribute.Id);
+							dataContext.GenericAttributes.DeleteOnSubmit(entity);
 							break;
 						}
 					case "Language":
 						{
 							Acc4Service.Core.Domain.Localization.Language language = new Acc4Service.Core.Domain.Localization.Language();
 						    language = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Localization.Language>(itemRow);
-							Language entity19 = dataContext.Languages.Single((Language u) => u.Id == language.Id);
-							dataContext.Languages.DeleteOnSubmit(entity19);
+							Language entity = dataContext.Languages.Single((Language u) => u.Id == language.Id);
+							dataContext.Languages.DeleteOnSubmit(entity);
 							break;
 						}
 					case "LocaleStringResource":
 						{
 							Acc4Service.Core.Domain.Localization.LocaleStringResource localeStringResource = new Acc4Service.Core.Domain.Localization.LocaleStringResource();
 						    localeStringResource = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Localization.LocaleStringResource>(itemRow);
-							LocaleStringResource entity20 = dataContext.LocaleStringResources.Single((LocaleStringResource u) => u.Id == localeStringResource.Id);
-							dataContext.LocaleStringResources.DeleteOnSubmit(entity20);
+							LocaleStringResource entity = dataContext.LocaleStringResources.Single((LocaleStringResource u) => u.Id == localeStringResource.Id);
+							dataContext.LocaleStringResources.DeleteOnSubmit(entity);
 							break;
 						}
 					case "LocalizedProperty":
 						{
 							Acc4Service.Core.Domain.Localization.LocalizedProperty localizedProperty = new Acc4Service.Core.Domain.Localization.LocalizedProperty();
 						    localizedProperty = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Localization.LocalizedProperty>(itemRow);
-							LocalizedProperty entity21 = dataContext.LocalizedProperties.Single((LocalizedProperty u) => u.Id == localizedProperty.Id);
-							dataContext.LocalizedProperties.DeleteOnSubmit(entity21);
+							LocalizedProperty entity = dataContext.LocalizedProperties.Single((LocalizedProperty u) => u.Id == localizedProperty.Id);
+							dataContext.LocalizedProperties.DeleteOnSubmit(entity);
 							break;
 						}
 					case "Log":
 						{
 							Acc4Service.Core.Domain.Logging.Log log = new Acc4Service.Core.Domain.Logging.Log();
 						    log = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Logging.Log>(itemRow);
-							Log entity22 = dataContext.Logs.Single((Log u) => u.Id == log.Id);
-							dataContext.Logs.DeleteOnSubmit(entity22);
+							Log entity = dataContext.Logs.Single((Log u) => u.Id == log.Id);
+							dataContext.Logs.DeleteOnSubmit(entity);
 							break;
 						}
 					case "MeasureDimension":
 						{
 							Acc4Service.Core.Domain.Directory.MeasureDimension measureDimension = new Acc4Service.Core.Domain.Directory.MeasureDimension();
 						    measureDimension = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Directory.MeasureDimension>(itemRow);
-							MeasureDimension entity23 = dataContext.MeasureDimensions.Single((MeasureDimension u) => u.Id == measureDimension.Id);
-							dataContext.MeasureDimensions.DeleteOnSubmit(entity23);
+							MeasureDimension entity = dataContext.MeasureDimensions.Single((MeasureDimension u) => u.Id == measureDimension.Id);
+							dataContext.MeasureDimensions.DeleteOnSubmit(entity);
 							break;
 						}
 					case "MeasureWeight":
 						{
 							Acc4Service.Core.Domain.Directory.MeasureWeight measureWeight = new Acc4Service.Core.Domain.Directory.MeasureWeight();
 						    measureWeight = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Directory.MeasureWeight>(itemRow);
-							MeasureWeight entity24 = dataContext.MeasureWeights.Single((MeasureWeight u) => u.Id == measureWeight.Id);
-							dataContext.MeasureWeights.DeleteOnSubmit(entity24);
+							MeasureWeight entity = dataContext.MeasureWeights.Single((MeasureWeight u) => u.Id == measureWeight.Id);
+							dataContext.MeasureWeights.DeleteOnSubmit(entity);
 							break;
 						}
 					case "MessageTemplate":
 						{
 							Acc4Service.Core.Domain.Messages.MessageTemplate messageTemplate = new Acc4Service.Core.Domain.Messages.MessageTemplate();
 						    messageTemplate = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Messages.MessageTemplate>(itemRow);
-							MessageTemplate entity25 = dataContext.MessageTemplates.Single((MessageTemplate u) => u.Id == messageTemplate.Id);
-							dataContext.MessageTemplates.DeleteOnSubmit(entity25);
+							MessageTemplate entity = dataContext.MessageTemplates.Single((MessageTemplate u) => u.Id == messageTemplate.Id);
+							dataContext.MessageTemplates.DeleteOnSubmit(entity);
 							break;
 						}
 					case "PermissionRecord":
 						{
 							Acc4Service.Core.Domain.Security.PermissionRecord permissionRecord = new Acc4Service.Core.Domain.Security.PermissionRecord();
 						    permissionRecord = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Security.PermissionRecord>(itemRow);
-							PermissionRecord entity26 = dataContext.PermissionRecords.Single((PermissionRecord u) => u.Id == permissionRecord.Id);
-							dataContext.PermissionRecords.DeleteOnSubmit(entity26);
+							PermissionRecord entity = dataContext.PermissionRecords.Single((PermissionRecord u) => u.Id == permissionRecord.Id);
+							dataContext.PermissionRecords.DeleteOnSubmit(entity);
 							break;
 						}
 					case "Picture":
 						{
 							Acc4Service.Core.Domain.Media.Picture picture = new Acc4Service.Core.Domain.Media.Picture();
 						    picture = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Media.Picture>(itemRow);
-							Picture entity27 = dataContext.Pictures.Single((Picture u) => u.Id == picture.Id);
-							dataContext.Pictures.DeleteOnSubmit(entity27);
+							Picture entity = dataContext.Pictures.Single((Picture u) => u.Id == picture.Id);
+							dataContext.Pictures.DeleteOnSubmit(entity);
 							break;
 						}
 					case "PollAnswer":
 						{
 							Acc4Service.Core.Domain.Polls.PollAnswer pollAnswer = new Acc4Service.Core.Domain.Polls.PollAnswer();
 						    pollAnswer = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Polls.PollAnswer>(itemRow);
-							PollAnswer entity28 = dataContext.PollAnswers.Single((PollAnswer u) => u.Id == pollAnswer.Id);
-							dataContext.PollAnswers.DeleteOnSubmit(entity28);
+							PollAnswer entity = dataContext.PollAnswers.Single((PollAnswer u) => u.Id == pollAnswer.Id);
+							dataContext.PollAnswers.DeleteOnSubmit(entity);
 							break;
 						}
 					case "Poll":
 						{
 							Acc4Service.Core.Domain.Polls.Poll poll = new Acc4Service.Core.Domain.Polls.Poll();
 						    poll = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Polls.Poll>(itemRow);
-							Poll entity29 = dataContext.Polls.Single((Poll u) => u.Id == poll.Id);
-							dataContext.Polls.DeleteOnSubmit(entity29);
+							Poll entity = dataContext.Polls.Single((Poll u) => u.Id == poll.Id);
+							dataContext.Polls.DeleteOnSubmit(entity);
 							break;
 						}
 					case "PollVotingRecord":
 						{
 							Acc4Service.Core.Domain.Polls.PollVotingRecord pollVotingRecord = new Acc4Service.Core.Domain.Polls.PollVotingRecord();
 						    pollVotingRecord = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Polls.PollVotingRecord>(itemRow);
-							PollVotingRecord entity30 = dataContext.PollVotingRecords.Single((PollVotingRecord u) => u.Id == pollVotingRecord.Id);
-							dataContext.PollVotingRecords.DeleteOnSubmit(entity30);
+							PollVotingRecord entity = dataContext.PollVotingRecords.Single((PollVotingRecord u) => u.Id == pollVotingRecord.Id);
+							dataContext.PollVotingRecords.DeleteOnSubmit(entity);
 							break;
 						}
 					case "QueuedEmail":
 						{
 							Acc4Service.Core.Domain.Messages.QueuedEmail queuedEmail = new Acc4Service.Core.Domain.Messages.QueuedEmail();
 						    queuedEmail = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Messages.QueuedEmail>(itemRow);
-							QueuedEmail entity31 = dataContext.QueuedEmails.Single((QueuedEmail u) => u.Id == queuedEmail.Id);
-							dataContext.QueuedEmails.DeleteOnSubmit(entity31);
+							QueuedEmail entity = dataContext.QueuedEmails.Single((QueuedEmail u) => u.Id == queuedEmail.Id);
+							dataContext.QueuedEmails.DeleteOnSubmit(entity);
 							break;
 						}
 					case "SearchTerm":
 						{
 							Acc4Service.Core.Domain.Common.SearchTerm searchTerm = new Acc4Service.Core.Domain.Common.SearchTerm();
 						    searchTerm = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Common.SearchTerm>(itemRow);
-							SearchTerm entity32 = dataContext.SearchTerms.Single((SearchTerm u) => u.Id == searchTerm.Id);
-							dataContext.SearchTerms.DeleteOnSubmit(entity32);
+							SearchTerm entity = dataContext.SearchTerms.Single((SearchTerm u) => u.Id == searchTerm.Id);
+							dataContext.SearchTerms.DeleteOnSubmit(entity);
 							break;
 						}
 					case "Setting":
 						{
 							Acc4Service.Core.Domain.Configuration.Setting setting = new Acc4Service.Core.Domain.Configuration.Setting();
 						    setting = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Configuration.Setting>(itemRow);
-							Setting entity33 = dataContext.Settings.Single((Setting u) => u.Id == setting.Id);
-							dataContext.Settings.DeleteOnSubmit(entity33);
+							Setting entity = dataContext.Settings.Single((Setting u) => u.Id == setting.Id);
+							dataContext.Settings.DeleteOnSubmit(entity);
 							break;
 						}
 					case "StateProvince":
 						{
 							Acc4Service.Core.Domain.Directory.StateProvince stateProvince = new Acc4Service.Core.Domain.Directory.StateProvince();
 						    stateProvince = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Directory.StateProvince>(itemRow);
-							StateProvince entity34 = dataContext.StateProvinces.Single((StateProvince u) => u.Id == stateProvince.Id);
-							dataContext.StateProvinces.DeleteOnSubmit(entity34);
+							StateProvince entity = dataContext.StateProvinces.Single((StateProvince u) => u.Id == stateProvince.Id);
+							dataContext.StateProvinces.DeleteOnSubmit(entity);
 							break;
 						}
 					case "StoreMapping":
 						{
 							Acc4Service.Core.Domain.Stores.StoreMapping storeMapping = new Acc4Service.Core.Domain.Stores.StoreMapping();
 						    storeMapping = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Stores.StoreMapping>(itemRow);
-							StoreMapping entity35 = dataContext.StoreMappings.Single((StoreMapping u) => u.Id == storeMapping.Id);
-							dataContext.StoreMappings.DeleteOnSubmit(entity35);
+							StoreMapping entity = dataContext.StoreMappings.Single((StoreMapping u) => u.Id == storeMapping.Id);
+							dataContext.StoreMappings.DeleteOnSubmit(entity);
 							break;
 						}
 					case "Store":
 						{
 							Acc4Service.Core.Domain.Stores.Store store = new Acc4Service.Core.Domain.Stores.Store();
 						    store = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Stores.Store>(itemRow);
-							Store entity36 = dataContext.Stores.Single((Store u) => u.Id == store.Id);
-							dataContext.Stores.DeleteOnSubmit(entity36);
+							Store entity = dataContext.Stores.Single((Store u) => u.Id == store.Id);
+							dataContext.Stores.DeleteOnSubmit(entity);
 							break;
 						}
 					case "Topic":
 						{
 							Acc4Service.Core.Domain.Topics.Topic topic = new Acc4Service.Core.Domain.Topics.Topic();
 						    topic = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Topics.Topic>(itemRow);
-							Topic entity37 = dataContext.Topics.Single((Topic u) => u.Id == topic.Id);
-							dataContext.Topics.DeleteOnSubmit(entity37);
+							Topic entity = dataContext.Topics.Single((Topic u) => u.Id == topic.Id);
+							dataContext.Topics.DeleteOnSubmit(entity);
 							break;
 						}
 					case "TopicTemplate":
 						{
 							Acc4Service.Core.Domain.Topics.TopicTemplate topicTemplate = new Acc4Service.Core.Domain.Topics.TopicTemplate();
 						    topicTemplate = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Topics.TopicTemplate>(itemRow);
-							TopicTemplate entity38 = dataContext.TopicTemplates.Single((TopicTemplate u) => u.Id == topicTemplate.Id);
-							dataContext.TopicTemplates.DeleteOnSubmit(entity38);
+							TopicTemplate entity = dataContext.TopicTemplates.Single((TopicTemplate u) => u.Id == topicTemplate.Id);
+							dataContext.TopicTemplates.DeleteOnSubmit(entity);
 							break;
 						}
 					case "UrlRecord":
 						{
 							Acc4Service.Core.Domain.Seo.UrlRecord urlRecord = new Acc4Service.Core.Domain.Seo.UrlRecord();
 						    urlRecord = ToListLinq.StringToClassWithJSONNet<Acc4Service.Core.Domain.Seo.UrlRecord>(itemRow);
-							UrlRecord entity39 = dataContext.UrlRecords.Single((UrlRecord u) => u.Id == urlRecord.Id);
-							dataContext.UrlRecords.DeleteOnSubmit(entity39);
+							UrlRecord entity = dataContext.UrlRecords.Single((UrlRecord u) => u.Id == urlRecord.Id);
+							dataContext.UrlRecords.DeleteOnSubmit(entity);
 							break;
 						}
 					default:
