@@ -21,9 +21,9 @@ namespace AccAllService
         protected DbAcc c2db = new DbAcc();
         public  bool ChangeCurrentFinanceYear(CurrentCustomerActivityModel bCCAM)
         {
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
@@ -35,7 +35,7 @@ namespace AccAllService
             string errMsg = string.Empty;
             string resultOfProcedureStr = c2db.ExecuteAccSPWithParametersAndReturnString("dbo.SetCurrentFinanceYear"
                                             , new string[] {    "BR_SESION", "16", "IN" , bCCAM.CurrentSessionStr                                            
-                                                                , "BR_UC", "16", "IN" , IDHolder
+                                                                , "BR_UC", "16", "IN" , userCode
                                                                 , "BR_UCC", "16", "IN" , bCCAM.CurrentCompanyId
                                                                 , "BR_UCF2", "16", "IN" , CompanyIdNeed                                                                
                                                                 , "retCalcObject", "16", "OUT", "200"
@@ -48,9 +48,9 @@ namespace AccAllService
         }
         public  List<FinanceInfo> ListOfFinanceYearsCompany(CurrentCustomerActivityModel bCCAM)
         {
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
@@ -94,9 +94,9 @@ namespace AccAllService
         public string AllocateCFUser(CurrentCustomerActivityModel bCCAM)
         {
             string result = string.Empty;
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
@@ -172,9 +172,9 @@ namespace AccAllService
         public string UserProperties(CurrentCustomerActivityModel bCCAM)
         {
             string result = string.Empty;
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
@@ -305,9 +305,9 @@ namespace AccAllService
 
         public List<UserPropertyModel> ListUsersProperty(CurrentCustomerActivityModel bCCAM)
         {
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
@@ -339,9 +339,9 @@ namespace AccAllService
 
         public UserPropertyModel GetUserProperty(CurrentCustomerActivityModel bCCAM)
         {
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
@@ -376,9 +376,9 @@ namespace AccAllService
         public string FinanceProperties(CurrentCustomerActivityModel bCCAM)
         {
             string result = string.Empty;
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
 
             if (idHolder <= 0)
             {
@@ -447,9 +447,9 @@ namespace AccAllService
         public string CompanyProperties(CurrentCustomerActivityModel bCCAM)
         {
             string result = string.Empty;
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
 
             if (idHolder <= 0)
             {
@@ -523,9 +523,9 @@ namespace AccAllService
         }
         public  List<string> ChangeCurrentCompany(CurrentCustomerActivityModel bCCAM)
         {
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
@@ -539,7 +539,7 @@ namespace AccAllService
             mltempLogin.CurrentUserName = mTemLogin_UserName;
             mltempLogin.HolderIdentity = bCCAM.CurrentGroupIdentity;
             mltempLogin.HolderFullName = mTemLogin_RealUserName;
-            mltempLogin.CurrentUserCode = IDHolder;
+            mltempLogin.CurrentUserCode = userCode;
             mltempLogin.IdOfHolder = idHolder.ToString();
             mltempLogin.SesionString = Guid.NewGuid().ToString().Substring(0, 30).Replace("-", "_");
             mltempLogin.LoginSucceeds = true;
@@ -608,9 +608,9 @@ namespace AccAllService
         }
         public CompanyInfo GetCompanyPropertyByCode(CurrentCustomerActivityModel bCCAM)
         {
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
@@ -638,9 +638,9 @@ namespace AccAllService
         }
         public List<CompanyInfo> ListCompaniesOfHolder(CurrentCustomerActivityModel bCCAM)
         {
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
@@ -665,9 +665,9 @@ namespace AccAllService
 
         public FinanceInfo GetFinanceYearOfCompanyProperty(CurrentCustomerActivityModel bCCAM)
         {
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
@@ -687,9 +687,9 @@ namespace AccAllService
         }
         public List<FinanceInfo> ListFinanceYearsOfCompany(CurrentCustomerActivityModel bCCAM)
         {
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
@@ -710,9 +710,9 @@ namespace AccAllService
         
         public CustomerInfo GetCustomerInfoById(CurrentCustomerActivityModel bCCAM)
         {
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
@@ -1524,9 +1524,9 @@ namespace AccAllService
         public DataTable ListCompanyAndFinanceYearOfHolder(CurrentCustomerActivityModel bCCAM)
         {
             
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
@@ -1554,9 +1554,9 @@ namespace AccAllService
         public List<AccGroupModel> ListGroup(CurrentCustomerActivityModel bCCAM)
         {
             
-            string IDHolder;
+            string userCode;
             int idHolder
-                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out IDHolder);
+                = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             
             if (idHolder <= 0)
             {
