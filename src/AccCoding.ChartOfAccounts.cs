@@ -27,9 +27,9 @@ namespace AccAllService
         /// </summary>
         public List<Kendo.Mvc.UI.TreeViewItemModel> filterTreeeViewInAllDb(CurrentCustomerActivityModel bCCAM)
         {
-            string sessionStr;
+            string userCode;
             var hId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr,
-                out sessionStr);
+                out userCode);
             // CheckRequest must return a positive id. Any value of zero or below rejects the call
             // with null before any SQL runs.
             if (hId <= 0)
@@ -225,8 +225,8 @@ namespace AccAllService
         /// </summary>
         public List<AccAllService.Models.Coding.AccKolTitleViewModel> ListKolTitel(CurrentCustomerActivityModel bCCAM)
         {
-            string sessionStr;
-            int hId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out sessionStr);
+            string userCode;
+            int hId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (hId <= 0)
                 return null;
 
@@ -287,8 +287,8 @@ namespace AccAllService
         /// </summary>
         public List<AccAllService.Models.Coding.AccMoeenTitleViewModel> ListMoeenTitel(CurrentCustomerActivityModel bCCAM)
         {
-            string sessionStr;
-            int hId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out sessionStr);
+            string userCode;
+            int hId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (hId <= 0)
                 return null;
             string f0 = bCCAM.CodingConditionParameterItem.KT_Code;
@@ -340,8 +340,8 @@ namespace AccAllService
         /// </summary>
         public List<AccAllService.Models.Coding.AccTafziliTitleViewModel> ListTafziliTitel(CurrentCustomerActivityModel bCCAM)
         {
-            string sessionStr;
-            int hId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out sessionStr);
+            string userCode;
+            int hId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (hId <= 0)
                 return null;
             // f1 is applied only when f0 is not empty. A Moeen code given without a Kol code is

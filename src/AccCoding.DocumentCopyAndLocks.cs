@@ -423,8 +423,8 @@ namespace AccAllService
 
         public string SetLockedObject(CurrentCustomerActivityModel bCCAM)
         {
-            string LogiCode;
-            int result = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out LogiCode);
+            string userCode;
+            int result = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (result <= 0)
                 return null;
 
@@ -433,12 +433,12 @@ namespace AccAllService
 
             if (!string.IsNullOrEmpty(bCCAM.CurrentDocumentNo))
             {
-                resultFinal = c2db.InternalSetLockedOrFreeObject(bCCAM.rowCountOfDocument, bCCAM.CurrentSessionStr, bCCAM.CurrentDocumentNo, bCCAM.CurrentRowNo, LogiCode, bCCAM.CurrentCompanyId,
+                resultFinal = c2db.InternalSetLockedOrFreeObject(bCCAM.rowCountOfDocument, bCCAM.CurrentSessionStr, bCCAM.CurrentDocumentNo, bCCAM.CurrentRowNo, userCode, bCCAM.CurrentCompanyId,
                     bCCAM.CurrentFinanceYear, "", "", "", "");
             }
             else
             {
-                resultFinal = c2db.InternalSetLockedOrFreeObject(bCCAM.rowCountOfDocument, "", "", "-1", LogiCode, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear,
+                resultFinal = c2db.InternalSetLockedOrFreeObject(bCCAM.rowCountOfDocument, "", "", "-1", userCode, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear,
                     bCCAM.CodingConditionParameterItem.FK_Group, bCCAM.CodingConditionParameterItem.KT_Code, bCCAM.CodingConditionParameterItem.MT_Code, bCCAM.CodingConditionParameterItem.TT_Code);
             }
 
@@ -486,8 +486,8 @@ namespace AccAllService
 
         public string IsLockedObjectOrNot(CurrentCustomerActivityModel bCCAM)
         {
-            string LogiCode;
-            int result = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out LogiCode);
+            string userCode;
+            int result = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (result <= 0)
                 return null;
 
@@ -495,12 +495,12 @@ namespace AccAllService
 
             if (!string.IsNullOrEmpty(bCCAM.CurrentDocumentNo))
             {
-                result2 = c2db.InternalIsLockedObjectOrNot(bCCAM.CurrentSessionStr, bCCAM.CurrentDocumentNo, bCCAM.CurrentRowNo, LogiCode, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear,
+                result2 = c2db.InternalIsLockedObjectOrNot(bCCAM.CurrentSessionStr, bCCAM.CurrentDocumentNo, bCCAM.CurrentRowNo, userCode, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear,
                     "", "", "", "");
             }
             else
             {
-                result2 = c2db.InternalIsLockedObjectOrNot("", "", "-1", LogiCode, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear,
+                result2 = c2db.InternalIsLockedObjectOrNot("", "", "-1", userCode, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear,
                     bCCAM.CodingConditionParameterItem.FK_Group, bCCAM.CodingConditionParameterItem.KT_Code, bCCAM.CodingConditionParameterItem.MT_Code, bCCAM.CodingConditionParameterItem.TT_Code);
             }
 

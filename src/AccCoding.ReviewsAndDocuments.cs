@@ -24,8 +24,8 @@ namespace AccAllService
         /// </summary>
         public List<ReviewMoeenViewModel> ReviewForMoeen(CurrentCustomerActivityModel bCCAM)
         {
-            string messageError;
-            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out messageError);
+            string userCode;
+            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (currentHokmdarId <= 0) { return null; }
 
             string SQL;
@@ -110,8 +110,8 @@ namespace AccAllService
         /// </summary>
         public List<ReviewTafziliViewModel> ReviewForTafzili(CurrentCustomerActivityModel bCCAM)
         {
-            string messageError;
-            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out messageError);
+            string userCode;
+            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (currentHokmdarId <= 0) { return null; }
 
             string SQL;
@@ -260,8 +260,8 @@ namespace AccAllService
         public string UpdateDocumentHeaderFields(CurrentCustomerActivityModel bCCAM)
         {
 
-            string messageError;
-            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out messageError);
+            string userCode;
+            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (currentHokmdarId <= 0) { return null; }
 
             string DNOexist;
@@ -304,8 +304,8 @@ namespace AccAllService
         public string IsDocumentReleased(CurrentCustomerActivityModel bCCAM)
         {
 
-            string messageError;
-            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out messageError);
+            string userCode;
+            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (currentHokmdarId <= 0) { return null; }
 
             string DNOexist;
@@ -337,8 +337,8 @@ namespace AccAllService
             #endregion
 
             #region userAccess
-            string messageError;
-            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out messageError);
+            string userCode;
+            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (currentHokmdarId <= 0) { return null; }
             #endregion
 
@@ -410,8 +410,8 @@ namespace AccAllService
         /// </summary>
         public string changeTextInDetailsDocDescriptions(CurrentCustomerActivityModel bCCAM)
         {
-            string messageError;
-            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out messageError);
+            string userCode;
+            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (currentHokmdarId <= 0) { return null; }
 
             string DNOexist;
@@ -449,8 +449,8 @@ namespace AccAllService
         public string IsDocumentExist(CurrentCustomerActivityModel bCCAM)
         {
             //userAccess
-            string messageError;
-            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out messageError);
+            string userCode;
+            int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (currentHokmdarId <= 0) { return null; }
 
             string DocDate;

@@ -26,11 +26,11 @@ namespace AccAllService
         /// </summary>
         public Flow2ColumnsHeaderRepot GetHeaderOfFlow2ColumnsReport(CurrentCustomerActivityModel bCCAM)
         {
-            string UserName;
+            string userCode;
             // A result of zero or less rejects the request. The caller gets null, not a fault, so
-            // a rejected session looks the same as missing data. UserName is filled by the check
+            // a rejected session looks the same as missing data. userCode is filled by the check
             // but not used here.
-            if (c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out UserName)<=0)
+            if (c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode)<=0)
             {
                 return null;
             }
@@ -113,8 +113,8 @@ namespace AccAllService
         /// </summary>
         public TotalKMTReport GetTotalKMTReport(CurrentCustomerActivityModel bCCAM)
         {
-            string UserName;
-            if (c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out UserName)<=0)
+            string userCode;
+            if (c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode)<=0)
             {
                 return null;
             }
@@ -195,8 +195,8 @@ namespace AccAllService
         /// </summary>
         public List<Flow2ColumnsDetailsRepot> GetDetailsOfFlow2ColumnsReport(CurrentCustomerActivityModel bCCAM)
         {
-            string UserName;
-            if (c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out UserName)<=0)
+            string userCode;
+            if (c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode)<=0)
             {
                 return null;
             }
@@ -271,8 +271,8 @@ namespace AccAllService
         /// </summary>
         public DocumentHeaderRepotModel GetHeaderOfDocumentReportModel(CurrentCustomerActivityModel bCCAM)
         {
-            string UserName;
-            if (c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out UserName)<=0)
+            string userCode;
+            if (c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode)<=0)
             {
                 return null;
             }
@@ -342,8 +342,8 @@ namespace AccAllService
         /// </summary>
         public List<DocumentDetailsRepotModel> GetDetailsOfDocumentReportModel(CurrentCustomerActivityModel bCCAM)
         {
-            string UserName;
-            if (c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out UserName) <= 0)
+            string userCode;
+            if (c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode) <= 0)
             {
                 return null;
             }
