@@ -13,8 +13,8 @@ namespace AccAllService
         public string setUdateOrInsertRowOfDocument(CurrentCustomerActivityModel bCCAM)
         {
             int typeOperat = (int)bCCAM.actParameter - 1;
-            string convertedUser;
-            int convertedHolderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out convertedUser);
+            string userCode;
+            int convertedHolderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (convertedHolderId <= 0)
                 return null;
 
@@ -62,7 +62,7 @@ namespace AccAllService
                 sqlExpress += "     FK_CenterTitle = N'" + SqlText(bCCAM.CurrentDocDetailsParameter.FK_CenterTitle) + "', DD_Description = N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DD_Description) + "', ";
                 sqlExpress += "     DD_Debit = " + bCCAM.CurrentDocDetailsParameter.DD_Debit.ToString() + ", DD_Credit = " + bCCAM.CurrentDocDetailsParameter.DD_Credit.ToString() + ", ";
                 sqlExpress += "     DD_Refrence = N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', DD_RefrenceDate = N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DD_RefrenceDate) + "',  ";
-                sqlExpress += "     LastUserUpdated = N'" + convertedUser + "', UpdatedOnUtc = GETUTCDATE() ";
+                sqlExpress += "     LastUserUpdated = N'" + userCode + "', UpdatedOnUtc = GETUTCDATE() ";
                 sqlExpress += " WHERE(FK_Document = N'" + SqlText(bCCAM.CurrentDocumentNo) + "') AND(DD_RowNo = " + bCCAM.CurrentRowNo + ") AND(FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND(FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') ";
 
                 if (c2db.AlterValue(sqlExpress) != 1)
@@ -104,7 +104,7 @@ namespace AccAllService
                 sqlExpress += "   UserCreatorCode, LastUserUpdated, UpdatedOnUtc) ";
                 sqlExpress += " VALUES(N'" + SqlText(bCCAM.CurrentDocumentNo) + "', " + bCCAM.CurrentRowNo + ", N'" + SqlText(bCCAM.CurrentDocDetailsParameter.FK_KolTitle) + "', N'" + SqlText(bCCAM.CurrentDocDetailsParameter.FK_MoeenTitle) + "', N'" + SqlText(bCCAM.CurrentDocDetailsParameter.FK_TafziliTitle) + "', N'" +
 SqlText(bCCAM.CurrentDocDetailsParameter.FK_CenterTitle) + "', N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DD_Description) + "', " + bCCAM.CurrentDocDetailsParameter.DD_Debit.ToString() + ", " + bCCAM.CurrentDocDetailsParameter.DD_Credit.ToString() + ", N'" +
-SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DD_RefrenceDate) + "', N'" + SqlText(bCCAM.CurrentFinanceYear) + "', N'" + SqlText(bCCAM.CurrentCompanyId) + "', " + bCCAM.CurrentDocDetailsParameter.DocumentModelId.ToString() + ", N'" + convertedUser + "', N'" + convertedUser + "', GETUTCDATE()) ";
+SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DD_RefrenceDate) + "', N'" + SqlText(bCCAM.CurrentFinanceYear) + "', N'" + SqlText(bCCAM.CurrentCompanyId) + "', " + bCCAM.CurrentDocDetailsParameter.DocumentModelId.ToString() + ", N'" + userCode + "', N'" + userCode + "', GETUTCDATE()) ";
 
 
                 // The shift and the insert commit together; the insert follows a shift that moved a row or, adding, none.
@@ -124,8 +124,8 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
 
         public string destroyRowOfDocument(CurrentCustomerActivityModel bCCAM)
         {
-            string convertedUser;
-            int convertedHolderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out convertedUser);
+            string userCode;
+            int convertedHolderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (convertedHolderId <= 0)
                 return null;
 
@@ -183,8 +183,8 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
 
         public string getLastNumberandCountRowOfDocument(CurrentCustomerActivityModel bCCAM)
         {
-            string convertedUser;
-            int convertedHolderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out convertedUser);
+            string userCode;
+            int convertedHolderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (convertedHolderId <= 0)
                 return null;
 
@@ -239,8 +239,8 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
 
         public string CreateRowInDocumentByCopySpicialRow(CurrentCustomerActivityModel bCCAM)
         {
-            string convertedUser;
-            int convertedHolderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out convertedUser);
+            string userCode;
+            int convertedHolderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (convertedHolderId <= 0)
                 return null;
 
@@ -291,7 +291,7 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
                 sqlExpress += "         UserCreatorCode, LastUserUpdated, UpdatedOnUtc) ";
                 sqlExpress += "     SELECT FK_Document, ";
                 sqlExpress += "     " + (bCCAM.CurrentRowNo) + " As DD_RowNo, FK_KolTitle, FK_MoeenTitle, FK_TafziliTitle, FK_CenterTitle, DD_Description, DD_Debit, DD_Credit, DD_Refrence, DD_RefrenceDate, FK_FinanceYear, FK_Company, ";
-                sqlExpress += "                         DocumentModelId, N'" + convertedUser + "' AS UserCreatorCode, N'" + convertedUser + "' AS LastUserUpdated, GETUTCDATE() AS UpdatedOnUtc ";
+                sqlExpress += "                         DocumentModelId, N'" + userCode + "' AS UserCreatorCode, N'" + userCode + "' AS LastUserUpdated, GETUTCDATE() AS UpdatedOnUtc ";
                 sqlExpress += "     FROM AccDocumentDetail AS AccDocumentDetail_1 ";
                 sqlExpress += "     WHERE(FK_Document = N'" + SqlText(bCCAM.CurrentDocumentNo) + "') AND (DD_RowNo = " + (int.Parse(bCCAM.CurrentRowNo) + 1).ToString() + ")  AND (FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND (FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') ";
 
@@ -305,7 +305,7 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
                 sqlExpress += " (Select Max(DD_RowNo) + 1 as MDDRow From  AccDocumentDetail AS AccDocumentDetail_2 ";
                 sqlExpress += " WHERE (FK_Document = N'" + SqlText(bCCAM.CurrentDocumentNo) + "') AND (FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND (FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "')) ";
                 sqlExpress += " As DD_RowNo, FK_KolTitle, FK_MoeenTitle, FK_TafziliTitle, FK_CenterTitle, DD_Description, DD_Debit, DD_Credit, DD_Refrence, DD_RefrenceDate, FK_FinanceYear, FK_Company, ";
-                sqlExpress += "           DocumentModelId, N'" + convertedUser + "' AS UserCreatorCode, N'" + convertedUser + "' AS LastUserUpdated, GETUTCDATE() AS UpdatedOnUtc ";
+                sqlExpress += "           DocumentModelId, N'" + userCode + "' AS UserCreatorCode, N'" + userCode + "' AS LastUserUpdated, GETUTCDATE() AS UpdatedOnUtc ";
                 sqlExpress += " FROM AccDocumentDetail AS AccDocumentDetail_1 ";
                 sqlExpress += " WHERE (FK_Document = N'" + SqlText(bCCAM.CurrentDocumentNo) + "') AND (DD_RowNo = " + bCCAM.CurrentRowNo + ")  AND (FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND (FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') ";
             }
@@ -325,8 +325,8 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
         public string MoveSpicialRowInDocumentToNewNumber(CurrentCustomerActivityModel bCCAM)
         {
 
-            string convertedUser;
-            int convertedHolderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out convertedUser);
+            string userCode;
+            int convertedHolderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (convertedHolderId <= 0)
                 return null;
 
@@ -397,8 +397,8 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
 
         public string getDetailsRowForReport(CurrentCustomerActivityModel bCCAM)
         {
-            string convertedUser;
-            int convertedHolderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out convertedUser);
+            string userCode;
+            int convertedHolderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (convertedHolderId <= 0)
                 return null;
 
@@ -427,7 +427,7 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
             sqlExpress += "                          AccKolTitle.KT_Code = AccDocumentDetail.FK_KolTitle LEFT OUTER JOIN ";
             sqlExpress += "                          AccCenterTitle ON AccDocumentDetail.FK_CenterTitle = AccCenterTitle.CT_Code AND AccDocumentDetail.FK_FinanceYear = AccCenterTitle.FK_FinanceYear AND  ";
             sqlExpress += "                          AccDocumentDetail.FK_Company = AccCenterTitle.FK_Company ";
-            sqlExpress += " WHERE        ([User].U_Code = N'" + convertedUser + "') AND ([User].FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ([User].FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND (HolderInfo.ID_Holder = " + convertedHolderId.ToString() + ")  AND (AccDocument.D_No = N'" + SqlText(bCCAM.CurrentDocumentNo) + "')  AND (AccDocumentDetail.DD_RowNo = " + bCCAM.CurrentRowNo + ") ";
+            sqlExpress += " WHERE        ([User].U_Code = N'" + userCode + "') AND ([User].FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ([User].FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND (HolderInfo.ID_Holder = " + convertedHolderId.ToString() + ")  AND (AccDocument.D_No = N'" + SqlText(bCCAM.CurrentDocumentNo) + "')  AND (AccDocumentDetail.DD_RowNo = " + bCCAM.CurrentRowNo + ") ";
             sqlExpress += " GROUP BY AccDocument.Id, AccDocument.D_No, AccDocument.D_Date, AccDocument.FK_FinanceYear, AccDocument.FK_Company, AccDocumentDetail.Id,  ";
             sqlExpress += "                          AccDocumentDetail.DD_RowNo, AccDocumentDetail.FK_KolTitle, AccDocumentDetail.FK_MoeenTitle, AccDocumentDetail.FK_TafziliTitle, AccDocumentDetail.FK_CenterTitle, AccDocumentDetail.DD_Description,  ";
             sqlExpress += "                          AccDocumentDetail.DD_Debit, AccDocumentDetail.DD_Credit, AccDocumentDetail.DD_Refrence, AccDocumentDetail.DD_RefrenceDate ";

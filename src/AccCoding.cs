@@ -128,8 +128,8 @@ namespace AccAllService
 
         public DocumentViewModel GetHeaderValueOfDocument(CurrentCustomerActivityModel bCCAM)
         {
-            string pUserNm;
-            var holderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out pUserNm);
+            string userCode;
+            var holderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (holderId <= 0) return null;
 
             string whr = "";
@@ -146,7 +146,7 @@ namespace AccAllService
             "                               Company ON HolderInfo.ID_Holder = Company.ID_Holder ON[User].FK_Company = Company.C_Code LEFT OUTER JOIN " +
             "                              AccDocumentDetail ON AccDocument.D_No = AccDocumentDetail.FK_Document AND AccDocument.FK_FinanceYear = AccDocumentDetail.FK_FinanceYear AND " +
             "                               AccDocument.FK_Company = AccDocumentDetail.FK_Company ");
-            whr += " " + "      WHERE ([User].U_Code = N'" + SqlText(pUserNm) + "') AND ([User].FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ( [User].FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND ( HolderInfo.ID_Holder = " + holderId.ToString() + ") And (AccDocument.D_No=N'" + SqlText(bCCAM.CurrentDocumentNo) + "')";
+            whr += " " + "      WHERE ([User].U_Code = N'" + SqlText(userCode) + "') AND ([User].FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ( [User].FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND ( HolderInfo.ID_Holder = " + holderId.ToString() + ") And (AccDocument.D_No=N'" + SqlText(bCCAM.CurrentDocumentNo) + "')";
             whr += " " +
             "      GROUP BY AccDocument.Id, AccDocument.D_No, AccDocument.D_Date, AccDocument.D_Description, AccDocument.D_Include, AccDocument.FK_FinanceYear, AccDocument.FK_Company, AccDocument.D_Finalized " +
             "      ORDER BY AccDocument.D_No, AccDocument.D_Date ";
@@ -201,8 +201,8 @@ namespace AccAllService
 
         public DocumentViewModel GetFeildValueOfDocument(CurrentCustomerActivityModel bCCAM)
         {
-            string pUserNm;
-            var holderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out pUserNm);
+            string userCode;
+            var holderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (holderId <= 0) return null;
 
             string whr = "";
@@ -217,7 +217,7 @@ namespace AccAllService
             "               FinanceYear ON[User].FK_Company = FinanceYear.FK_Company AND[User].FK_FinanceYear = FinanceYear.FY_Code INNER JOIN " +
             "               HolderInfo INNER JOIN " +
             "               Company ON HolderInfo.ID_Holder = Company.ID_Holder ON[User].FK_Company = Company.C_Code ");
-            whr += " " + "      WHERE ([User].U_Code = N'" + SqlText(pUserNm) + "') AND ([User].FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ( [User].FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND ( HolderInfo.ID_Holder = " + holderId.ToString() + ") And (AccDocument.D_No=N'" + SqlText(bCCAM.CurrentDocumentNo) + "')";
+            whr += " " + "      WHERE ([User].U_Code = N'" + SqlText(userCode) + "') AND ([User].FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ( [User].FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND ( HolderInfo.ID_Holder = " + holderId.ToString() + ") And (AccDocument.D_No=N'" + SqlText(bCCAM.CurrentDocumentNo) + "')";
             whr += " " +
             "      GROUP BY AccDocument.Id,AccDocument.D_No, AccDocument.D_Date, AccDocument.D_Description, AccDocument.D_Include, AccDocument.FK_FinanceYear, AccDocument.FK_Company, AccDocument.D_Finalized " +
             "      Order By AccDocument.D_No, AccDocument.D_Date ";
@@ -253,8 +253,8 @@ namespace AccAllService
 
         public IPagedList<DocumentViewModel> ListOfDocumentForDescktop(CurrentCustomerActivityModel bCCAM)
         {
-            string pUserNm;
-            var holderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out pUserNm);
+            string userCode;
+            var holderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (holderId <= 0) return null;
 
             string whr = "";
@@ -269,7 +269,7 @@ namespace AccAllService
             "               FinanceYear ON[User].FK_Company = FinanceYear.FK_Company AND[User].FK_FinanceYear = FinanceYear.FY_Code INNER JOIN " +
             "               HolderInfo INNER JOIN " +
             "               Company ON HolderInfo.ID_Holder = Company.ID_Holder ON[User].FK_Company = Company.C_Code ");
-            whr += " " + "      WHERE ([User].U_Code = N'" + SqlText(pUserNm) + "') AND ([User].FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ( [User].FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND ( HolderInfo.ID_Holder = " + holderId.ToString() + ") ";
+            whr += " " + "      WHERE ([User].U_Code = N'" + SqlText(userCode) + "') AND ([User].FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ( [User].FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND ( HolderInfo.ID_Holder = " + holderId.ToString() + ") ";
             whr += " " +
             "      GROUP BY AccDocument.Id,AccDocument.D_No, AccDocument.D_Date, AccDocument.D_Description, AccDocument.D_Include, AccDocument.FK_FinanceYear, AccDocument.FK_Company, AccDocument.D_Finalized " +
             "      Order By AccDocument.D_No, AccDocument.D_Date ";
@@ -315,8 +315,8 @@ namespace AccAllService
         public int NoOfPageDocInReportDocList(CurrentCustomerActivityModel bCCAM)
         {
 
-            string pUserNm;
-            var holderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out pUserNm);
+            string userCode;
+            var holderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (holderId <= 0) return -1;
 
             string whr = "";
@@ -331,7 +331,7 @@ namespace AccAllService
             "               FinanceYear ON[User].FK_Company = FinanceYear.FK_Company AND[User].FK_FinanceYear = FinanceYear.FY_Code INNER JOIN " +
             "               HolderInfo INNER JOIN " +
             "               Company ON HolderInfo.ID_Holder = Company.ID_Holder ON[User].FK_Company = Company.C_Code ";
-            whr += " " + "      WHERE ([User].U_Code = N'" + SqlText(pUserNm) + "') AND ([User].FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ( [User].FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND ( HolderInfo.ID_Holder = " + holderId.ToString() + ") ";
+            whr += " " + "      WHERE ([User].U_Code = N'" + SqlText(userCode) + "') AND ([User].FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ( [User].FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND ( HolderInfo.ID_Holder = " + holderId.ToString() + ") ";
             whr += " " +
             "      GROUP BY AccDocument.Id,AccDocument.D_No, AccDocument.D_Date, AccDocument.D_Description, AccDocument.D_Include, AccDocument.FK_FinanceYear, AccDocument.FK_Company, AccDocument.D_Finalized " +
             "      Order By AccDocument.D_No, AccDocument.D_Date ";
@@ -362,8 +362,8 @@ namespace AccAllService
 
         public List<DocumentViewModel> ReportDocList(CurrentCustomerActivityModel bCCAM)
         {
-            string pUserNm;
-            var holderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out pUserNm);
+            string userCode;
+            var holderId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (holderId <= 0) return null;
 
             string whr = "";
@@ -378,7 +378,7 @@ namespace AccAllService
             "               FinanceYear ON[User].FK_Company = FinanceYear.FK_Company AND[User].FK_FinanceYear = FinanceYear.FY_Code INNER JOIN " +
             "               HolderInfo INNER JOIN " +
             "               Company ON HolderInfo.ID_Holder = Company.ID_Holder ON[User].FK_Company = Company.C_Code ");
-            whr += " " + "      WHERE ([User].U_Code = N'" + SqlText(pUserNm) + "') AND ([User].FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ( [User].FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND ( HolderInfo.ID_Holder = " + holderId.ToString() + ") ";
+            whr += " " + "      WHERE ([User].U_Code = N'" + SqlText(userCode) + "') AND ([User].FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND ( [User].FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND ( HolderInfo.ID_Holder = " + holderId.ToString() + ") ";
             whr += " " +
             "      GROUP BY AccDocument.Id,AccDocument.D_No, AccDocument.D_Date, AccDocument.D_Description, AccDocument.D_Include, AccDocument.FK_FinanceYear, AccDocument.FK_Company, AccDocument.D_Finalized " +
             "      Order By AccDocument.D_No, AccDocument.D_Date ";
