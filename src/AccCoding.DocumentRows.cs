@@ -21,8 +21,8 @@ namespace AccAllService
 
             #region بخش های بررسی و آماده سازی زمانیکه عملیات ویرایش ،اضافه کردن و حذف یک سطر خاصی در کل مجموعه سطر ها  باشد
 
-            string documentState;
-            int idDoc = c2db.IsDocNumberValid(convertedHolderId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out documentState);
+            string docDate;
+            int idDoc = c2db.IsDocNumberValid(convertedHolderId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out docDate);
 
             if (idDoc < 0)
             {
@@ -130,8 +130,8 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
                 return null;
 
 
-            string documentState;
-            int idDoc = c2db.IsDocNumberValid(convertedHolderId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out documentState);
+            string docDate;
+            int idDoc = c2db.IsDocNumberValid(convertedHolderId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out docDate);
 
             if (idDoc < 0)
             {
@@ -189,8 +189,8 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
                 return null;
 
 
-            string documentState;
-            int idDoc = c2db.IsDocNumberValid(convertedHolderId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out documentState);
+            string docDate;
+            int idDoc = c2db.IsDocNumberValid(convertedHolderId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out docDate);
 
             if (idDoc < 0)
             {
@@ -245,8 +245,8 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
                 return null;
 
 
-            string documentState;
-            int idDoc = c2db.IsDocNumberValid(convertedHolderId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out documentState);
+            string docDate;
+            int idDoc = c2db.IsDocNumberValid(convertedHolderId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out docDate);
 
             if (idDoc < 0)
             {
@@ -331,8 +331,8 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
                 return null;
 
 
-            string documentState;
-            int idDoc = c2db.IsDocNumberValid(convertedHolderId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out documentState);
+            string docDate;
+            int idDoc = c2db.IsDocNumberValid(convertedHolderId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out docDate);
 
             if (idDoc < 0)
             {

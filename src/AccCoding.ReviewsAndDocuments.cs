@@ -264,8 +264,8 @@ namespace AccAllService
             int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (currentHokmdarId <= 0) { return null; }
 
-            string DNOexist;
-            int IsDocValid = c2db.IsDocNumberValid(currentHokmdarId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out DNOexist);
+            string docDate;
+            int IsDocValid = c2db.IsDocNumberValid(currentHokmdarId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out docDate);
             // IsDocNumberValid codes as handled here: -1, -2 and -3 are errors, and anything below
             // -10000000 means the document is finalized. Any other negative value falls through
             // and the update still runs.
@@ -308,8 +308,8 @@ namespace AccAllService
             int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (currentHokmdarId <= 0) { return null; }
 
-            string DNOexist;
-            int IsDocValid = c2db.IsDocNumberValid(currentHokmdarId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out DNOexist);
+            string docDate;
+            int IsDocValid = c2db.IsDocNumberValid(currentHokmdarId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out docDate);
             if (IsDocValid < 0)
             {
                 if (IsDocValid == -1) { return "err,این شماره سند وجود ندارد  لطفا با مدیر سیستم تماس بگیرید"; }
@@ -344,8 +344,8 @@ namespace AccAllService
 
             #region IsDocumentValid
 
-            string DNOexist;
-            int IsDocValid = c2db.IsDocNumberValid(currentHokmdarId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out DNOexist);
+            string docDate;
+            int IsDocValid = c2db.IsDocNumberValid(currentHokmdarId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out docDate);
             if (IsDocValid < 0)
             {
                 if (IsDocValid == -1) { returnResult = "OK,err,این شماره سند وجود ندارد  لطفا با مدیر سیستم تماس بگیرید"; }
@@ -414,8 +414,8 @@ namespace AccAllService
             int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out userCode);
             if (currentHokmdarId <= 0) { return null; }
 
-            string DNOexist;
-            int IsDocValid = c2db.IsDocNumberValid(currentHokmdarId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out DNOexist);
+            string docDate;
+            int IsDocValid = c2db.IsDocNumberValid(currentHokmdarId, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out docDate);
             if (IsDocValid < 0)
             {
                 if (IsDocValid == -1) { return "err,این شماره سند وجود ندارد  لطفا با مدیر سیستم تماس بگیرید"; }

@@ -102,11 +102,11 @@ namespace AccAllService
             string uCode = "";
             int vCheck = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out uCode);
             if (vCheck <= 0) return null;
-            string returnSqlStr = "";
+            string docDate = "";
             // The document number must pass IsDocNumberValid for this holder, company and year
             // first. The codes -1, -2 and -3 all end in null, and other negative codes fall
             // through to the query.
-            int vv = c2db.IsDocNumberValid(vCheck, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out returnSqlStr);
+            int vv = c2db.IsDocNumberValid(vCheck, bCCAM.CurrentCompanyId, bCCAM.CurrentFinanceYear, bCCAM.CurrentDocumentNo, out docDate);
             if (vv < 0)
             {
                 if (vv == -1) return null;
