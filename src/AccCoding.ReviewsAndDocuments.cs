@@ -182,12 +182,12 @@ namespace AccAllService
         /// <summary>
         /// Lists the current year's documents as value/text pairs, with D_No as the value.
         /// CheckRequest's out value is used here as the user code, unlike the other methods, which
-        /// treat it as an error message. The result is limited to rows where that user belongs to
+        /// leave it unused. The result is limited to rows where that user belongs to
         /// this company and year, and the company belongs to the holder id CheckRequest returned.
         /// </summary>
         public List<AccSelectListItem> GetDocsListCode(CurrentCustomerActivityModel bCCAM)
         {
-            List<AccSelectListItem> moeeninfo = new List<AccSelectListItem>();
+            List<AccSelectListItem> docItems = new List<AccSelectListItem>();
 
             string currentUserCode;
             int currentHokmdarId = c2db.CheckRequest(bCCAM.CurrentGroupIdentity, bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, out currentUserCode);
@@ -208,15 +208,15 @@ namespace AccAllService
 
             foreach (DataRow dr in tbl.Rows)
             {
-                AccSelectListItem moeeninfolst = new AccSelectListItem();
-                moeeninfolst.Value = dr["D_No"].ToString();
+                AccSelectListItem docItem = new AccSelectListItem();
+                docItem.Value = dr["D_No"].ToString();
                 // The Persian label reads "date: ... and described as: ...". D_Date is shown as
                 // stored.
-                moeeninfolst.Text = " تاریخ : " + dr["D_Date"].ToString() + " و به شرح : " + dr["D_Description"].ToString() + " ";
-                moeeninfo.Add(moeeninfolst);
+                docItem.Text = " تاریخ : " + dr["D_Date"].ToString() + " و به شرح : " + dr["D_Description"].ToString() + " ";
+                docItems.Add(docItem);
             }
             tbl.Dispose();
-            return moeeninfo;
+            return docItems;
         }
         #endregion
         
@@ -230,13 +230,13 @@ namespace AccAllService
             if (currentHokmdarId <= 0) { return null; }
 
             PersianDateTime currentDate = new PersianDateTime(DateTime.Now);
-            int SQL = 0;
+            int rowsAffected = 0;
             // The marker "NewDocument" means the caller sent a filled header, so the date,
             // description and D_Include come from the request. The date is passed through
             // PersianToEnglish before it is stored.
             if (bCCAM.CurrentDocDetailsParameter.FK_Document == "NewDocument")
             {
-                SQL = c2db.AlterValue("INSERT INTO [dbo].[AccDocument] ([D_No],[D_Date],[D_Description],[D_Finalized],[FK_UserExporter],[D_Include],[FK_FinanceYear],[FK_Company])     " +
+                rowsAffected = c2db.AlterValue("INSERT INTO [dbo].[AccDocument] ([D_No],[D_Date],[D_Description],[D_Finalized],[FK_UserExporter],[D_Include],[FK_FinanceYear],[FK_Company])     " +
                                       "VALUES (N'" + SqlText(bCCAM.CurrentDocumentNo) + "',N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_Date.PersianToEnglish()) + "',N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_Description) + "'" +
                                       ",0,N'" + SqlText(currentUserCode) + "','" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_Include) + "',N'" + SqlText(bCCAM.CurrentFinanceYear) + "',N'" + SqlText(bCCAM.CurrentCompanyId) + "')");
             }
@@ -245,10 +245,10 @@ namespace AccAllService
                 // Any other FK_Document value inserts a bare header with today's date from the
                 // server clock and D_Include set to 0. DateTime.Now is converted to a Persian
                 // date, and its digits go through PersianToEnglish.
-                SQL = c2db.AlterValue("INSERT INTO [dbo].[AccDocument] ([D_No],[D_Date],[D_Finalized],[FK_UserExporter],[D_Include],[FK_FinanceYear],[FK_Company])     " +
+                rowsAffected = c2db.AlterValue("INSERT INTO [dbo].[AccDocument] ([D_No],[D_Date],[D_Finalized],[FK_UserExporter],[D_Include],[FK_FinanceYear],[FK_Company])     " +
                                       "VALUES (N'" + SqlText(bCCAM.CurrentDocumentNo) + "',N'" + currentDate.ToShortDateString().PersianToEnglish() + "',0,N'" + SqlText(currentUserCode) + "',0,N'" + SqlText(bCCAM.CurrentFinanceYear) + "',N'" + SqlText(bCCAM.CurrentCompanyId) + "')");
             }
-            if (SQL != 1) return "false";
+            if (rowsAffected != 1) return "false";
             return "Ok";
 
         }
