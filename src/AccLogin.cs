@@ -533,7 +533,7 @@ namespace AccAllService
             }
             string mTemLogin_UserName = bCCAM.CurrentDocumentNo;
             string mTemLogin_RealUserName = bCCAM.CodingConditionParameterItem.KT_Description;
-            string mTemLogin_UserCode = bCCAM.CurrentRowNo;/*CompanyCode*/
+            string mTemLogin_CompanyCode = bCCAM.CurrentRowNo;/*CompanyCode*/
             LoginDataNeeds mltempLogin = new LoginDataNeeds();
             List<string> AccLoginResults = new List<string>();
             mltempLogin.CurrentUserName = mTemLogin_UserName;
@@ -554,7 +554,7 @@ namespace AccAllService
                 /*Authrizd logged user(check session id last)*/
 
                 CurrentCustomerActivityModel mCCAM = new CurrentCustomerActivityModel();
-                mCCAM.CurrentCompanyId = mTemLogin_UserCode;
+                mCCAM.CurrentCompanyId = mTemLogin_CompanyCode;
                 mCCAM.CurrentSessionStr = mltempLogin.SesionString;
                 string LogoNameNamed = AccAuthrize(mCCAM);
                 if (LogoNameNamed == "")
@@ -830,17 +830,17 @@ namespace AccAllService
         protected LoginDataNeeds PLogin2Acc(CurrentCustomerActivityModel bCCAM)
         {
             LoginDataNeeds mltempLogin = new LoginDataNeeds();
-            string mTemLogin_EncryptedPassword = bCCAM.CurrentGroupIdentity;
+            string mTemLogin_HolderIdentity = bCCAM.CurrentGroupIdentity;
             string mTemLogin_UserName = bCCAM.Id;
-            string SessionStrToUse = bCCAM.CurrentSessionStr;
+            string enteredPassword = bCCAM.CurrentSessionStr;
             DataTable current_User = new DataTable();
             try
             {
                 current_User = c2db.ExecuteAccStoredProcedureWithStringParameters("dbo.GetStartLoginInfo"
                                             , new string[] { "BR_SESION", "16", "IN" , bCCAM.CurrenthttpSession
                                                                         , "BRUN", "16", "IN" , mTemLogin_UserName
-                                                                        , "BRUP", "16", "IN" , EncryptFunc(SessionStrToUse, mTemLogin_UserName)
-                                                                        , "BRHE", "16", "IN" , mTemLogin_EncryptedPassword
+                                                                        , "BRUP", "16", "IN" , EncryptFunc(enteredPassword, mTemLogin_UserName)
+                                                                        , "BRHE", "16", "IN" , mTemLogin_HolderIdentity
                                             });
             }
             catch (System.Reflection.ReflectionTypeLoadException exp)
@@ -914,7 +914,7 @@ namespace AccAllService
                     c2db.SaveLoginInfo(mltempLogin, mIDHolder);
                 }
 
-                mltempLogin.CurCustomer = GetCustomerByOldInfo(mltempLogin, userId, bCCAM.rowCountOfDocument, SessionStrToUse, bCCAM.CurrentDocumentNo);
+                mltempLogin.CurCustomer = GetCustomerByOldInfo(mltempLogin, userId, bCCAM.rowCountOfDocument, enteredPassword, bCCAM.CurrentDocumentNo);
                 //*******************ADD LIST COMPANY A AND FINANCE YEAR*************************           
 
                 DataTable userCF = new DataTable();
@@ -954,17 +954,17 @@ namespace AccAllService
         public async Task<LoginDataNeeds> Login2Acc(CurrentCustomerActivityModel bCCAM)
         {
             LoginDataNeeds mltempLogin = new LoginDataNeeds();
-            string mTemLogin_EncryptedPassword = bCCAM.CurrentGroupIdentity;
+            string mTemLogin_HolderIdentity = bCCAM.CurrentGroupIdentity;
             string mTemLogin_UserName = bCCAM.Id;
-            string SessionStrToUse = bCCAM.CurrentSessionStr;
+            string enteredPassword = bCCAM.CurrentSessionStr;
             DataTable current_User = new DataTable();
             try
             {
                 current_User = c2db.ExecuteAccStoredProcedureWithStringParameters("dbo.GetStartLoginInfo"
                                             , new string[] { "BR_SESION", "16", "IN" , bCCAM.CurrenthttpSession
                                                                         , "BRUN", "16", "IN" , mTemLogin_UserName
-                                                                        , "BRUP", "16", "IN" , EncryptFunc(SessionStrToUse, mTemLogin_UserName)
-                                                                        , "BRHE", "16", "IN" , mTemLogin_EncryptedPassword
+                                                                        , "BRUP", "16", "IN" , EncryptFunc(enteredPassword, mTemLogin_UserName)
+                                                                        , "BRHE", "16", "IN" , mTemLogin_HolderIdentity
                                             });
             }
             catch (System.Reflection.ReflectionTypeLoadException exp)
@@ -1038,7 +1038,7 @@ namespace AccAllService
                     c2db.SaveLoginInfo(mltempLogin, mIDHolder);
                 }
 
-                mltempLogin.CurCustomer = GetCustomerByOldInfo(mltempLogin, userId, bCCAM.rowCountOfDocument, SessionStrToUse, bCCAM.CurrentDocumentNo);
+                mltempLogin.CurCustomer = GetCustomerByOldInfo(mltempLogin, userId, bCCAM.rowCountOfDocument, enteredPassword, bCCAM.CurrentDocumentNo);
                 //*******************ADD LIST COMPANY A AND FINANCE YEAR*************************           
 
                 DataTable userCF = new DataTable();
@@ -1298,17 +1298,17 @@ namespace AccAllService
         {
 
             string result = string.Empty;
-            string holderIdentity = string.Empty;
+            string holderNameSql = string.Empty;
             int holderId = int.Parse(bCCAM.CurrentGroupIdentity);
             if (holderId <= 0)
             {
                 return "EmptyError";
             }
-            holderIdentity = "Select  LTRIM (RTRIM(HolderInfo.HO_Name  COLLATE SQL_Latin1_General_CP1256_CI_AS )) +' '+ LTRIM (RTRIM(HolderInfo.HO_Family  COLLATE SQL_Latin1_General_CP1256_CI_AS )) As HFName  from[dbo].[HolderInfo]   where ([ID_Holder] = '" + holderId.ToString() + "') ";
+            holderNameSql = "Select  LTRIM (RTRIM(HolderInfo.HO_Name  COLLATE SQL_Latin1_General_CP1256_CI_AS )) +' '+ LTRIM (RTRIM(HolderInfo.HO_Family  COLLATE SQL_Latin1_General_CP1256_CI_AS )) As HFName  from[dbo].[HolderInfo]   where ([ID_Holder] = '" + holderId.ToString() + "') ";
             DataTable DtResult = new DataTable();
             try
             {
-                DtResult = c2db.ExecuteReaderSqlStr(holderIdentity);
+                DtResult = c2db.ExecuteReaderSqlStr(holderNameSql);
             }
             catch (System.Reflection.ReflectionTypeLoadException exp)
             {
