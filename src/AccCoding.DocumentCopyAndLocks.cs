@@ -316,7 +316,6 @@ namespace AccAllService
                 dt8.Dispose();
                 bCCAM.CurrentDocDetailsParameter.DocumentModel.D_No = newDNoDocDetails;
 
-                Q7 = " ";
                 if (bCCAM.CurrentDocDetailsParameter.DocumentModel.D_Description.Trim() == "")
                 {
                     Q7 = "UPDATE AccDocument SET D_Description " +
@@ -521,7 +520,6 @@ namespace AccAllService
             int lastDDRow = -1;
             try
             {
-                Q3 += " ";
                 Q3 = "Select Max(DD_RowNo) as mDDRow " +
                     " FROM [dbo].[AccDocumentDetail]  " +
                     " Where " +

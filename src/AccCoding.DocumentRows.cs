@@ -147,7 +147,6 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
             }
 
             string sqlExpress = "";
-            sqlExpress += " ";
 
             int idRow;
 
@@ -204,7 +203,6 @@ SqlText(bCCAM.CurrentDocDetailsParameter.DD_Refrence) + "', N'" + SqlText(bCCAM.
 
             string sqlExpress = "";
             string resultString = "";
-            sqlExpress += " ";
 
             sqlExpress = "Select Max(DD_RowNo) as mDDRow , Count(DD_RowNo) as cDDRow  FROM [dbo].[AccDocumentDetail]  Where  (FK_Document = N'" + SqlText(bCCAM.CurrentDocumentNo) + "') AND (FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "') AND (FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') ";
             DataTable dt = c2db.ExecuteReaderSqlStr(sqlExpress);

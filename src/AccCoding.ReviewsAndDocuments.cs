@@ -282,7 +282,6 @@ namespace AccAllService
 
 
             
-            SQL = "";
 
             SQL = "UPDATE AccDocument SET D_Date = N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_Date.PersianToEnglish()) + "', D_Description = N'" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_Description) + "'" +
                     ", D_Include = '" + SqlText(bCCAM.CurrentDocDetailsParameter.DocumentModel.D_Include) + "', UpdatedOnUtc = GETUTCDATE() WHERE        (D_No = N'" + SqlText(bCCAM.CurrentDocumentNo) + "') AND (FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND (FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "')";
@@ -368,8 +367,6 @@ namespace AccAllService
             #region DeleteDoc
             if (returnResult == "")
             {
-                SQL = "";
-                SQL += " ";
                 SQL = "DELETE FROM AccDocument  WHERE (D_No = N'" + SqlText(bCCAM.CurrentDocumentNo) + "') AND (FK_FinanceYear = N'" + SqlText(bCCAM.CurrentFinanceYear) + "') AND (FK_Company = N'" + SqlText(bCCAM.CurrentCompanyId) + "')";
                 int Count_RowAff = c2db.AlterValue(SQL);
 
@@ -426,7 +423,6 @@ namespace AccAllService
 
             string SQL;
 
-            SQL = "";
             
             // The LIKE pattern is escaped only for quotes, so % or _ in the source text act as
             // wildcards in the filter. REPLACE itself still matches the text literally.

@@ -59,7 +59,6 @@ namespace AccAllService
             
             List<FinanceInfo> Finances = new List<FinanceInfo>();
             string mstrSql = "";
-            mstrSql = "";
             mstrSql = "SELECT FinanceYear.FY_RowNo,FinanceYear.FY_FromDate,FinanceYear.FY_ToDate,FinanceYear.FY_Code ,FinanceYear.FY_LastFYear ";
             mstrSql += " FROM FinanceYear INNER JOIN Company ON C_Code = FK_Company ";
             mstrSql += " WHERE ( Company.C_Code = N'" + SqlText(bCCAM.CurrentCompanyId) + "' AND Company.ID_Holder = " + idHolder + "  AND Company.CompanyActive = 1 ) ";
