@@ -60,7 +60,7 @@ namespace AccAllService
                 {
                     if (DocStatus.Split(',')[2] == DocStatus.Split(',')[4])
                     {
-                        lastDocDate = (DocStatus.Split(',')[2]).ToString().PersianToEnglish();
+                        lastDocDate = (DocStatus.Split(',')[2]).PersianToEnglish();
                     }
                     else
                     {
@@ -68,7 +68,7 @@ namespace AccAllService
                         MD.PersianDateTime.PersianDateTime dt;
                         dt = new MD.PersianDateTime.PersianDateTime(int.Parse(lastDocDate.Substring(0, 4)), int.Parse(lastDocDate.Substring(5, 2)), int.Parse(lastDocDate.Substring(8, 2)));
                         dt = dt.AddDays(1);
-                        lastDocDate = (dt.ToShortDateString()).ToString().PersianToEnglish();
+                        lastDocDate = (dt.ToShortDateString()).PersianToEnglish();
                     }
                 }
                 else if (int.Parse(DocStatus.Split(',')[0]) == 2)
@@ -77,7 +77,7 @@ namespace AccAllService
                     MD.PersianDateTime.PersianDateTime dt;
                     dt = new MD.PersianDateTime.PersianDateTime(int.Parse(lastDocDate.Substring(0, 4)), int.Parse(lastDocDate.Substring(5, 2)), int.Parse(lastDocDate.Substring(8, 2)));
                     dt = dt.AddDays(1);
-                    lastDocDate = (dt.ToShortDateString()).ToString().PersianToEnglish();
+                    lastDocDate = (dt.ToShortDateString()).PersianToEnglish();
                 }
                 else if (int.Parse(DocStatus.Split(',')[0]) == 3)
                 {
@@ -85,7 +85,7 @@ namespace AccAllService
                     MD.PersianDateTime.PersianDateTime dt;
                     dt = new MD.PersianDateTime.PersianDateTime(int.Parse(lastDocDate.Substring(0, 4)), int.Parse(lastDocDate.Substring(5, 2)), int.Parse(lastDocDate.Substring(8, 2)));
                     dt = dt.AddDays(-1);
-                    lastDocDate = (dt.ToShortDateString()).ToString().PersianToEnglish();
+                    lastDocDate = (dt.ToShortDateString()).PersianToEnglish();
                 }
                 r = bCCAM.CurrentDocumentNo + "," + lastDocDate;
             }
@@ -117,7 +117,7 @@ namespace AccAllService
                 lastDocnum = (int.Parse(lastDocnum) + 1).ToString();
                 lastDocnum = ("0000".Substring(0, 5 - (lastDocnum).Length) + lastDocnum);
 
-                lastDocDate = (dt.ToShortDateString()).ToString().PersianToEnglish();
+                lastDocDate = (dt.ToShortDateString()).PersianToEnglish();
                 r = lastDocnum + "," + lastDocDate;
             }
             return r;

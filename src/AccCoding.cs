@@ -112,13 +112,13 @@ namespace AccAllService
         private protected bool UserCanEditBaseCoding(string strsesion, String _tableName, Int32 _activity)
         {
             return c2db.CountRecordSelectedStr("SELECT COUNT(*) FROM AccLogLogin WHERE (SesionCode = @SesionStr) AND (IsActiveSesion = 1)",
-                new SqlParameter("@SesionStr", Convert.ToString(strsesion))) > 0;
+                new SqlParameter("@SesionStr", strsesion)) > 0;
         }
 
         private protected bool IsCompanyValid(string CodeOfCompany, string strsesion, String _tableName, Int32 _activity)
         {
             return c2db.CountRecordSelectedStr("SELECT COUNT(*) FROM AccLogLogin WHERE (SesionCode = @SesionStr) AND (IsActiveSesion = 1) AND (C_Code = @CompanyId)",
-                new SqlParameter("@SesionStr", Convert.ToString(strsesion)), new SqlParameter("@CompanyId", Convert.ToString(CodeOfCompany))) > 0;
+                new SqlParameter("@SesionStr", strsesion), new SqlParameter("@CompanyId", CodeOfCompany)) > 0;
         }
 
         #endregion

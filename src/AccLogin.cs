@@ -396,7 +396,7 @@ namespace AccAllService
                                             , "BR_P3", "11", "IN"/*FY_LastFYear*/ , "0"
                                             , "BR_E1", "16", "IN"/*FY_InaugurationDoc*/ , bCCAM.CurrentTimeOfChangeedValue 
                                             , "BR_E2", "16", "IN"/*FY_ConclusionDoc*/ , bCCAM.CurrentFinanceYear 
-                                            , "BR_E3", "16", "IN"/*FK_Company*/ , bCCAM.CurrentDocumentNo.ToString().Trim().Substring(2, 2) + bCCAM.CurrentRowNo.ToString().Trim().Substring(2, 2)                                            
+                                            , "BR_E3", "16", "IN"/*FK_Company*/ , bCCAM.CurrentDocumentNo.Trim().Substring(2, 2) + bCCAM.CurrentRowNo.Trim().Substring(2, 2)                                            
                                             , "BR_D2", "11", "IN" /*Db Operation 0 For Update ,1 for Insert, 2 for delete*/
                                             , bCCAM.actParameter == ActionParametreDoing.UpdateRowGeneralTable ? "0" :
                                                    bCCAM.actParameter == ActionParametreDoing.InsertRowGeneralTable ? "1" :
@@ -1404,8 +1404,8 @@ namespace AccAllService
             mCCAM.CurrentGroupIdentity = SUH.HolderIdentity;/*Holderid identity*/
             mCCAM.CurrentFinanceYear = SUH.DateOfStartFinanceYear.ToString().Trim().Substring(2, 2) + SUH.DateOfEndFinanceYear.ToString().Trim().Substring(2, 2) /*Finance year current Code=1301 for example*/;
             mCCAM.CurrentCompanyId = "-1";
-            mCCAM.Id = (SUH.Username.ToString().Trim()); /*user name*/
-            mCCAM.CurrentSessionStr = (SUH.Password.ToString().Trim()); /*password*/
+            mCCAM.Id = (SUH.Username.Trim()); /*user name*/
+            mCCAM.CurrentSessionStr = (SUH.Password.Trim()); /*password*/
             mCCAM.CurrentUrl = SUH.IpAddress; /*In login Url it's used for version check and nothing else*/
             mCCAM.pageSize = Int32.MaxValue;/*sessionPeriod=max int to avoid breaking session period*/
             mCCAM.pageIndex = 0; /*Like position parameter*/
