@@ -350,7 +350,7 @@ namespace AccAllService
                     sqlCmd.Parameters.Add(param3);
                     sqlCmd.Parameters.Add(param4);
                     sqlCmd.Parameters.Add(param5);
-                    returnresult = sqlCmd.ExecuteNonQuery();
+                    sqlCmd.ExecuteNonQuery();
                     returnresult = int.Parse(sqlCmd.Parameters["@retResultValue"].Value.ToString());
                     myConnection.Close();
                 }

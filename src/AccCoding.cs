@@ -31,8 +31,7 @@ namespace AccAllService
 
             if (!IsCompanyValid(bCCAM.CurrentCompanyId, bCCAM.CurrentSessionStr, "AccGroup", 1)) return false;
             string pdesc = bCCAM.CodingConditionParameterItem.KT_Description;
-            var sql = string.Empty;
-            sql = "Insert Into [dbo].[AccGroup] ([G_Code],[G_Description],[FK_Company]) " +
+            var sql = "Insert Into [dbo].[AccGroup] ([G_Code],[G_Description],[FK_Company]) " +
                   " Values (( " +
                   "Select case when LEN(k1.kk)>1 then k1.kk else '0'+k1.kk end as t from (";
 

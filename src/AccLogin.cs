@@ -58,8 +58,7 @@ namespace AccAllService
             }
             
             List<FinanceInfo> Finances = new List<FinanceInfo>();
-            string mstrSql = "";
-            mstrSql = "SELECT FinanceYear.FY_RowNo,FinanceYear.FY_FromDate,FinanceYear.FY_ToDate,FinanceYear.FY_Code ,FinanceYear.FY_LastFYear ";
+            string mstrSql = "SELECT FinanceYear.FY_RowNo,FinanceYear.FY_FromDate,FinanceYear.FY_ToDate,FinanceYear.FY_Code ,FinanceYear.FY_LastFYear ";
             mstrSql += " FROM FinanceYear INNER JOIN Company ON C_Code = FK_Company ";
             mstrSql += " WHERE ( Company.C_Code = N'" + SqlText(bCCAM.CurrentCompanyId) + "' AND Company.ID_Holder = " + idHolder + "  AND Company.CompanyActive = 1 ) ";
             try
@@ -312,8 +311,7 @@ namespace AccAllService
             {
                 return null;
             }
-            DataTable userInfo = new DataTable();
-            userInfo = c2db.ExecuteAccStoredProcedureWithStringParameters("dbo.GetCustomerUserList"
+            DataTable userInfo = c2db.ExecuteAccStoredProcedureWithStringParameters("dbo.GetCustomerUserList"
                       , new string[] { "BR_SESION", "16", "IN" 
                                         , bCCAM.CurrentSessionStr                                       
                                         , "BR_UC", "16", "IN" , ""
@@ -346,8 +344,7 @@ namespace AccAllService
             {
                 return null;
             }
-            DataTable userInfo = new DataTable();
-            userInfo = c2db.ExecuteAccStoredProcedureWithStringParameters("dbo.GetCustomerUserList"
+            DataTable userInfo = c2db.ExecuteAccStoredProcedureWithStringParameters("dbo.GetCustomerUserList"
                       , new string[] { "BR_SESION", "16", "IN" 
                                         , bCCAM.CurrentSessionStr                                       
                                         , "BR_UC", "16", "IN" , bCCAM.CurrentDocumentNo
@@ -387,8 +384,7 @@ namespace AccAllService
             {
 
 
-                string CmdResult = string.Empty;
-                CmdResult = c2db.ExecuteAccSPWithParametersAndReturnString("dbo.FinanceCommandInDb", new string[] { "BR_SESION", "16", "IN" , bCCAM.CurrentSessionStr
+                string CmdResult = c2db.ExecuteAccSPWithParametersAndReturnString("dbo.FinanceCommandInDb", new string[] { "BR_SESION", "16", "IN" , bCCAM.CurrentSessionStr
                                             , "BR_CO", "16", "IN"/*Acc4_Id*/ , bCCAM.Id 
                                             , "BR_HO", "11", "IN"/*Holder Id*/ , idHolder.ToString()
                                             , "BR_P1", "16", "IN"/*Date From*/ , bCCAM.CurrentDocumentNo /*DateOfStartFinanceYear DateForMattedPatternDb*/ 
@@ -916,8 +912,7 @@ namespace AccAllService
                 mltempLogin.CurCustomer = GetCustomerByOldInfo(mltempLogin, userId, bCCAM.rowCountOfDocument, enteredPassword, bCCAM.CurrentDocumentNo);
                 //*******************ADD LIST COMPANY A AND FINANCE YEAR*************************           
 
-                DataTable userCF = new DataTable();
-                userCF = c2db.ExecuteAccStoredProcedureWithStringParameters("dbo.GetCustomerUserLoginInfo"
+                DataTable userCF = c2db.ExecuteAccStoredProcedureWithStringParameters("dbo.GetCustomerUserLoginInfo"
                                                                 , new string[] { "BRSesionCode", "16", "IN" , mltempLogin.SesionString
                                                 });
                 if (userCF.Rows.Count > 0)
@@ -1040,8 +1035,7 @@ namespace AccAllService
                 mltempLogin.CurCustomer = GetCustomerByOldInfo(mltempLogin, userId, bCCAM.rowCountOfDocument, enteredPassword, bCCAM.CurrentDocumentNo);
                 //*******************ADD LIST COMPANY A AND FINANCE YEAR*************************           
 
-                DataTable userCF = new DataTable();
-                userCF = c2db.ExecuteAccStoredProcedureWithStringParameters("dbo.GetCustomerUserLoginInfo"
+                DataTable userCF = c2db.ExecuteAccStoredProcedureWithStringParameters("dbo.GetCustomerUserLoginInfo"
                                                                 , new string[] { "BRSesionCode", "16", "IN" , mltempLogin.SesionString
                                                 });
                 if (userCF.Rows.Count > 0)
@@ -1094,8 +1088,7 @@ namespace AccAllService
             string userPasswordPass = "";
             int customerPasswordFormatId = 1; ///**** defaulted
             string customerPasswordSalt = "";
-            DataTable current_Customer = new DataTable();
-            current_Customer = c2db.ExecuteAccStoredProcedureWithStringParameters("dbo.GetCustomerLoginInfo"
+            DataTable current_Customer = c2db.ExecuteAccStoredProcedureWithStringParameters("dbo.GetCustomerLoginInfo"
                                             , new string[] { "BRStoreId", "16", "IN" , StoreId.ToString()
                                                            , "BRHolderId", "16", "IN" , mIDHolderReg.ToString()
                                                            , "BRUserCode", "16", "IN" , mAccCustomerCode
@@ -1357,8 +1350,7 @@ namespace AccAllService
 
             string v_EmailForCustomer = SUH.Email;
             /*Defining and Setting New USer Data*/
-            string UserTypeId = string.Empty;
-            UserTypeId = c2db.ExecuteAccSPWithParametersAndReturnString("dbo.ACC_SIGNUPInDb"
+            string UserTypeId = c2db.ExecuteAccSPWithParametersAndReturnString("dbo.ACC_SIGNUPInDb"
                                                     , new string[] { "BR_SESION", "16", "IN" ,"SP_SIGNUP_KEY_PLACEHOLDER" /*Key Word For Writing signup opration in internal data base*/
                                                                     , "BR_1SESION", "16", "IN" , "" /*There is no session for a new holder*/
                                                                     , "BR_HI", "16", "IN" , SUH.HolderIdentity
