@@ -181,8 +181,7 @@ namespace AccAllService
         #region GetDocsListCode
         /// <summary>
         /// Lists the current year's documents as value/text pairs, with D_No as the value.
-        /// CheckRequest's out value is used here as the user code, unlike the other methods, which
-        /// leave it unused. The result is limited to rows where that user belongs to
+        /// CheckRequest's out value is the user code. The result is limited to rows where that user belongs to
         /// this company and year, and the company belongs to the holder id CheckRequest returned.
         /// </summary>
         public List<AccSelectListItem> GetDocsListCode(CurrentCustomerActivityModel bCCAM)
